@@ -1,0 +1,9 @@
+/// <summary>
+/// Holds no members.
+/// </summary>
+public class TipsDao
+{
+	public TipsDao ()
+	{
+	}
+}

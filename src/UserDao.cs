@@ -1,0 +1,12 @@
+using LitJson;
+using Mono.Data.Sqlite;
+
+/// <summary>
+/// Holds no members.
+/// </summary>
+public class UserDao
+{
+	public UserDao ()
+	{
+	}
+}
