@@ -48,7 +48,7 @@ public class FlashNewsBar : MonoBehaviour {
 
 	void GetNews()
 	{
-		XFramework.TelsavanSocket.SendMessageSilently (SwordmanCommand.GetFlashNew());
+		TelsavanSocket.SendMessageSilently (SwordmanCommand.GetFlashNew());
 	}
 
 	void Update () {

@@ -55,9 +55,9 @@ public class GearDetails : MonoBehaviour {
 		Swordman.Instance.AddJewellery (oldJewellery.ToString (), 1);
 		//将指定的宝石从背包里去除
 		Swordman.Instance.CostJewellery (id.ToString (), 1);
-		XFramework.TelsavanSocket.SendMessageSilently (SwordmanCommand.AttachJewellery (id, _Gear.Guid,(int) _Gear.Postion));
+		TelsavanSocket.SendMessageSilently (SwordmanCommand.AttachJewellery (id, _Gear.Guid,(int) _Gear.Postion));
 		Swordman.Instance.SaveGear(_Gear);
-		XFramework.TelsavanToast.MakeToast(TextResource.Instance.Text("jewellery.attachment.success"),gameObject);
+		TelsavanToast.MakeToast(TextResource.Instance.Text("jewellery.attachment.success"),gameObject);
 		Load (_Gear);
 
 	}

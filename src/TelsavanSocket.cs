@@ -294,3 +294,6 @@ public class TelsavanSocket : MonoBehaviour
     }
 
 }
+
+// DashBoard imports this namespace; TelsavanSocket and TelsavanToast are its classes, kept global.
+namespace XFramework { }
