@@ -324,7 +324,7 @@ namespace UnityEngine
 		// ---- scenes and prefabs from Resources/objects.txt ----
 
 		static Dictionary<string, List<string>> entries;
-		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
 
 		/// <summary>The repository's Resources folder (found upwards from the program), or RESOURCES_PATH.</summary>
 		public static string ResourcesPath
@@ -342,7 +342,7 @@ namespace UnityEngine
 		static Dictionary<string, List<string>> Entries()
 		{
 			if (entries != null) return entries;
-			var map = new Dictionary<string, List<string>>();
+			var map = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
 			List<string> current = null;
 			foreach (string raw in File.ReadAllLines(Path.Combine(ResourcesPath, "objects.txt")))
 			{
@@ -410,6 +410,8 @@ namespace UnityEngine
 
 		static Type FindType(string name)
 		{
+			foreach (string scripts in new[] { "Assembly-CSharp", "Assembly-CSharp-firstpass" })
+				try { Assembly.Load(scripts); } catch (IOException) { }
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				Type t = a.GetType(name) ?? a.GetType("UnityEngine." + name);

@@ -108,8 +108,8 @@ namespace UnityEngine
 		static System.Random rng = new System.Random();
 		/// <summary>Seeds the generator (for a test that needs one roll).</summary>
 		public static void InitState(int seed) { lock (rng) rng = new System.Random(seed); }
-		/// <summary>An int from min (inclusive) to max (exclusive); with max at or below min, min.</summary>
-		public static int Range(int min, int max) { lock (rng) return max <= min ? min : rng.Next(min, max); }
+		/// <summary>An int from min (inclusive) to max (exclusive); with the two reversed, from above max up to min.</summary>
+		public static int Range(int min, int max) { lock (rng) return max == min ? min : max > min ? rng.Next(min, max) : rng.Next(max + 1, min + 1); }
 		/// <summary>A float from min to max, both inclusive.</summary>
 		public static float Range(float min, float max) { lock (rng) return min + (float)rng.NextDouble() * (max - min); }
 		public static float value { get { return Range(0f, 1f); } }
@@ -140,6 +140,19 @@ namespace UnityEngine
 	{
 		public static int width = 1280;
 		public static int height = 720;
+	}
+
+	public static class SystemInfo
+	{
+		/// <summary>An id of this machine that stays the same between runs.</summary>
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				byte[] hash = System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + Environment.UserName));
+				return BitConverter.ToString(hash).Replace("-", "").ToLower();
+			}
+		}
 	}
 
 	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
