@@ -1,0 +1,73 @@
+// Stand-in game server: one account's state. Field names are Swordman's, so a reply can hand them
+// to the client as they are.
+using System.Collections.Generic;
+using LitJson;
+
+public class Player
+{
+	public class ExtPowerInfo
+	{
+		public string ExtAtk = "0", ExtSpeed = "0", ExtDef = "0", ExtSkill = "0", ExtStamina = "0", ExtHp = "0", ExtMinDex = "0", ExtMaxDex = "0";
+	}
+
+	public class SkillInfo
+	{
+		public List<string> SkillConfig = new List<string> { "0,-1,-1,-1,-1", "0,-1,-1,-1,-1", "0,-1,-1,-1,-1" };
+		public int Selected;
+	}
+
+	public class PetInfo
+	{
+		public int p;
+		public int[] petList = new int[4];
+		public int[] petExp = new int[4];
+		public string[] equips = new string[8];
+	}
+
+	public string SSOID;
+	public string Token;
+	public string Uid;
+	public string ScreemName = "";
+	public string Guild = "";
+	public string School = "0";
+	public string Lv = "1";
+	public string Exp = "0";
+	public string Vip = "0";
+	public string Root = "0";
+	public string Soul = "0";
+	public string Step = "1";
+	public int MapID = 1;
+	public string Coin = "10000";
+	public string Cash = "100";
+	public string Power = "100";
+	public string Meridians = "0";
+	public string BossCoin = "5";
+	public string Godpoint = "0";
+	public string Transmigration = "0";
+	public string PvpCoin = "5";
+	public string AlchemyLv = "0";
+	public string AlchemyExp = "0";
+	public int BuyBossCoinTimes;
+	public List<string> Gears = new List<string>();
+	public int MaxGearCount = 50;
+	public string[] Equips = new string[14];
+	public Dictionary<string, int> Items = new Dictionary<string, int>();
+	public ExtPowerInfo ExtPower = new ExtPowerInfo();
+	public SkillInfo Skills = new SkillInfo();
+	public PetInfo Pets = new PetInfo();
+	public int[] Jinmai = new int[9];
+
+	/// <summary>The named fields, as the "p" of a reply.</summary>
+	public JsonData Fields(params string[] names)
+	{
+		JsonData p = new JsonData();
+		p.SetJsonType(JsonType.Object);
+		foreach (string name in names)
+			p[name] = JsonMapper.ToObject(JsonMapper.ToJson(GetType().GetField(name).GetValue(this)));
+		return p;
+	}
+
+	public int Get(string field) { return int.Parse((string)GetType().GetField(field).GetValue(this)); }
+	public void Set(string field, int value) { GetType().GetField(field).SetValue(this, value.ToString()); }
+	public void Add(string field, int value) { Set(field, Get(field) + value); }
+}
