@@ -50,7 +50,8 @@ public static class Host
 		return 0;
 	}
 
-	static bool Run(string line)
+	/// <summary>Runs one command line; false for quit.</summary>
+	public static bool Run(string line)
 	{
 		List<string> words = Split(line);
 		if (words.Count == 0 || words[0].StartsWith("#")) return true;
@@ -97,7 +98,7 @@ public static class Host
 	}
 
 	/// <summary>The object at a path of names from a root, active or not; nothing is made.</summary>
-	static GameObject Find(string path)
+	public static GameObject Find(string path)
 	{
 		string[] names = path.Trim('/').Split('/');
 		foreach (GameObject root in Engine.Roots())

@@ -193,18 +193,19 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Runs frames of the given length until the seconds have passed in real time.</summary>
-		public static void Run(float seconds, float frame = 0.02f)
+		/// <summary>Runs frames of the given length for the seconds of game time, at the given
+		/// speed against real time (1: real time, as a player sees it).</summary>
+		public static void Run(float seconds, float frame = 0.02f, float speed = 1f)
 		{
 			var watch = System.Diagnostics.Stopwatch.StartNew();
 			double next = 0;
-			do
+			for (float t = 0; t < seconds; t += frame)
 			{
 				Frame(frame);
-				next += frame;
+				next += frame / speed;
 				double wait = next - watch.Elapsed.TotalSeconds;
 				if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
-			} while (watch.Elapsed.TotalSeconds < seconds);
+			}
 		}
 
 		internal static void DestroyLater(Object o, float t)

@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Plays the game as a player does, through the host's commands, against the stand-in server run
+/// in this process on 127.0.0.1:4103. Fresh() gives a new phone: no files, no objects, no state.
+/// </summary>
+public static class Play
+{
+	static GameServer server;
+
+	public static GameServer Server { get { return server; } }
+
+	/// <summary>A new phone whose settings point at the local server row, and a started server.</summary>
+	public static void Fresh()
+	{
+		Engine.Reset();
+		Messenger.Cleanup();
+		SocketManager old = (SocketManager)typeof(SocketManager).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		if (old != null)
+		{
+			try { old.close(); } catch (Exception) { }
+			typeof(SocketManager).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		}
+		string dir = Path.Combine(Path.GetTempPath(), "swordman-test-" + Guid.NewGuid().ToString("N"));
+		Application.persistentDataPath = dir;
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		PlayerPrefs.SetInt("global.server.id", 1);
+		UserInfo.uid = null;
+		UserInfo.token = null;
+		Swordman.Reset();
+		if (server == null)
+		{
+			server = new GameServer();
+			server.Start();
+		}
+	}
+
+	/// <summary>Runs the host's commands, one a line, as a player types them.</summary>
+	public static void Do(params string[] commands)
+	{
+		foreach (string c in commands) Host.Run(c);
+	}
+
+	/// <summary>Runs frames, ten times faster than real time, until the test holds or the game time is up.</summary>
+	public static bool Until(Func<bool> done, float seconds = 30f)
+	{
+		for (float t = 0; t < seconds; t += 0.1f)
+		{
+			if (done()) return true;
+			Engine.Run(0.1f, 0.02f, 10f);
+		}
+		return done();
+	}
+
+	public static void Wait(float seconds) { Engine.Run(seconds, 0.02f, 10f); }
+
+	public static GameObject Find(string path) { return Host.Find(path); }
+
+	public static string Text(string path)
+	{
+		GameObject go = Find(path);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+}
