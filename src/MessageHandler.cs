@@ -103,6 +103,16 @@ public class MessageHandler
 		case "GetEquipmentInfo":
 			Welcome.retCount++;
 			break;
+		case "MailInfo":
+			foreach (JsonData mail in body["mails"]) {
+				if (MailDao.getIdByGift(mail["giftId"].ToString()) == 0) {
+					MailDao.add(mail);
+				}
+			}
+			break;
+		case "SendIosIapReceipt":
+			PaymentDao.removeTradeRecord(body["id"].ToString());
+			break;
 		}
 		if (error == null && Global.JsonDataContainsKey(body, "p")) {
 			WritePlayer(body["p"]);
