@@ -98,6 +98,11 @@ public class DashBoard : MonoBehaviour {
 		PlayerInfo.CallPlayerInfo (gameObject);
 	}
 
+	public void CallMapSelector()
+	{
+		UILoader.load ("Prefab/MapSelector", NGUITools.GetRoot (gameObject));
+	}
+
 	public void CallPayment()
 	{
 		Payment.MakePayment (gameObject);

@@ -103,6 +103,9 @@ public class GameMaster : MonoBehaviour
             case "Nav12":
                 Shop.MakeShop(gameObject, 2);
                 break;
+            case "Nav13":
+                UILoader.load("Prefab/TreasureSelect",gameObject);
+                break;
             case "Nav14":
                 UILoader.load("Prefab/GodRoad",gameObject);
                 break;

@@ -103,6 +103,17 @@ public class MessageHandler
 		case "GetEquipmentInfo":
 			Welcome.retCount++;
 			break;
+		case "OfflineBattle":
+			if (Global.JsonDataContainsKey(body, "reward")) {
+				Swordman.Instance.OfflineReward = body["reward"];
+				GameMaster.BorcastGameMaster(GameMaster.MasterResponse.OfflineBattle);
+			}
+			break;
+		case "GetFlashNew":
+			for (int i = 0; i < body["ret"].Count; i++) {
+				Swordman.Instance.FlashNews.Enqueue(JsonMapper.ToObject<FlashNews>(body["ret"][i].ToJson()));
+			}
+			break;
 		case "MailInfo":
 			foreach (JsonData mail in body["mails"]) {
 				if (MailDao.getIdByGift(mail["giftId"].ToString()) == 0) {
@@ -115,7 +126,14 @@ public class MessageHandler
 			break;
 		}
 		if (error == null && Global.JsonDataContainsKey(body, "p")) {
+			int step = StringUtils.GetIntValue(Swordman.Instance.Step);
 			WritePlayer(body["p"]);
+			// The hub redraws, checks the level and shows a new step's banner (dropped elsewhere).
+			GameMaster.BorcastGameMaster(GameMaster.MasterResponse.RefreshDashBoard);
+			GameMaster.BorcastGameMaster(GameMaster.MasterResponse.CheckGameLevel);
+			if (StringUtils.GetIntValue(Swordman.Instance.Step) > step) {
+				GameMaster.BorcastGameMaster(GameMaster.MasterResponse.NewStep);
+			}
 		}
 		return error;
 	}

@@ -177,10 +177,11 @@ public class Swordman
 	public int GetMeridians() { return StringUtils.GetIntValue(Meridians); }
 	public int GetSoul() { return StringUtils.GetIntValue(Soul); }
 
-	/// <summary>The level the experience has reached; Lv follows it.</summary>
+	/// <summary>The level the experience has reached, at most the last one whose next level the
+	/// table holds (the dashboard reads exp[lv]); Lv follows it.</summary>
 	public int GetLevel()
 	{
-		int lv = GameUtils.binarySearch(GameUtils.exp, (int)Math.Min(StringUtils.GetLongValue(Exp), int.MaxValue)) + 1;
+		int lv = Math.Min(GameUtils.binarySearch(GameUtils.exp, (int)Math.Min(StringUtils.GetLongValue(Exp), int.MaxValue)) + 1, GameUtils.exp.Length - 1);
 		Lv = lv.ToString();
 		return lv;
 	}
