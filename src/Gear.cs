@@ -34,11 +34,12 @@ public class Gear
 	static string[] MaterialNames = { "布", "皮", "铁", "玉", "金", "宝石", "丹药", "仙草" };
 	static string[] PostionNames = { "", "武器", "头盔", "衣服", "护手", "腰带", "鞋子", "戒指", "项链", "披风", "护腕", "玉佩", "暗器", "坐骑" };
 
-	/// <summary>The gear a code names, with its stats made up; null for an empty or unknown code.</summary>
+	/// <summary>The gear a code names, with its stats made up; a blank gear (no stats) for an empty
+	/// slot's code, null for an unknown template.</summary>
 	public static Gear RecoverFromCode(string code)
 	{
 		if (string.IsNullOrEmpty(code)) {
-			return null;
+			return new Gear();
 		}
 		string[] parts = code.Split(':');
 		GearTemplate template = GearDao.GetGearTemplateByID(StringUtils.GetIntValue(parts[0]));
@@ -95,8 +96,9 @@ public class Gear
 		return stat + stat * enhance / 10;
 	}
 
-	/// <summary>Stat types of gems and potions: 1 atk, 2 speed, 3 def, 4 skill, 5 stamina, 6 hp,
-	/// 7 experience (potions only), 8 min damage, 9 max damage.</summary>
+	/// <summary>Stat types of gems and potions, as a potion raises them: 1 atk, 2 speed, 3 def,
+	/// 4 skill, 5 stamina, 6 hp, 7 experience (potions only), 8 both damages, 9 atk, speed, def,
+	/// skill and stamina.</summary>
 	void AddStat(int type, int value)
 	{
 		switch (type) {
@@ -106,8 +108,8 @@ public class Gear
 		case 4: Skill += value; break;
 		case 5: Stamina += value; break;
 		case 6: Hp += value; break;
-		case 8: MinDex += value; break;
-		case 9: MaxDex += value; break;
+		case 8: MinDex += value; MaxDex += value; break;
+		case 9: Atk += value; Speed += value; Def += value; Skill += value; Stamina += value; break;
 		}
 	}
 

@@ -90,7 +90,7 @@ public class Swordman
 			int slot = p * 2 + (g.Postion == GameUtils.GearPostion.Jiezhi ? 0 : 1);
 			Gear old = Gear.RecoverFromCode(equips[slot]);
 			Instance.RemoveGear(g.Guid);
-			if (old != null) {
+			if (old != null && old.GearID > 0) {
 				Instance.Gears.Add(old);
 			}
 			equips[slot] = g.ToCode();
@@ -230,7 +230,7 @@ public class Swordman
 		int pos = (int)g.Postion;
 		Gear old = Gear.RecoverFromCode(GetEquip(pos));
 		RemoveGear(g.Guid);
-		if (old != null) {
+		if (old != null && old.GearID > 0) {
 			Gears.Add(old);
 		}
 		Equips[pos] = g.ToCode();
@@ -264,8 +264,12 @@ public class Swordman
 		return Items.TryGetValue(id, out n) ? n : 0;
 	}
 
+	/// <summary>Adds to an item's count; id "0" (no gem, as a gear without one gives back) adds nothing.</summary>
 	public void AddJewellery(string id, int n)
 	{
+		if (StringUtils.GetIntValue(id) <= 0) {
+			return;
+		}
 		Items[id] = GetJewelleryVolume(id) + n;
 	}
 

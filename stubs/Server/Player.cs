@@ -48,10 +48,11 @@ public class Player
 	public string AlchemyLv = "0";
 	public string AlchemyExp = "0";
 	public int BuyBossCoinTimes;
-	public List<string> Gears = new List<string>();
+	/// <summary>A new player wears a sword and a helmet, and has a few gears, gems, potions and herbs.</summary>
+	public List<string> Gears = new List<string> { "10101:3:1:0", "10301:4:0:0", "10401:5:0:0", "10501:6:0:0", "10111:7:0:0" };
 	public int MaxGearCount = 50;
-	public string[] Equips = new string[14];
-	public Dictionary<string, int> Items = new Dictionary<string, int>();
+	public string[] Equips = { null, "10101:1:0:0", "10201:2:0:0", null, null, null, null, null, null, null, null, null, null, null };
+	public Dictionary<string, int> Items = new Dictionary<string, int> { { "30101", 5 }, { "30301", 1 }, { "31301", 3 }, { "31307", 2 }, { "31101", 2 } };
 	public ExtPowerInfo ExtPower = new ExtPowerInfo();
 	public SkillInfo Skills = new SkillInfo();
 	public PetInfo Pets = new PetInfo();
