@@ -29,8 +29,8 @@ public class GameUtils
 	public string[] StageName = { "未开放", "江南", "塞北", "西域", "东海" };
 	/// <summary>Stage id bounds, a pair per group: group n holds the ids above [2n-2] up to [2n-1].</summary>
 	public int[] StageGroup = { 0, 10, 10, 20, 20, 30, 30, 40 };
-	/// <summary>The level that opens each of the five active-skill slots.</summary>
-	public int[] SkillOpenLevel = { 1, 5, 10, 20, 30 };
+	/// <summary>The level that opens each of the four active-skill slots.</summary>
+	public int[] SkillOpenLevel = { 1, 10, 20, 30 };
 	/// <summary>NGUI colour codes for the five gear qualities.</summary>
 	public string[] gearColor = { "ffffff", "1eff00", "0070dd", "a335ee", "ff8000" };
 	public int DodgeRate = 50;

@@ -124,6 +124,11 @@ public class MessageHandler
 		case "SendIosIapReceipt":
 			PaymentDao.removeTradeRecord(body["id"].ToString());
 			break;
+		case "alchemyStatus":
+		case "alchemy":
+		case "alchemyUseCash":
+			Alchemy.result = new TelsavanJson(body["ret"]);
+			break;
 		}
 		if (error == null && Global.JsonDataContainsKey(body, "p")) {
 			int step = StringUtils.GetIntValue(Swordman.Instance.Step);

@@ -22,10 +22,10 @@ public class Swordman
 		public string ExtMaxDex = "0";
 	}
 
-	/// <summary>The active-skill configuration: three groups of five slots, -1 locked, 0 empty.</summary>
+	/// <summary>The active-skill configuration: three groups of four slots, -1 locked, 0 empty.</summary>
 	public class SkillInfo
 	{
-		public List<string> SkillConfig = new List<string> { "0,-1,-1,-1,-1", "0,-1,-1,-1,-1", "0,-1,-1,-1,-1" };
+		public List<string> SkillConfig = new List<string> { "0,-1,-1,-1", "0,-1,-1,-1", "0,-1,-1,-1" };
 		public int Selected;
 
 		public int[] GetZhuDongSkill()
@@ -285,10 +285,16 @@ public class Swordman
 		}
 	}
 
-	/// <summary>The skills the player has learnt: the school's skills up to the level.</summary>
+	/// <summary>The skills the player has learnt: the school's skills up to the level, as list items.</summary>
 	public List<Skill> GetVaildSkill()
 	{
-		throw new NotImplementedException();
+		int school = GetSchool();
+		int lv = GetLevel();
+		List<Skill> skills = SkillDao.GetAllSkills().FindAll(s => s.school == school && s.lv <= lv);
+		foreach (Skill s in skills) {
+			s.st = Skill.Style.SkillList;
+		}
+		return skills;
 	}
 
 	/// <summary>The player's battle stats: base by level and school, with gear, meridians and potions.</summary>

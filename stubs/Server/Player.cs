@@ -12,14 +12,14 @@ public class Player
 
 	public class SkillInfo
 	{
-		public List<string> SkillConfig = new List<string> { "0,-1,-1,-1,-1", "0,-1,-1,-1,-1", "0,-1,-1,-1,-1" };
+		public List<string> SkillConfig = new List<string> { "0,-1,-1,-1", "0,-1,-1,-1", "0,-1,-1,-1" };
 		public int Selected;
 	}
 
 	public class PetInfo
 	{
 		public int p;
-		public int[] petList = new int[4];
+		public int[] petList = { 1, 0, 0, 0 };
 		public int[] petExp = new int[4];
 		public string[] equips = new string[8];
 	}
@@ -39,7 +39,7 @@ public class Player
 	public int MapID = 1;
 	public string Coin = "10000";
 	public string Cash = "100";
-	public string Power = "100";
+	public string Power = "300";
 	public string Meridians = "0";
 	public string BossCoin = "5";
 	public string Godpoint = "0";
@@ -52,11 +52,16 @@ public class Player
 	public List<string> Gears = new List<string> { "10101:3:1:0", "10301:4:0:0", "10401:5:0:0", "10501:6:0:0", "10111:7:0:0" };
 	public int MaxGearCount = 50;
 	public string[] Equips = { null, "10101:1:0:0", "10201:2:0:0", null, null, null, null, null, null, null, null, null, null, null };
-	public Dictionary<string, int> Items = new Dictionary<string, int> { { "30101", 5 }, { "30301", 1 }, { "31301", 3 }, { "31307", 2 }, { "31101", 2 } };
+	public Dictionary<string, int> Items = new Dictionary<string, int> { { "31205", 20 }, { "31108", 20 }, { "30101", 5 }, { "30301", 1 }, { "31301", 3 }, { "31307", 2 }, { "31101", 6 }, { "31102", 6 }, { "31103", 6 } };
 	public ExtPowerInfo ExtPower = new ExtPowerInfo();
 	public SkillInfo Skills = new SkillInfo();
 	public PetInfo Pets = new PetInfo();
 	public int[] Jinmai = new int[9];
+	public int[] Roads = new int[8];
+	public int[] roadsMax = new int[8];
+	public JsonData treasure = JsonMapper.ToObject("{\"treasureId\":0,\"treasureList\":[1,-1,-1,1],\"treasureExp\":[0,0,0,0],\"useTime\":0,\"powerHave\":0}");
+	/// <summary>The brew: when it ends in server seconds (-1 for none), and its tier.</summary>
+	public int AlchemyEnd = -1, AlchemyType;
 
 	/// <summary>The named fields, as the "p" of a reply.</summary>
 	public JsonData Fields(params string[] names)

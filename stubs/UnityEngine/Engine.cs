@@ -400,6 +400,16 @@ namespace UnityEngine
 				foreach (string word in pair.Value)
 				{
 					if (word == "inactive") { pair.Key.activeSelf_ = false; continue; }
+					if (word.Contains("="))
+					{
+						// "field=path": the last script's field holds the object at path (from a root), as an inspector reference.
+						string[] kv = word.Split('='), at = kv[1].Split('/');
+						Component last = pair.Key.components[pair.Key.components.Count - 1];
+						Transform target = made.First(g => g.name == at[0]).transform;
+						if (at.Length > 1) target = target.Find(string.Join("/", at, 1, at.Length - 1));
+						last.GetType().GetField(kv[0]).SetValue(last, target.gameObject);
+						continue;
+					}
 					Type t = FindType(word);
 					if (t == null) throw new Exception("objects.txt: no script " + word);
 					Component c = (Component)Activator.CreateInstance(t, true);
