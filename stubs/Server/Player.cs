@@ -49,7 +49,7 @@ public class Player
 	public string AlchemyExp = "0";
 	public int BuyBossCoinTimes;
 	/// <summary>A new player wears a sword and a helmet, and has a few gears, gems, potions and herbs.</summary>
-	public List<string> Gears = new List<string> { "10101:3:1:0", "10301:4:0:0", "10401:5:0:0", "10501:6:0:0", "10111:7:0:0" };
+	public List<string> Gears = new List<string> { "10101:3:1:0", "10301:4:0:0", "10401:5:0:0", "10501:6:0:0", "10111:7:0:0", "10701:8:0:0" };
 	public int MaxGearCount = 50;
 	public string[] Equips = { null, "10101:1:0:0", "10201:2:0:0", null, null, null, null, null, null, null, null, null, null, null };
 	public Dictionary<string, int> Items = new Dictionary<string, int> { { "31205", 20 }, { "31108", 20 }, { "30101", 5 }, { "30301", 1 }, { "31301", 3 }, { "31307", 2 }, { "31101", 6 }, { "31102", 6 }, { "31103", 6 } };
