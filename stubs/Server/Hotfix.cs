@@ -1,7 +1,8 @@
 // Stand-in for the update server: serves the hot-fix files of the folder stubs/Server/hotfix over
 // HTTP on http://127.0.0.1:4180/hotfix/. "version.txt" lists them, one a line: "path group size
 // hash" (the group is the file's first folder, the hash its MD5); any other path is the file itself.
-// Setting hotfix-port: the port, or 0 to leave the HTTP part off (the update then cannot be reached).
+// Setting hotfix-port: the port, or 0 to leave the HTTP part off (the update then cannot be reached);
+// the game server runs on when the port is taken.
 using System;
 using System.IO;
 using System.Linq;
@@ -22,7 +23,8 @@ public partial class GameServer
 		if (HotfixDir == null) HotfixDir = FindHotfix();
 		http = new HttpListener();
 		http.Prefixes.Add("http://127.0.0.1:" + HotfixPort + "/hotfix/");
-		http.Start();
+		try { http.Start(); }
+		catch (Exception e) { Console.WriteLine("Hot-fix files not served: " + e.Message); http = null; return; }
 		new Thread(ServeHotfix) { IsBackground = true }.Start();
 		Console.WriteLine("Hot-fix files on http://127.0.0.1:" + HotfixPort + "/hotfix/ from " + HotfixDir);
 	}
