@@ -274,7 +274,6 @@ public class BattleUnit : MonoBehaviour
             if (type == Dot.DotType.Normal)
             {
                 ShowDamage(d.Damage);
-                this.Hp = StringUtils.DecreaseIntValue(this.Hp, d.Damage);
                 this.SendMessageUpwards("AddBattleLog", BattleLogUtils.MakeDotDamageBattleLog(LogName, d.SkillName, d.Damage.ToString()), SendMessageOptions.DontRequireReceiver);
             }
 

@@ -1,4 +1,5 @@
-/// <summary>An arena card: rank, looks and power, with the stats to fight it.</summary>
+/// <summary>An arena card: rank, looks and power, with the stats to fight it. It goes to the server
+/// and comes back from it as JSON (LitJson maps its public fields).</summary>
 public class PvpState
 {
 	public int rank;
@@ -10,11 +11,18 @@ public class PvpState
 
 	public void FromCharacter(Character c)
 	{
-		throw new System.NotImplementedException();
+		avator = c.School.ToString();
+		lv = c.Lv;
+		battleUnitName = c.Name;
+		power = c.GetBattlePower();
+		character = c;
 	}
 
+	/// <summary>The card's fighter, under the card's name and looks.</summary>
 	public Character ToCharacter()
 	{
-		throw new System.NotImplementedException();
+		character.Name = battleUnitName;
+		character.AvatorID = StringUtils.GetIntValue(avator);
+		return character;
 	}
 }

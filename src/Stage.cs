@@ -20,15 +20,32 @@ public class Stage
 	public int[] dropType;
 	public List<string> enemy;
 
-	/// <summary>The stage's foes, ready to fight.</summary>
+	/// <summary>The stage's foes, ready to fight: quantity of them, drawn from the enemy list.</summary>
 	public static List<Character> GetEnemy(Stage stage)
 	{
-		throw new System.NotImplementedException();
+		List<string> pool = new List<string>(stage.enemy);
+		List<Character> foes = new List<Character>();
+		while (pool.Count > 0 && foes.Count < stage.quantity) {
+			int i = UnityEngine.Random.Range(0, pool.Count);
+			string[] e = pool[i].Split('#');
+			pool.RemoveAt(i);
+			Character c = new Character();
+			c.Name = e[0];
+			c.AvatorID = StringUtils.GetIntValue(e[1]);
+			c.Lv = e[2];
+			c.InitBasePower();
+			foes.Add(c);
+		}
+		return foes;
 	}
 
-	/// <summary>A gear from the drop list, or null when nothing drops.</summary>
+	/// <summary>A gear from the drop list, or null when nothing drops (an id of 0 drops nothing).</summary>
 	public Gear LootGear()
 	{
-		throw new System.NotImplementedException();
+		if (dropType == null || dropType.Length == 0) {
+			return null;
+		}
+		GearTemplate t = GearDao.GetGearTemplateByID(dropType[UnityEngine.Random.Range(0, dropType.Length)]);
+		return t == null ? null : t.ToGear();
 	}
 }

@@ -300,12 +300,55 @@ public class Swordman
 	/// <summary>The player's battle stats: base by level and school, with gear, meridians and potions.</summary>
 	public Character GetCharacter()
 	{
-		throw new NotImplementedException();
+		Character c = new Character();
+		c.Name = ScreemName;
+		c.Lv = GetLevel().ToString();
+		c.School = GetSchool();
+		c.AvatorID = c.School;
+		c.InitBasePower();
+		for (int pos = 1; pos < Equips.Length; pos++) {
+			AddGear(c, Equips[pos]);
+		}
+		// An acupoint at level n gives row id*100+n-1: 督脉 atk, 任脉 skill, 冲脉 def, 带脉 stamina,
+		// 阴维 hp, 阳维 speed, 阴跷 min and 阳跷 max damage; a circulation's strength is hp.
+		for (int i = 0; i < 8; i++) {
+			Meridians m = Jinmai[i] > 0 ? MeridiansDao.getMeridians((i + 1) * 100 + Jinmai[i] - 1) : null;
+			if (m != null) {
+				c.Add(m.hp, m.strength, m.def, m.speed, m.skill, m.stamina, m.atk, m.maxatk);
+			}
+		}
+		Meridians circle = Jinmai[8] > 0 ? MeridiansDao.getCirculation(Jinmai[8]) : null;
+		if (circle != null) {
+			c.Add(circle.strength, 0, circle.def, circle.speed, circle.skill, circle.stamina, 0, 0);
+		}
+		c.Add(StringUtils.GetIntValue(ExtPower.ExtHp), StringUtils.GetIntValue(ExtPower.ExtAtk), StringUtils.GetIntValue(ExtPower.ExtDef),
+			StringUtils.GetIntValue(ExtPower.ExtSpeed), StringUtils.GetIntValue(ExtPower.ExtSkill), StringUtils.GetIntValue(ExtPower.ExtStamina),
+			StringUtils.GetIntValue(ExtPower.ExtMinDex), StringUtils.GetIntValue(ExtPower.ExtMaxDex));
+		c.ZhudongSkill = Skills.GetZhuDongSkill();
+		return c;
 	}
 
-	/// <summary>The stats of the pet out, with its gear.</summary>
+	/// <summary>The stats of the pet out, with its gear: a fighter of the player's level, as strong
+	/// as one of half that level and one percent more for each growth.</summary>
 	public Character GetPetCharacter()
 	{
-		throw new NotImplementedException();
+		int lv = GetLevel();
+		Character c = new Character();
+		c.Name = TextResource.Instance.Text("pet.name." + Pets.p);
+		c.AvatorID = 10 + Pets.p;
+		c.Lv = Math.Max(1, lv * (50 + Pets.petExp[Pets.p]) / 100).ToString();
+		c.InitBasePower();
+		c.Lv = lv.ToString();
+		AddGear(c, Pets.GetActivedEquip(GameUtils.GearPostion.Jiezhi));
+		AddGear(c, Pets.GetActivedEquip(GameUtils.GearPostion.Xiangliang));
+		return c;
+	}
+
+	static void AddGear(Character c, string code)
+	{
+		Gear g = Gear.RecoverFromCode(code);
+		if (g != null) {
+			c.Add(g);
+		}
 	}
 }

@@ -154,4 +154,10 @@ public class SwordmanCommand
 	{
 		return Make("BuyPvpCoin");
 	}
+
+	/// <summary>A duel fought against the named rival: it uses a ticket, 1 for a win.</summary>
+	public static MessageStructure UploadPvpInfo(string name, int win)
+	{
+		return Make("UploadPvpInfo", "name", name, "win", win);
+	}
 }

@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests
+{
+	/// <summary>Takes what the units send up: log lines and counter-attacks.</summary>
+	class Panel : MonoBehaviour
+	{
+		public List<string> Log = new List<string>();
+		public List<Fanji> Counters = new List<Fanji>();
+		void AddBattleLog(string line) { Log.Add(line); }
+		void Fanji(Fanji f) { Counters.Add(f); }
+	}
+
+	static Panel panel;
+
+	static void Fresh(int seed)
+	{
+		Play.Fresh();
+		Random.InitState(seed);
+		panel = new GameObject("Panel").AddComponent<Panel>();
+	}
+
+	static BattleUnit Unit(string name, int lv, params int[] skills)
+	{
+		Character c = new Character { Name = name, Lv = lv.ToString(), School = 1, ZhudongSkill = skills };
+		c.InitBasePower();
+		BattleUnit u = panel.transform.Find(name).GetComponent<BattleUnit>();
+		u.Reset(c);
+		u.LogName = name;
+		return u;
+	}
+
+	static Attack Hit(int damage, int lv)
+	{
+		return new Attack { From = "foe", Lv = lv, Damage = damage, Count = 1, Hit = 10000 };
+	}
+
+	static int Hp(BattleUnit u) { return StringUtils.GetIntValue(u.Hp); }
+
+	[Fact]
+	public void AHitIsDodgedOrCutByDefenceAtMostToAFifthAndDoubledByACrit()
+	{
+		Fresh(1);
+		BattleUnit u = Unit("Dodger", 1);
+		u.Dodge = "10000";
+		Attack a = Hit(1000, 1);
+		a.Hit = 0;
+		u.TakeAttack(a);
+		Assert.Equal(u.MaxHp, u.Hp);
+		Assert.Contains("闪避", panel.Log[panel.Log.Count - 1]);
+
+		u = Unit("Wall", 10);
+		u.Def = "1000000";
+		int hp = Hp(u);
+		u.TakeAttack(Hit(1000, 1));
+		Assert.InRange(hp - Hp(u), 40, 60);
+
+		Attack crit = Hit(1000, 1);
+		crit.Crt = 10000;
+		hp = Hp(u);
+		u.TakeAttack(crit);
+		Assert.InRange(hp - Hp(u), 80, 120);
+		Assert.Contains("暴击", panel.Log[panel.Log.Count - 1]);
+	}
+
+	[Fact]
+	public void ABuffLastsItsRoundsAndABleedHurtsByItsDamageUntilItEnds()
+	{
+		Fresh(2);
+		SkillDao.CacheUp(new Skill { id = 901, name = "怒", type = Attack.AttackType.SelfMagic, buff = new Buffer { ExtAtk = 100, Round = 2 } });
+		BattleUnit u = Unit("Caster", 10, 901);
+		int atk = StringUtils.GetIntValue(u.Atk);
+		u.MakeAttack();
+		Assert.Null(u.MakeAttack());
+		Assert.Equal(atk, u.ExtAtk);
+		Assert.Equal(2 * atk, u.MakeAttack().Atk);
+		u.MakeAttack();
+		Assert.Equal(0, u.ExtAtk);
+
+		Attack bleed = Hit(0, 1);
+		bleed.Dot = Dot.MakeDot(Dot.DotType.Normal, 30, 2, "毒");
+		int hp = Hp(u);
+		u.TakeAttack(bleed);
+		u.MakeAttack();
+		u.MakeAttack();
+		u.MakeAttack();
+		Assert.Equal(hp - 60, Hp(u));
+
+		Attack stun = Hit(0, 1);
+		stun.Dot = Dot.MakeDot(Dot.DotType.Xuanyun, 100, 1, "晕");
+		u.TakeAttack(stun);
+		Assert.Null(u.MakeAttack());
+		Assert.NotNull(u.MakeAttack());
+	}
+
+	[Fact]
+	public void AUnitWithTheFlyingSwordCountersEveryHitWithSeventyPercent()
+	{
+		Fresh(3);
+		SkillDao.CacheUp(new Skill { id = 902, name = "飞剑", type = Attack.AttackType.SelfMagic, buff = new Buffer { BuffFeature = Skill.Feature.Feijianzhuiji, Round = 5 } });
+		BattleUnit u = Unit("Player", 10, 902);
+		u.MakeAttack();
+		u.MakeAttack();
+		panel.Counters.Clear();
+		u.TakeAttack(Hit(100, 1));
+		Assert.Single(panel.Counters);
+		Assert.True(panel.Counters[0].Target);
+		Assert.Equal(70, panel.Counters[0].Attack.Damage);
+	}
+}
