@@ -10,7 +10,8 @@
 //   scene NAME             loads a scene
 //   quit
 // PATH is "/"-separated names from a root object, quoted when it holds a space.
-// Start: mono host/bin/Host.exe [SCENE] [--offline]   (--offline: the phone has no network)
+// Start: mono host/bin/Host.exe [SCENE] [--offline] [--server-id=N]   (--offline: the phone has no network;
+// --server-id: the server row the first connect uses, PlayerPrefs global.server.id)
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -29,6 +30,8 @@ public static class Host
 		Console.OutputEncoding = new UTF8Encoding(false);
 		string scene = args.FirstOrDefault(a => !a.StartsWith("--")) ?? "GameLanucher";
 		if (args.Contains("--offline")) Application.internetReachability = NetworkReachability.NotReachable;
+		string server = args.FirstOrDefault(a => a.StartsWith("--server-id="));
+		if (server != null) PlayerPrefs.SetInt("global.server.id", int.Parse(server.Substring("--server-id=".Length)));
 		new Thread(() =>
 		{
 			string line;

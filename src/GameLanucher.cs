@@ -79,6 +79,8 @@ public class GameLanucher : MonoBehaviour
 		
 		Init ();
 
+		CheckFristRun ();
+
 	}
 
 

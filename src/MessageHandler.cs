@@ -95,7 +95,6 @@ public class MessageHandler
 			break;
 		case "UserLoginServer":
 			error = AuthCommandHandler.runTask(2, body);
-			Welcome.retCount++;
 			break;
 		case "GetPlayerInfo":
 		case "GetResouceInfo":

@@ -69,7 +69,11 @@ public class Player
 		JsonData p = new JsonData();
 		p.SetJsonType(JsonType.Object);
 		foreach (string name in names)
-			p[name] = JsonMapper.ToObject(JsonMapper.ToJson(GetType().GetField(name).GetValue(this)));
+		{
+			// LitJson reads back only objects and arrays, so texts and numbers are wrapped as they are.
+			object v = GetType().GetField(name).GetValue(this);
+			p[name] = v is string ? new JsonData((string)v) : v is int ? new JsonData((int)v) : v is JsonData ? (JsonData)v : JsonMapper.ToObject(JsonMapper.ToJson(v));
+		}
 		return p;
 	}
 

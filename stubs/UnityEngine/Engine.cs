@@ -222,7 +222,7 @@ namespace UnityEngine
 				foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
 				foreach (Component c in go.components.ToArray()) DestroyNow(c);
 				Transform p = go.transform.parent;
-				if (p != null) p.children.Remove(go.transform); else RemoveRoot(go);
+				if (p != null) p.children.RemoveAll(c => ReferenceEquals(c, go.transform)); else RemoveRoot(go);
 				go.destroyed = true;
 				return;
 			}
@@ -237,7 +237,8 @@ namespace UnityEngine
 					mb.StopAllCoroutines();
 					if (mb.awoken) Call(mb, "OnDestroy");
 				}
-				if (!(comp is Transform)) comp.gameObject.components.Remove(comp);
+				// By reference: a destroyed object equals any other destroyed one, as it equals null.
+				if (!(comp is Transform)) comp.gameObject.components.RemoveAll(c => ReferenceEquals(c, comp));
 				return;
 			}
 			o.destroyed = true;
