@@ -6,8 +6,9 @@ using LitJson;
 
 /// <summary>
 /// Handles each reply line from the game server, on the socket's receive thread: it checks the
-/// sign-in replies, writes the state the reply carries, then tells the message boxes with
-/// "comm.process.bar" (COMM.SENDED with the serial number and the reply's ret, or COMM.ERROR).
+/// sign-in replies, writes the state the reply carries, then tells the message boxes, on the main
+/// thread, with "comm.process.bar" (COMM.SENDED with the serial number and the reply's ret, or
+/// COMM.ERROR).
 /// A reply line is "command sn code {json}"; code 0 is success. The json's "p" holds the
 /// player's values by Swordman field name, and "st" the server's clock.
 /// </summary>
@@ -56,9 +57,11 @@ public class MessageHandler
 
 	static void Broadcast(string eventType, string sn, string ret)
 	{
-		if (Messenger.IsListenerExist("comm.process.bar")) {
-			Messenger.Broadcast<string, string, string>("comm.process.bar", eventType, sn, ret);
-		}
+		ApplicationInit.Post(delegate {
+			if (Messenger.IsListenerExist("comm.process.bar")) {
+				Messenger.Broadcast<string, string, string>("comm.process.bar", eventType, sn, ret);
+			}
+		});
 	}
 
 	/// <summary>A text ret as it is, any other value as its JSON.</summary>
