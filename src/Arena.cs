@@ -169,6 +169,7 @@ public class Arena : MonoBehaviour {
 
 	public void LoadRank(string act, System.Exception err){
 		if (null == err) {
+			_pvpRank = act;
 			// The reply is a JSON array of strings. Row numbers start at 1.
 			string[] rank = LitJson.JsonMapper.ToObject<string[]> (act);
 			

@@ -53,14 +53,14 @@ public partial class GameServer
 	List<JsonData> MakeRivals(ArenaState a)
 	{
 		var rivals = new List<JsonData>();
-		int step = Math.Max(1, a.Rank / 20);
+		int step = Math.Max(1, a.Rank / 20), name = random.Next(RivalNames.Length);
 		for (int i = 1; i <= 5; i++)
 		{
 			int rank = a.Rank - i * step;
 			if (rank < 1) rank = a.Rank + i * step;
 			JsonData rival = Scale(JsonMapper.ToObject(a.Card.ToJson()), rank < a.Rank ? 1 + 0.03 * i : 1 - 0.03 * i);
 			rival["rank"] = rank;
-			rival["battleUnitName"] = rank <= Champions.Length ? Champions[rank - 1] : RivalNames[random.Next(RivalNames.Length)];
+			rival["battleUnitName"] = rank <= Champions.Length ? Champions[rank - 1] : RivalNames[(name + i) % RivalNames.Length];
 			rival["avator"] = (random.Next(3) + 1).ToString();
 			if (Has(rival, "character") && rival["character"] != null) rival["character"]["Name"] = rival["battleUnitName"];
 			rivals.Add(rival);

@@ -66,7 +66,7 @@ public partial class GameServer
 		box = new List<JsonData>
 		{
 			Mail("欢迎来到江湖", "送上一些盘缠，祝少侠一路顺风。", 202, now - 3600, new[] { 202, 5000 }, new[] { 205, 50 }, new[] { 204, 300 }),
-			Mail("师门赠礼", "师门为你备下一件兵器和几块宝石。", gear, now - 1800, new[] { gear, 1 }, new[] { gem, 3 }),
+			Mail("师门赠礼", "师门为你备下一件兵器、几块宝石和一些经验丹。", gear, now - 1800, new[] { gear, 1 }, new[] { gem, 3 }, new[] { 31307, 60 }),
 			Mail("坐骑", "一匹良驹，助你行走江湖。", 999, now - 600, new[] { 999, 1 }),
 			Mail("公告", "本服已开启竞技场与聚宝阁。", 0, now),
 		};
