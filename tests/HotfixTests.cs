@@ -2,11 +2,34 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 public class HotfixTests
 {
+	[Fact]
+	public void LauncherUpdatesOnlyForNewerResourcesAndStopsOnANewGameVersion()
+	{
+		Play.Fresh();
+		Play.Server.ResourceVersion = 1;
+		Play.Do("scene GameLanucher");
+		Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
+		string icons = Path.Combine(Application.persistentDataPath, "icons");
+		Assert.True(File.Exists(Path.Combine(icons, "1.png")));
+		Assert.Equal(1, ConfigDao.getIntValue("resource_version"));
+
+		Directory.Delete(icons, true);
+		Play.Do("scene GameLanucher");
+		Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
+		Assert.False(Directory.Exists(icons));
+
+		Play.Do("scene GameLanucher");
+		GameLanucher.GameVersion = 2;
+		typeof(GameLanucher).GetMethod("CheckUpdateComplete", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Play.Find("UI Root").GetComponent<GameLanucher>(), null);
+		Assert.Equal("版本升级", GameObject.Find("Anchor/Title").GetComponent<UILabel>().text);
+	}
+
 	[Fact]
 	public void DownloaderNeedsTheWantedFilesThatDifferFromTheLocalList()
 	{
