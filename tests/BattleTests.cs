@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +39,55 @@ public class BattleTests
 	}
 
 	static int Hp(BattleUnit u) { return StringUtils.GetIntValue(u.Hp); }
+
+	/// <summary>A new player, signed in and made, in the hub.</summary>
+	static UITextList EnterHub()
+	{
+		Play.Fresh();
+		Play.Do("scene GameLanucher");
+		Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
+		Play.Do("wait 0.1", "call \"UI Root\" LoginDev");
+		Assert.True(Play.Until(() => Play.Find("UI Root/LoginServer/login_button").activeSelf));
+		Play.Do("call \"UI Root\" tryLogin");
+		Assert.True(Play.Until(() => Application.loadedLevelName == "Register"));
+		Play.Do("wait 0.1", "call \"UI Root\" StartToGame");
+		Assert.True(Play.Until(() => Application.loadedLevelName == "GameMaster"));
+		return Play.Find("UI Root/BattlePanel/Log").GetComponent<UITextList>();
+	}
+
+	static bool Logged(UITextList log, string text)
+	{
+		return log.paragraphs.ToArray().Any(p => p.Contains(text));
+	}
+
+	[Fact]
+	public void TheMapsBattlesRunTurnByTurnAndAWinsRewardsReachTheServerAndTheDashboard()
+	{
+		UITextList log = EnterHub();
+		Play.Do("call \"UI Root\" Navigator \"UI Root/Main/Left/Nav2\"");
+		Assert.True(Play.Until(() => Logged(log, "造成"), 20));
+		Assert.True(Play.Until(() => Logged(log, "战斗胜利"), 300));
+		string coin = Swordman.Instance.Coin, exp = Swordman.Instance.Exp;
+		Assert.True(Play.Until(() => Play.Text("UI Root/ui/DashBoard/frame/coin/Label") == coin, 2.9f));
+		Swordman.Instance.Coin = Swordman.Instance.Exp = "0";
+		TelsavanSocket.SendMessageSilently(SwordmanCommand.GetResouceInfo());
+		Assert.True(Play.Until(() => Swordman.Instance.Coin != "0", 1));
+		Assert.Equal(coin + " " + exp, Swordman.Instance.Coin + " " + Swordman.Instance.Exp);
+	}
+
+	[Fact]
+	public void TheBossOfTheMapReachedPlaysItsStoryBeforeTheFight()
+	{
+		UITextList log = EnterHub();
+		Play.Do("call \"UI Root/ui/DashBoard\" CallMapSelector");
+		Assert.True(Play.Until(() => Object.FindObjectOfType<PveMapItem>() != null));
+		Object.FindObjectOfType<PveMapItem>().ChallengeBoss();
+		Assert.True(Play.Until(() => Play.Text("Theatre(Clone)/Lines/frame/LinesText") == "此山是我开，此树是我栽！", 300));
+		Assert.True(Logged(log, "山贼寨主[-] 战斗开始"));
+		Assert.False(Logged(log, "第"));
+		Assert.True(Play.Until(() => Object.FindObjectOfType<Theatre>() == null, 10));
+		Assert.True(Play.Until(() => Logged(log, "第"), 10));
+	}
 
 	[Fact]
 	public void AHitIsDodgedOrCutByDefenceAtMostToAFifthAndDoubledByACrit()
