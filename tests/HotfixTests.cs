@@ -13,16 +13,20 @@ public class HotfixTests
 	{
 		Play.Fresh();
 		Play.Server.ResourceVersion = 1;
-		Play.Do("scene GameLanucher");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
 		string icons = Path.Combine(Application.persistentDataPath, "icons");
-		Assert.True(File.Exists(Path.Combine(icons, "1.png")));
-		Assert.Equal(1, ConfigDao.getIntValue("resource_version"));
+		try {
+			Play.Do("scene GameLanucher");
+			Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
+			Assert.True(File.Exists(Path.Combine(icons, "1.png")));
+			Assert.Equal(1, ConfigDao.getIntValue("resource_version"));
 
-		Directory.Delete(icons, true);
-		Play.Do("scene GameLanucher");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
-		Assert.False(Directory.Exists(icons));
+			Directory.Delete(icons, true);
+			Play.Do("scene GameLanucher");
+			Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
+			Assert.False(Directory.Exists(icons));
+		} finally {
+			Play.Server.ResourceVersion = 0;
+		}
 
 		Play.Do("scene GameLanucher");
 		GameLanucher.GameVersion = 2;
