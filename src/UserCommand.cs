@@ -45,7 +45,7 @@ public class UserCommand
 
 	public static MessageStructure getRoadsReward(Roads roads)
 	{
-		return SwordmanCommand.Make("getRoadsReward", "roads", JsonMapper.ToObject(JsonMapper.ToJson(roads)));
+		return SwordmanCommand.Make("getRoadsReward", "main", roads.main, "sub", roads.sub, "rule", roads.rule, "n", roads.n, "item", roads.item);
 	}
 
 	public static MessageStructure refreshGoodsInfo()

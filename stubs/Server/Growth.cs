@@ -211,10 +211,10 @@ public partial class GameServer
 	/// <summary>Pays the track's next level once its rule is met (rule 7 costs 10n coins and n power instead) and moves the track on.</summary>
 	JsonData getRoadsReward(Player player, JsonData d)
 	{
-		int main = Int(d["roads"], "main");
+		int main = Int(d, "main");
 		JsonData row = main > 0 && main <= player.Roads.Length
 			? Data("roads.txt").FirstOrDefault(r => Int(r, "main") == main && Int(r, "sub") == player.Roads[main - 1] + 1) : null;
-		if (row == null || Int(row, "sub") != Int(d["roads"], "sub") || !RoadMet(player, row))
+		if (row == null || Int(row, "sub") != Int(d, "sub") || !RoadMet(player, row))
 			return Reply("1", player, "Roads", "Coin", "Power", "Cash", "Meridians");
 		if (Int(row, "rule") == 7)
 		{
