@@ -18,9 +18,10 @@ public partial class GameServer
 		return Data("stage.txt").Find(s => (int)s["cid"] == cid);
 	}
 
-	/// <summary>A won stage: exp, coins and power, and the loot as a new gear. A boss stage takes a
-	/// boss ticket; the boss of the map the player has reached (Step) moves Step on to the next
-	/// map (the next stage id below 1000).</summary>
+	/// <summary>A won stage: exp, coins and power, and the loot: a new gear, or a bag item (a herb or
+	/// gem, material 5 and above) counted in the bag. A boss stage takes a boss ticket; the boss of
+	/// the map the player has reached (Step) moves Step on to the next map (the next stage id below
+	/// 1000).</summary>
 	JsonData UploadBattleInfo(Player player, JsonData d)
 	{
 		int cid = Int(d, "cid");
@@ -34,8 +35,17 @@ public partial class GameServer
 		if (reached != null && (int)reached["targetID"] == cid && maps.Count > 0) player.Step = maps.Min().ToString();
 		string gear = Str(d, "gear");
 		if (gear == null) return Reply("0");
-		player.Gears.Add(NewGear(int.Parse(gear.Split(':')[0])));
-		return Reply("0", player, "Gears");
+		string id = gear.Split(':')[0];
+		JsonData template = Data("gear.txt").Find(g => g["gear_id"].ToString() == id);
+		if ((int)template["material"] < 5)
+		{
+			player.Gears.Add(NewGear(int.Parse(id)));
+			return Reply("0", player, "Gears");
+		}
+		int n;
+		player.Items.TryGetValue(id, out n);
+		player.Items[id] = n + 1;
+		return Reply("0", player, "Items");
 	}
 
 	/// <summary>A duel against an arena rival: it uses a ticket, and a win may take the rival's rank.</summary>
