@@ -133,14 +133,10 @@ public class MessageHandler
 			break;
 		}
 		if (error == null && Global.JsonDataContainsKey(body, "p")) {
-			int step = StringUtils.GetIntValue(Swordman.Instance.Step);
 			WritePlayer(body["p"]);
-			// The hub redraws, checks the level and shows a new step's banner (dropped elsewhere).
+			// The hub redraws and checks the level (dropped outside the hub).
 			GameMaster.BorcastGameMaster(GameMaster.MasterResponse.RefreshDashBoard);
 			GameMaster.BorcastGameMaster(GameMaster.MasterResponse.CheckGameLevel);
-			if (StringUtils.GetIntValue(Swordman.Instance.Step) > step) {
-				GameMaster.BorcastGameMaster(GameMaster.MasterResponse.NewStep);
-			}
 		}
 		return error;
 	}

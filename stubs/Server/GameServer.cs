@@ -127,6 +127,7 @@ public partial class GameServer
 			else if (player == null && m.GetParameters()[0].ParameterType == typeof(Player) && !Open.Contains(command)) { code = 401; reply = Reply("not signed in"); }
 			else
 			{
+				if (player != null) player.Lv = LevelOf(player.Exp);
 				try { reply = (JsonData)m.Invoke(this, new object[] { player, d }); }
 				catch (TargetInvocationException e) { code = 500; reply = Reply(e.InnerException.Message); Console.WriteLine(e.InnerException); }
 			}

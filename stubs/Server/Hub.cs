@@ -27,6 +27,16 @@ public partial class GameServer
 		return item;
 	}
 
+	/// <summary>The level the experience reaches, as the client counts it (GameUtils.exp,
+	/// Swordman.GetLevel): level n+1 takes 100 × (1² + … + n²), up to 99.</summary>
+	static string LevelOf(string exp)
+	{
+		long e = long.Parse(exp), need = 0;
+		int lv = 1;
+		while (lv < 99 && e >= (need += 100L * lv * lv)) lv++;
+		return lv.ToString();
+	}
+
 	/// <summary>The stage the player now fights on.</summary>
 	JsonData ChangePveMap(Player player, JsonData d)
 	{

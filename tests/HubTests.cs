@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The hub: the dashboard and its upkeep, the level-up panel, the story card, the news, the map and the sweep.</summary>
+public class HubTests
+{
+	const string Map = "UI Root/MapSelector(Clone)/ChangeMap/mapSelector/";
+
+	/// <summary>A new player, made and in the hub; its account on the server.</summary>
+	static Player Hub()
+	{
+		Play.Fresh();
+		Play.Do("scene GameLanucher");
+		Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
+		Play.Do("wait 0.1", "call \"UI Root\" LoginDev");
+		Assert.True(Play.Until(() => Play.Find("UI Root/LoginServer/login_button").activeSelf));
+		Play.Do("call \"UI Root\" tryLogin");
+		Assert.True(Play.Until(() => Application.loadedLevelName == "Register"));
+		Play.Do("wait 0.1", "call \"UI Root\" StartToGame");
+		Assert.True(Play.Until(() => Application.loadedLevelName == "GameMaster"));
+		return ((Dictionary<string, Player>)typeof(GameServer).GetField("byUid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Play.Server))[UserInfo.uid];
+	}
+
+	static void Call(string path, string method, string arg = null)
+	{
+		Play.Do("call \"" + path + "\" " + method + (arg == null ? "" : " \"" + arg + "\""));
+		Play.Wait(0.5f);
+	}
+
+	static bool Shown(string text)
+	{
+		return Play.Find("UI Root").GetComponentsInChildren<UILabel>(true).Any(l => l.text == text);
+	}
+
+	/// <summary>Opens the map selector from the dashboard's map, past the first time's tip.</summary>
+	static void OpenMap()
+	{
+		Call("UI Root/ui/DashBoard", "CallMapSelector");
+		Play.Wait(2);
+		if (Play.Find("UI Root/SwordmanTips(Clone)") != null) Call("UI Root/SwordmanTips(Clone)", "Confrim");
+	}
+
+	[Fact]
+	public void TheDashBoardShowsThePlayerGatesTheScreensAndRedrawsAfterTheResourceFetch()
+	{
+		Player me = Hub();
+		Assert.True(Play.Until(() => Play.Text("UI Root/ui/DashBoard/frame/level") == "等级:1"));
+		Assert.Equal("地图:竹林小径", Play.Text("UI Root/ui/DashBoard/frame/mapInfo"));
+		Assert.Equal(me.Cash, Play.Text("UI Root/ui/DashBoard/frame/cash/Label"));
+		Swordman.Instance.Pets.petList[0] = 0;
+		foreach (int n in new[] { 4, 6, 7 }) Call("UI Root", "Navigator", "UI Root/Main/Left/Nav" + n);
+		Assert.True(Shown("10级以后开放") && Shown("5级以后开放") && Shown(TextResource.Instance.Text("pet.cannt.use")));
+
+		// After a network error the hub signs in again, silently.
+		string token = me.Token;
+		GameMaster.BorcastGameMaster(GameMaster.MasterResponse.NetWorkError);
+		Assert.True(Play.Until(() => me.Token != token && UserInfo.token == me.Token));
+
+		// The top level shows with its experience bar.
+		me.Cash = "777";
+		me.Vip = "100";
+		me.Exp = "999999999";
+		Assert.True(Play.Until(() => Play.Text("UI Root/ui/DashBoard/frame/cash/Label") == "777", 130));
+		Assert.Equal("VIP 2", Play.Text("UI Root/ui/DashBoard/frame/vip"));
+		Assert.Equal("等级:99", Play.Text("UI Root/ui/DashBoard/frame/level"));
+		Assert.EndsWith("k/980k", Play.Text("UI Root/ui/DashBoard/frame/expProcess/Label"));
+	}
+
+	[Fact]
+	public void TheBattlesWonWhileAwayAreShownOnReturn()
+	{
+		Player me = Hub();
+		var last = (Dictionary<string, DateTime>)typeof(GameServer).GetField("lastBattle", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Play.Server);
+		last[me.Uid] = DateTime.UtcNow.AddHours(-1);
+		Play.Do("scene GameMaster");
+		Assert.True(Play.Until(() => Play.Find("UI Root/AutoLevelUp(Clone)") != null));
+		Assert.StartsWith("[000000]离线60分钟，战斗60场", Play.Text("UI Root/AutoLevelUp(Clone)/Info"));
+	}
+
+	[Fact]
+	public void ARisingLevelShowsTheLevelUpPanel()
+	{
+		Player me = Hub();
+		Play.Wait(6);
+		me.Exp = "500";
+		Assert.True(Play.Until(() => Play.Text("UI Root/GameLevelUp(Clone)/Info/lv_from/to") == "3", 130));
+		Assert.StartsWith("恭喜！等级从", Play.Text("UI Root/GameLevelUp(Clone)/Info/lv_from"));
+	}
+
+	[Fact]
+	public void TheStoryCardPlaysOnceAStepAndANewStepShowsTheBanner()
+	{
+		Hub();
+		Assert.True(Play.Until(() => Play.Text("UI Root/StoryMode(Clone)/Title") == "第一章 竹林初行"));
+		Call("UI Root/StoryMode(Clone)", "Close");
+		Play.Do("scene GameMaster");
+		Play.Wait(5);
+		Assert.Null(Play.Find("UI Root/StoryMode(Clone)"));
+
+		// A won boss moves the step on, as the battle panel does.
+		Swordman.Instance.Step = "2";
+		GameMaster.BorcastGameMaster(GameMaster.MasterResponse.NewStep);
+		Assert.True(Play.Until(() => Play.Find("UI Root/StageBreak(Clone)") != null));
+		Assert.True(Play.Until(() => Play.Text("UI Root/StoryMode(Clone)/Title") == "第二章 古道风尘"));
+	}
+
+	[Fact]
+	public void TheNewsBarShowsTheServersNews()
+	{
+		Hub();
+		Assert.True(Play.Until(() => Play.Text("UI Root/ui/FlashNewsBar/sys") != null));
+		Assert.Matches("^本服已有\\d+位侠客。$", Play.Text("UI Root/ui/FlashNewsBar/sys"));
+	}
+
+	[Fact]
+	public void AStageIsChosenItsBossChallengedAndTicketsBoughtButNotWithoutCash()
+	{
+		Player me = Hub();
+		me.Step = Swordman.Instance.Step = "2";
+		OpenMap();
+		Call(Map + "maplist/Grid/Stage_2", "SetMap");
+		Assert.Equal(2, Swordman.Instance.MapID);
+		Assert.True(Play.Until(() => me.MapID == 2));
+
+		int cash = me.Get("Cash"), coins = me.Get("BossCoin");
+		OpenMap();
+		Call("UI Root/MapSelector(Clone)", "TryBuyBossCoin");
+		Call("UI Root/SwordmanTips(Clone)", "Confrim");
+		Assert.True(Play.Until(() => Play.Text(Map + "BossCoin/bc") == (coins + 5).ToString()));
+		Assert.Equal((cash - 20).ToString(), Swordman.Instance.Cash);
+		Assert.Equal(cash - 20, me.Get("Cash"));
+		Assert.Equal(coins + 5, me.Get("BossCoin"));
+
+		Call(Map + "maplist/Grid/Stage_2", "ChallengeBoss");
+		Assert.Equal((coins + 4).ToString(), Swordman.Instance.BossCoin);
+		Assert.Contains(1001, Swordman.Instance.NextBattles);
+
+		// The second purchase costs 30: refused by the client's check and by the server.
+		me.Cash = Swordman.Instance.Cash = "29";
+		OpenMap();
+		Call("UI Root/MapSelector(Clone)", "TryBuyBossCoin");
+		Assert.True(Shown("购买5次挑战机会需要30元宝，您的元宝不足，是否前往充值？"));
+		Assert.StartsWith("BuyBossCoin 1 0 {\"ret\":\"1\"", Play.Server.Handle("BuyBossCoin 1 {\"uid\":\"" + me.Uid + "\"}"));
+		Assert.Equal("29", me.Cash);
+	}
+
+	[Fact]
+	public void ASweepNeedsVipTwoAndATicketAndGivesTheBossRewards()
+	{
+		Player me = Hub();
+		me.Step = Swordman.Instance.Step = "2";
+		OpenMap();
+		Call(Map + "maplist/Grid/Stage_1", "TrySweep");
+		Assert.True(Shown("VIP2及以上才能扫荡。"));
+		Call("UI Root/SwordmanTips(Clone)", "Confrim");
+		me.Vip = Swordman.Instance.Vip = "100";
+		Swordman.Instance.BossCoin = "0";
+		Call(Map + "maplist/Grid/Stage_1", "TrySweep");
+		Assert.True(Shown("挑战令不足。"));
+
+		int coins = me.Get("BossCoin");
+		Swordman.Instance.BossCoin = me.BossCoin;
+		Call(Map + "maplist/Grid/Stage_1", "TrySweep");
+		Assert.Equal("山贼寨主", Play.Text("UI Root/Sweep(Clone)/Sweep/Boss/Info"));
+		Assert.Contains("获得VIP专属历练: [-][ff0000]10[-]", Play.Text("UI Root/Sweep(Clone)/Sweep/Info/Label"));
+		Assert.Equal((coins - 1).ToString(), Swordman.Instance.BossCoin);
+		Assert.True(Play.Until(() => me.Get("BossCoin") == coins - 1));
+	}
+}
