@@ -24,7 +24,7 @@ public partial class GameServer
 		if (id > 9999 && id < 23000)
 			player.Gears.Add(NewGear(id));
 		else if (id > 29999 && id < 32000)
-			player.Items[id.ToString()] = (player.Items.ContainsKey(id.ToString()) ? player.Items[id.ToString()] : 0) + n;
+			BagAdd(player, id, n);
 		else if (id > 199 && id < 200 + Resources.Length)
 			player.Add(Resources[id - 200], n);
 	}
