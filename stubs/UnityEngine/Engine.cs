@@ -309,7 +309,8 @@ namespace UnityEngine
 				}
 				f.SetValue(to, v);
 			}
-			if (from is Behaviour) ((Behaviour)to).enabled = ((Behaviour)from).enabled;
+			// Only a disabled one is copied: enabling would wake the copy before its children are there.
+			if (from is Behaviour && !((Behaviour)from).enabled) ((Behaviour)to).enabled = false;
 		}
 
 		static void Remap(Component c, Dictionary<object, object> map)
