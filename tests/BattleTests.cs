@@ -43,15 +43,7 @@ public class BattleTests
 	/// <summary>A new player, signed in and made, in the hub.</summary>
 	static UITextList EnterHub()
 	{
-		Play.Fresh();
-		Play.Do("scene GameLanucher");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
-		Play.Do("wait 0.1", "call \"UI Root\" LoginDev");
-		Assert.True(Play.Until(() => Play.Find("UI Root/LoginServer/login_button").activeSelf));
-		Play.Do("call \"UI Root\" tryLogin");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Register"));
-		Play.Do("wait 0.1", "call \"UI Root\" StartToGame");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "GameMaster"));
+		Play.EnterHub();
 		return Play.Find("UI Root/BattlePanel/Log").GetComponent<UITextList>();
 	}
 

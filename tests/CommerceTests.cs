@@ -12,30 +12,8 @@ public class CommerceTests
 	/// coins and loot meanwhile, unless a duel is to be fought.</summary>
 	static void EnterHub(bool battles = false)
 	{
-		Play.Fresh();
-		Play.Do("scene GameLanucher");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
-		Play.Do("wait 0.1", "call \"UI Root\" LoginDev");
-		Assert.True(Play.Until(() => Play.Find("UI Root/LoginServer/login_button").activeSelf));
-		Play.Do("call \"UI Root\" tryLogin");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Register"));
-		Play.Do("wait 0.1", "call \"UI Root\" StartToGame");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "GameMaster"));
+		Play.EnterHub();
 		if (!battles) Play.Find("UI Root/BattlePanel").GetComponent<BattleField>().CancelInvoke("Fight");
-	}
-
-	/// <summary>The signed-in player as the server keeps it.</summary>
-	static Player Me()
-	{
-		var players = (Dictionary<string, Player>)typeof(GameServer).GetField("byUid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Play.Server);
-		return players[UserInfo.uid];
-	}
-
-	/// <summary>Sets a currency on the phone and the server alike.</summary>
-	static void Have(string field, string value)
-	{
-		typeof(Swordman).GetField(field).SetValue(Swordman.Instance, value);
-		typeof(Player).GetField(field).SetValue(Me(), value);
 	}
 
 	static bool Shown(string text)
@@ -79,45 +57,45 @@ public class CommerceTests
 		Play.Do("type \"" + info + "/info/BaseInfo/Name/ChangeName\" 新名" + UserInfo.uid, "call \"" + info + "\" OnChangeNameSubmit");
 		Confirm();
 		Assert.True(Play.Until(() => Swordman.Instance.ScreemName == "新名" + UserInfo.uid));
-		Assert.Equal("50 50 新名" + UserInfo.uid, Swordman.Instance.Cash + " " + Me().Cash + " " + Me().ScreemName);
+		Assert.Equal("50 50 新名" + UserInfo.uid, Swordman.Instance.Cash + " " + Play.Me().Cash + " " + Play.Me().ScreemName);
 
 		Play.Do("type \"" + info + "/info/BaseInfo/Name/ChangeName\" 占名" + UserInfo.uid, "call \"" + info + "\" OnChangeNameSubmit");
 		Confirm();
 		Assert.True(Play.Until(() => Shown(TextResource.Instance.Text("name.unvailed"))));
-		Assert.Equal("50 50 新名" + UserInfo.uid, Swordman.Instance.Cash + " " + Me().Cash + " " + Me().ScreemName);
+		Assert.Equal("50 50 新名" + UserInfo.uid, Swordman.Instance.Cash + " " + Play.Me().Cash + " " + Play.Me().ScreemName);
 
-		Have("Cash", "40");
+		Play.Have("Cash", "40");
 		Play.Do("type \"" + info + "/info/BaseInfo/Name/ChangeName\" 穷名", "call \"" + info + "\" OnChangeNameSubmit");
 		Confirm();
 		Assert.True(Play.Until(() => Play.Find("UI Root/Payment.Panel") != null));
-		Assert.Equal("新名" + UserInfo.uid, Me().ScreemName);
+		Assert.Equal("新名" + UserInfo.uid, Play.Me().ScreemName);
 	}
 
 	[Fact]
 	public void TheArenaShowsThreeRivalsDuelsOnATicketSellsTicketsForFiftyCashListsTheTopTwentyAndOpensItsShop()
 	{
 		EnterHub(true);
-		Have("Exp", "28500");
+		Play.Have("Exp", "28500");
 		const string arena = "UI Root/Pvp(Clone)", rival = arena + "/arena/enemys/View/Grid/PvpItem(Clone)";
 		Play.Do("call \"UI Root\" Navigator \"UI Root/Main/Left/Nav4\"");
 		Assert.True(Play.Until(() => Play.Find(rival) != null));
 		Assert.Equal(3, Play.Find(arena + "/arena/enemys/View/Grid").transform.childCount);
 
-		Have("PvpCoin", "0");
+		Play.Have("PvpCoin", "0");
 		Play.Do("call \"" + rival + "\" Fight");
 		Assert.True(Shown("没有足够的竞技场挑战次数。"));
 		Assert.Empty(Swordman.Instance.NextBattles);
-		Have("PvpCoin", "1");
+		Play.Have("PvpCoin", "1");
 		Play.Do("call \"" + rival + "\" Fight");
 		Assert.Contains(BattleMode.PVP, Swordman.Instance.NextBattles);
 		Assert.True(Play.Until(() => Swordman.Instance.PvpCoin == "0", 120));
-		Assert.Equal("0", Me().PvpCoin);
+		Assert.Equal("0", Play.Me().PvpCoin);
 
-		Have("Cash", "60");
+		Play.Have("Cash", "60");
 		Play.Do("wait 1", "call \"UI Root\" Navigator \"UI Root/Main/Left/Nav4\"", "wait 1", "call \"" + arena + "\" Action \"" + arena + "/arena/My/ActionBar/buy\"");
 		Confirm();
 		Assert.True(Play.Until(() => Play.Text(arena + "/arena/My/ActionBar/chan/times") == "5"));
-		Assert.Equal("10 10 5", Swordman.Instance.Cash + " " + Me().Cash + " " + Me().PvpCoin);
+		Assert.Equal("10 10 5", Swordman.Instance.Cash + " " + Play.Me().Cash + " " + Play.Me().PvpCoin);
 		Play.Do("call \"" + arena + "\" Action \"" + arena + "/arena/My/ActionBar/buy\"");
 		Assert.True(Play.Until(() => Play.Find("UI Root/SwordmanTips(Clone)") != null));
 		Assert.Contains("元宝不足", Play.Text("UI Root/SwordmanTips(Clone)/Action/info/Label"));
@@ -127,13 +105,13 @@ public class CommerceTests
 		Play.Do("call \"" + arena + "\" HidePvpRank", "call \"" + arena + "\" Action \"" + arena + "/arena/ActionBar/rank\"", "wait 1");
 		Assert.Equal(20, Play.Find(arena + "/PvpRank/Ranks/View/Grid").transform.childCount);
 
-		Have("Godpoint", "1000");
+		Play.Have("Godpoint", "1000");
 		Play.Do("call \"" + arena + "\" Action \"" + arena + "/arena/ActionBar/shop\"", "wait 0.5");
 		Assert.Equal("仙缘点:1000", Play.Text(arena + "/Shop/shop/money"));
 		string bg = Goods(arena + "/Shop", 3);
 		int price = GoodsDao.getGoodsByLid(Play.Find(bg).GetComponent<Id>().id).price;
 		Play.Do("call \"" + arena + "/Shop\" showGoodsDetail \"" + bg + "\"", "call \"" + arena + "/Shop\" buyGoods");
-		Assert.True(Play.Until(() => Me().Get("Godpoint") == 1000 - price, 2));
+		Assert.True(Play.Until(() => Play.Me().Get("Godpoint") == 1000 - price, 2));
 		Assert.Equal("仙缘点:" + (1000 - price), Play.Text(arena + "/Shop/shop/money"));
 	}
 
@@ -166,21 +144,21 @@ public class CommerceTests
 			string currency = token == 1 ? "Coin" : "Cash", bg = Goods("UI Root/Shop", token);
 			Goods goods = GoodsDao.getGoodsByLid(Play.Find(bg).GetComponent<Id>().id);
 			int price = goods.price * GoodsDao.getGoodsDiscount(goods.lid, 2) / 100;
-			Have(currency, (price - 1).ToString());
+			Play.Have(currency, (price - 1).ToString());
 			Play.Do("call \"UI Root/Shop\" showGoodsDetail \"" + bg + "\"", "call \"UI Root/Shop\" buyGoods");
 			Assert.False(GoodsDao.isGoodsBought(goods.lid, 2));
 			Tap("ButtonRight");
-			Have(currency, (price + 50).ToString());
+			Play.Have(currency, (price + 50).ToString());
 			Play.Do("call \"UI Root/Shop\" buyGoods", "call \"UI Root/Shop\" hideGoodsDetail", "wait 0.5");
 			Assert.True(GoodsDao.isGoodsBought(goods.lid, 2));
-			Assert.True(Play.Until(() => Me().Get(currency) == 50, 2));
+			Assert.True(Play.Until(() => Play.Me().Get(currency) == 50, 2));
 		}
 
-		Have("Cash", "50");
+		Play.Have("Cash", "50");
 		Play.Do("call \"UI Root/Shop\" refreshGoodsInfo");
 		Tap("ButtonRight");
 		Play.Do("wait 0.5");
-		Assert.Equal("0 0", Swordman.Instance.Cash + " " + Me().Cash);
+		Assert.Equal("0 0", Swordman.Instance.Cash + " " + Play.Me().Cash);
 		Assert.Equal(0, GoodsDao.getBuyedCount(2));
 	}
 
@@ -240,19 +218,19 @@ public class CommerceTests
 		string gift = Play.Find(grid).GetComponentsInChildren<MailClick>().First(m => Play.Text(grid + "/" + m.name + "/title") == "师门赠礼").name;
 		Play.Do("call \"" + grid + "/" + gift + "\" onClick");
 		Assert.Equal("X1 X3 X60", string.Join(" ", Enumerable.Range(0, 3).Select(i => Play.Text(box + "/Mail/Info/AttachList/Item" + i + "/Label"))));
-		int gears = Me().Gears.Count, potions = Swordman.Instance.GetJewelleryVolume("31307");
-		string cash = Me().Cash, godpoint = Me().Godpoint;
+		int gears = Play.Me().Gears.Count, potions = Swordman.Instance.GetJewelleryVolume("31307");
+		string cash = Play.Me().Cash, godpoint = Play.Me().Godpoint;
 		Play.Do("call \"" + box + "\" receive", "wait 0.5");
-		Assert.Equal(gears + 1, Me().Gears.Count);
-		Assert.Contains(Swordman.Instance.Gears, g => g.GearID == 10101 && Me().Gears.Last() == g.ToCode());
+		Assert.Equal(gears + 1, Play.Me().Gears.Count);
+		Assert.Contains(Swordman.Instance.Gears, g => g.GearID == 10101 && Play.Me().Gears.Last() == g.ToCode());
 		Assert.Equal(potions + 60, Swordman.Instance.GetJewelleryVolume("31307"));
-		Assert.Equal(potions + 60, Me().Items["31307"]);
+		Assert.Equal(potions + 60, Play.Me().Items["31307"]);
 
 		Play.Do("call \"" + box + "\" close", "call \"" + box + "\" receiveAll", "wait 0.5");
-		Assert.Equal(gears + 1, Me().Gears.Count);
+		Assert.Equal(gears + 1, Play.Me().Gears.Count);
 		string credited = (int.Parse(cash) + 50) + " " + (int.Parse(godpoint) + 300) + " 1";
 		Assert.Equal(credited, Swordman.Instance.Cash + " " + Swordman.Instance.Godpoint + " " + Swordman.Instance.Pets.petList[2]);
-		Assert.Equal(credited, Me().Cash + " " + Me().Godpoint + " " + Me().Pets.petList[2]);
+		Assert.Equal(credited, Play.Me().Cash + " " + Play.Me().Godpoint + " " + Play.Me().Pets.petList[2]);
 
 		Play.Do("call \"" + grid + "/" + gift + "\" onClick", "call \"" + box + "\" deleteMail", "wait 0.1");
 		Assert.Equal(3, MailDao.getMailCount());

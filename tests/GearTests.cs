@@ -12,28 +12,8 @@ public class GearTests
 	/// <summary>A new player, signed in and made, in the hub with the equipment screen open.</summary>
 	static void Equipment()
 	{
-		Play.Fresh();
-		Play.Do("scene GameLanucher");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
-		Play.Do("wait 0.1", "call \"UI Root\" LoginDev");
-		Assert.True(Play.Until(() => Play.Find("UI Root/LoginServer/login_button").activeSelf));
-		Play.Do("call \"UI Root\" tryLogin");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Register"));
-		Play.Do("wait 0.1", "call \"UI Root\" StartToGame");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "GameMaster"));
+		Play.EnterHub();
 		Play.Do("call \"UI Root\" Navigator \"UI Root/Main/Left/Nav3\"", "wait 0.1");
-	}
-
-	/// <summary>The signed-in player as the server keeps it.</summary>
-	static Player Me()
-	{
-		return ((Dictionary<string, Player>)typeof(GameServer).GetField("byUid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Play.Server))[UserInfo.uid];
-	}
-
-	static void Have(string field, string value)
-	{
-		typeof(Swordman).GetField(field).SetValue(Swordman.Instance, value);
-		typeof(Player).GetField(field).SetValue(Me(), value);
 	}
 
 	static void Call(string path, string method, string tapped = null)
@@ -91,7 +71,7 @@ public class GearTests
 		Assert.Equal("10101:3:1:0", Swordman.Instance.GetEquip(1));
 		Assert.Contains(Play.Find(Sel + "/gears/Grid").GetComponentsInChildren<GearListItem>(), r => r.GetGearInfo().Guid == "1");
 		Assert.Equal("[993333]力道 : [-] [00FF00] +1[-]\n[993333]最大伤害 : [-] [00FF00] +1[-]\n", Play.Text("UI Root/GearDiff(Clone)/Label"));
-		Assert.True(Play.Until(() => Me().Equips[1] == "10101:3:1:0" && Me().Gears.Contains("10101:1:0:0")));
+		Assert.True(Play.Until(() => Play.Me().Equips[1] == "10101:3:1:0" && Play.Me().Gears.Contains("10101:1:0:0")));
 		Call(Eq + "/GearSelector(Clone)", "Close");
 		Assert.Equal("45", Play.Text(Eq + "/eq/avator/pos1/Gear/gs"));
 		Play.Wait(2.5f);
@@ -111,7 +91,7 @@ public class GearTests
 		Assert.Equal(4, Swordman.Instance.GetJewelleryVolume("30101"));
 		Assert.StartsWith("1级攻击宝石", Play.Text("UI Root/GearDetails(Clone)/GearDetails/Jewellery/c"));
 		Assert.StartsWith("GS:62", Play.Text("UI Root/GearDetails(Clone)/GearDetails/Details/Type"));
-		Assert.True(Play.Until(() => Me().Equips[1] == "10101:1:0:30101" && Me().Items["30101"] == 4));
+		Assert.True(Play.Until(() => Play.Me().Equips[1] == "10101:1:0:30101" && Play.Me().Items["30101"] == 4));
 		Assert.False(Swordman.Instance.Items.ContainsKey("0"));
 	}
 
@@ -122,12 +102,12 @@ public class GearTests
 		Row(1, "3", "sellout");
 		Assert.Contains(Swordman.Instance.Gears, g => g.Guid == "3");
 		Confirm("该装备已经强化过，确定要出售吗？");
-		Assert.True(Play.Until(() => Me().Coin == "10540" && Swordman.Instance.Coin == "10540"));
+		Assert.True(Play.Until(() => Play.Me().Coin == "10540" && Swordman.Instance.Coin == "10540"));
 		Assert.False(Play.Find(Sel + "/CurrentGear/GearListItem(Clone)/Action/sellout").activeSelf);
 		Call(Eq + "/GearSelector(Clone)", "Close");
 		Row(3, "4", "sellout");
 		Assert.DoesNotContain(Swordman.Instance.Gears, g => g.Guid == "4");
-		Assert.True(Play.Until(() => Me().Coin == "10580" && Swordman.Instance.Coin == "10580" && !Me().Gears.Contains("10301:4:0:0")));
+		Assert.True(Play.Until(() => Play.Me().Coin == "10580" && Swordman.Instance.Coin == "10580" && !Play.Me().Gears.Contains("10301:4:0:0")));
 	}
 
 	[Fact]
@@ -142,16 +122,16 @@ public class GearTests
 		Call(repo, "Action", "BatchSell/BattleConfig/Config/AutoSale_0");
 		Call(repo, "Action", "BatchSell/BattleConfig/Config/SellAll");
 		Assert.Equal("1/50", Play.Text(repo + "/Repo/ActionBar/Size/Cout"));
-		Assert.True(Play.Until(() => Me().Gears.Count == 1 && Me().Coin == (10000 + value).ToString() && Swordman.Instance.Coin == Me().Coin));
+		Assert.True(Play.Until(() => Play.Me().Gears.Count == 1 && Play.Me().Coin == (10000 + value).ToString() && Swordman.Instance.Coin == Play.Me().Coin));
 
 		Call(repo, "Action", "Repo/ActionBar/Size");
 		Confirm("花费50元宝扩充5个仓库位置？");
 		Assert.True(Play.Until(() => Play.Text(repo + "/Repo/ActionBar/Size/Cout") == "1/55"));
-		Assert.Equal("50 50", Swordman.Instance.Cash + " " + Me().Cash);
-		Have("Cash", "40");
+		Assert.Equal("50 50", Swordman.Instance.Cash + " " + Play.Me().Cash);
+		Play.Have("Cash", "40");
 		Call(repo, "Action", "Repo/ActionBar/Size");
 		Assert.Equal("购买5仓库位置需要50元宝，您的元宝不足，是否前往充值？", Tip());
-		Assert.Equal(55, Me().MaxGearCount);
+		Assert.Equal(55, Play.Me().MaxGearCount);
 		Assert.StartsWith("BuyRepoPostion 1 0 {\"ret\":\"1\",\"p\":{\"Cash\":\"40\",\"MaxGearCount\":55}", Play.Server.Handle("BuyRepoPostion 1 {\"uid\":\"" + UserInfo.uid + "\"}"));
 	}
 
@@ -166,9 +146,9 @@ public class GearTests
 	public void TheStoveEnhancesAsTheServerAnswersChargesTheCostsAndRefusesWithoutPower()
 	{
 		Equipment();
-		Have("Coin", "20000");
-		Have("Cash", "1000");
-		Swordman.Instance.Equips[1] = Me().Equips[1] = "10101:1:7:0";
+		Play.Have("Coin", "20000");
+		Play.Have("Cash", "1000");
+		Swordman.Instance.Equips[1] = Play.Me().Equips[1] = "10101:1:7:0";
 		Row(1, null, "detail");
 		Call("UI Root/GearDetails(Clone)", "Enchance");
 		const string stove = "UI Root/MagicStove(Clone)";
@@ -180,20 +160,20 @@ public class GearTests
 		try
 		{
 			Call(stove, "Enchance", "stove/Action/Enchance");
-			Assert.True(Play.Until(() => Swordman.Instance.GetEquip(1) == "10101:1:8:0" && Me().Equips[1] == "10101:1:8:0"));
+			Assert.True(Play.Until(() => Swordman.Instance.GetEquip(1) == "10101:1:8:0" && Play.Me().Equips[1] == "10101:1:8:0"));
 			Assert.Equal("11470 260", Swordman.Instance.Coin + " " + Swordman.Instance.Power);
 			Play.Wait(2.5f);
 			dice.Roll = 99;
 			Call(stove, "Enchance", "stove/Action/EnchanceCash");
-			Assert.True(Play.Until(() => Swordman.Instance.GetEquip(1) == "10101:1:6:0" && Me().Equips[1] == "10101:1:6:0"));
-			Assert.Equal("1940 215 620", Me().Coin + " " + Me().Power + " " + Swordman.Instance.Cash);
+			Assert.True(Play.Until(() => Swordman.Instance.GetEquip(1) == "10101:1:6:0" && Play.Me().Equips[1] == "10101:1:6:0"));
+			Assert.Equal("1940 215 620", Play.Me().Coin + " " + Play.Me().Power + " " + Swordman.Instance.Cash);
 		}
 		finally { random.SetValue(Play.Server, real); }
-		Have("Power", "0");
+		Play.Have("Power", "0");
 		Play.Wait(2.5f);
 		Call(stove, "Enchance", "stove/Action/Enchance");
 		Assert.Equal("铜币或真气不足，无法强化。", Tip());
-		Assert.Equal("10101:1:6:0", Me().Equips[1]);
+		Assert.Equal("10101:1:6:0", Play.Me().Equips[1]);
 		Assert.StartsWith("EnchanceGear 1 0 {\"ret\":\"2\"", Play.Server.Handle("EnchanceGear 1 {\"uid\":\"" + UserInfo.uid + "\",\"d\":{\"guid\":\"1\",\"cash\":0}}"));
 	}
 
@@ -207,7 +187,7 @@ public class GearTests
 		Call(Box + "31301_Jewellery", "ShowDetails");
 		Call(details, "Drink");
 		Confirm("服用了力道丹。");
-		Assert.True(Play.Until(() => Me().ExtPower.ExtAtk == "5" && Me().Items["31301"] == 2 && Swordman.Instance.ExtPower.ExtAtk == "5"));
+		Assert.True(Play.Until(() => Play.Me().ExtPower.ExtAtk == "5" && Play.Me().Items["31301"] == 2 && Swordman.Instance.ExtPower.ExtAtk == "5"));
 		Call(details, "Exit");
 		Call("UI Root/Jewellerybox(Clone)", "Exit");
 		Play.Wait(1);
@@ -215,18 +195,18 @@ public class GearTests
 
 		Call(Eq, "Action", "eq/JewelleryBox");
 		Call(Box + "30101_Jewellery", "ShowDetails");
-		Have("Coin", "500");
+		Play.Have("Coin", "500");
 		Call(details, "Combine");
 		Assert.Equal("铜币不足，无法合成。", Tip());
 		Assert.Equal(5, Swordman.Instance.GetJewelleryVolume("30101"));
 		Assert.StartsWith("JewelleryCombine 1 0 {\"ret\":\"1\"", Play.Server.Handle("JewelleryCombine 1 {\"uid\":\"" + UserInfo.uid + "\",\"d\":{\"id\":30101,\"vol\":1}}"));
-		Have("Coin", "10000");
+		Play.Have("Coin", "10000");
 		Call(details, "Exit");
 		Play.Wait(1);
 		Call(Box + "30101_Jewellery", "ShowDetails");
 		Call(details, "Combine");
 		Assert.Equal("9000 2 1", Swordman.Instance.Coin + " " + Swordman.Instance.GetJewelleryVolume("30101") + " " + Swordman.Instance.GetJewelleryVolume("30102"));
-		Assert.True(Play.Until(() => Me().Coin == "9000" && Me().Items["30101"] == 2 && Me().Items["30102"] == 1));
+		Assert.True(Play.Until(() => Play.Me().Coin == "9000" && Play.Me().Items["30101"] == 2 && Play.Me().Items["30102"] == 1));
 	}
 
 	[Fact]

@@ -10,16 +10,8 @@ public class GrowthTests
 	/// <summary>A new player, made and in the hub; its account on the server.</summary>
 	static Player Hub()
 	{
-		Play.Fresh();
-		Play.Do("scene GameLanucher");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
-		Play.Do("wait 0.1", "call \"UI Root\" LoginDev");
-		Assert.True(Play.Until(() => Play.Find("UI Root/LoginServer/login_button").activeSelf));
-		Play.Do("call \"UI Root\" tryLogin");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Register"));
-		Play.Do("wait 0.1", "call \"UI Root\" StartToGame");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "GameMaster"));
-		return ((Dictionary<string, Player>)typeof(GameServer).GetField("byUid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Play.Server))[UserInfo.uid];
+		Play.EnterHub();
+		return Play.Me();
 	}
 
 	static void Nav(int n) { Play.Do("call \"UI Root\" Navigator \"UI Root/Main/Left/Nav" + n + "\"", "wait 1"); }
@@ -28,12 +20,6 @@ public class GrowthTests
 	static void Tap(string screen, string method, string tapped = null)
 	{
 		Play.Do("call \"" + screen + "\" " + method + (tapped == null ? "" : " \"" + screen + "/" + tapped + "\""), "wait 0.5");
-	}
-
-	/// <summary>Whether a label on the screen (a toast, a tip) shows the text.</summary>
-	static bool Shown(string text)
-	{
-		return Play.Find("UI Root").GetComponentsInChildren<UILabel>(true).Any(l => l.text == text);
 	}
 
 	/// <summary>Taps the confirm button of the last tip under the screen.</summary>
@@ -79,7 +65,7 @@ public class GrowthTests
 		string m = "UI Root/MeridiansUpgrade";
 		Tap(m, "showSpecilMeridians", "Meridians/Info/Tuli/2");
 		Tap(m, "meridiansUpgrade");
-		Assert.True(Shown("需要督脉1级"));
+		Assert.True(Play.Shown("需要督脉1级"));
 		Tap(m, "showSpecilMeridians", "Meridians/Info/Tuli/1");
 		Tap(m, "meridiansUpgrade");
 		Assert.True(Play.Until(() => me.Jinmai[0] == 1 && Synced(me)));
@@ -87,7 +73,7 @@ public class GrowthTests
 		me.Power = Swordman.Instance.Power = "5";
 		Tap(m, "showSpecilMeridians", "Meridians/Info/Tuli/8");
 		Tap(m, "meridiansUpgrade");
-		Assert.True(Shown("真气不足"));
+		Assert.True(Play.Shown("真气不足"));
 		Assert.Equal(0, me.Jinmai[7]);
 		// The first circulation needs 阳跷 at 1, 500 power, 50000 coins and 10 meridian pills.
 		me.Jinmai[7] = Swordman.Instance.Jinmai[7] = 1;
@@ -105,13 +91,13 @@ public class GrowthTests
 		Nav(6);
 		string h = "UI Root/PetHouse(Clone)";
 		Tap(h, "ChangePet", "Pet/PetSelector/PetList/Pet2");
-		Assert.True(Shown(TextResource.Instance.Text("pet.notopen.1")));
+		Assert.True(Play.Shown(TextResource.Instance.Text("pet.notopen.1")));
 		Tap(h, "ChangePet", "Pet/Action/potion");
 		Assert.True(Play.Until(() => me.Pets.petExp[0] == 1 && me.Items["31205"] == 15));
 		Assert.Equal("5/15", Play.Text(h + "/Pet/Action/potion/icon/Label"));
 		Swordman.Instance.Items["31205"] = 4;
 		Tap(h, "ChangePet", "Pet/Action/potion");
-		Assert.True(Shown(TextResource.Instance.Text("pet.grow.notenough.resource")));
+		Assert.True(Play.Shown(TextResource.Instance.Text("pet.grow.notenough.resource")));
 		Assert.Equal(1, Swordman.Instance.Pets.petExp[0]);
 		Tap(h, "ShowGearSelector", "Pet/PetAvator/pos1");
 		GearListItem ring = Play.Find(h + "/PetGearSelector(Clone)/GearList/gears/Grid").GetComponentInChildren<GearListItem>();
@@ -128,7 +114,7 @@ public class GrowthTests
 		Nav(13);
 		string t = "UI Root/TreasureSelect";
 		Tap(t, "ChangeTreasure", "Treasure/TreasureSelector/TreasureList/Treasure2");
-		Assert.True(Shown("法宝未开启"));
+		Assert.True(Play.Shown("法宝未开启"));
 		Tap(t, "ChangeTreasure", "Treasure/TreasureSelector/TreasureList/Treasure4");
 		Tap(t, "shangZhen");
 		Tap(t, "medicineUp");
@@ -136,7 +122,7 @@ public class GrowthTests
 		me.Power = Swordman.Instance.Power = "100";
 		Play.Do("wait 2");
 		Tap(t, "powerUp");
-		Assert.True(Shown("没有足够的真气。"));
+		Assert.True(Play.Shown("没有足够的真气。"));
 		// Two hours at 10 an hour.
 		int before = Global.getServerTimestamp() - 7300;
 		me.treasure["useTime"] = before;
@@ -158,7 +144,7 @@ public class GrowthTests
 		Nav(14);
 		string g = "UI Root/GodRoad/panel/List/View/Grid/";
 		Tap(g + "4", "onClick");
-		Assert.True(Shown("条件不足！"));
+		Assert.True(Play.Shown("条件不足！"));
 		Assert.Equal("未完成", Play.Text(g + "3/Status"));
 		foreach (string row in new[] { "0", "1", "7" }) Tap(g + row, "onClick");
 		Assert.True(Play.Until(() => me.Roads.SequenceEqual(new[] { 1, 1, 0, 0, 0, 0, 0, 1 }) && Synced(me) && me.Cash == Swordman.Instance.Cash));
@@ -179,7 +165,7 @@ public class GrowthTests
 		Assert.InRange(me.AlchemyEnd - Global.getServerTimestamp(), 3590, 3600);
 		Assert.Equal("炼丹中", Play.Text(a + "/stove/Action/Enchance/Label"));
 		Tap(a, "doAlchemy");
-		Assert.True(Shown("丹药正在炼制中请稍后再来领取！"));
+		Assert.True(Play.Shown("丹药正在炼制中请稍后再来领取！"));
 		me.AlchemyEnd = Global.getServerTimestamp() - 1;
 		PlayerPrefs.SetInt("userinfo.alchemy.timestamp", me.AlchemyEnd);
 		Tap(a, "doAlchemy");
@@ -189,7 +175,7 @@ public class GrowthTests
 		Confirm(a);
 		Assert.True(Play.Until(() => me.Items["31307"] == 6 && me.Cash == "0" && Swordman.Instance.Cash == "0"));
 		Tap(a, "doAlchemyUseCash");
-		Assert.True(Shown("您的宝玉不足！"));
+		Assert.True(Play.Shown("您的宝玉不足！"));
 	}
 
 	[Fact]
@@ -206,12 +192,12 @@ public class GrowthTests
 		Nav(11);
 		Assert.Equal("领取丹药", Play.Text(a + "/stove/Action/Enchance/Label"));
 		Tap(a, "setLv", "stove/Lv2");
-		Assert.True(Shown("需要炼丹等级达到10级"));
+		Assert.True(Play.Shown("需要炼丹等级达到10级"));
 		Swordman.Instance.Exp = "28500";
 		Tap(a, "setLv", "stove/Lv2");
 		me.AlchemyEnd = -1;
 		PlayerPrefs.SetInt("userinfo.alchemy.timestamp", -1);
 		Tap(a, "doAlchemy");
-		Assert.True(Shown("您的炼丹等级不足！"));
+		Assert.True(Play.Shown("您的炼丹等级不足！"));
 	}
 }

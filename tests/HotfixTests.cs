@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -24,14 +23,16 @@ public class HotfixTests
 			Play.Do("scene GameLanucher");
 			Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
 			Assert.False(Directory.Exists(icons));
+
+			Play.Server.GameVersion = 2;
+			Play.Do("scene GameLanucher");
+			Assert.True(Play.Until(() => GameObject.Find("Anchor/Title") != null));
+			Assert.Equal("版本升级", GameObject.Find("Anchor/Title").GetComponent<UILabel>().text);
+			Assert.Equal("GameLanucher", Application.loadedLevelName);
 		} finally {
 			Play.Server.ResourceVersion = 0;
+			Play.Server.GameVersion = 1;
 		}
-
-		Play.Do("scene GameLanucher");
-		GameLanucher.GameVersion = 2;
-		typeof(GameLanucher).GetMethod("CheckUpdateComplete", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Play.Find("UI Root").GetComponent<GameLanucher>(), null);
-		Assert.Equal("版本升级", GameObject.Find("Anchor/Title").GetComponent<UILabel>().text);
 	}
 
 	[Fact]

@@ -13,27 +13,14 @@ public class HubTests
 	/// <summary>A new player, made and in the hub; its account on the server.</summary>
 	static Player Hub()
 	{
-		Play.Fresh();
-		Play.Do("scene GameLanucher");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
-		Play.Do("wait 0.1", "call \"UI Root\" LoginDev");
-		Assert.True(Play.Until(() => Play.Find("UI Root/LoginServer/login_button").activeSelf));
-		Play.Do("call \"UI Root\" tryLogin");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Register"));
-		Play.Do("wait 0.1", "call \"UI Root\" StartToGame");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "GameMaster"));
-		return ((Dictionary<string, Player>)typeof(GameServer).GetField("byUid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Play.Server))[UserInfo.uid];
+		Play.EnterHub();
+		return Play.Me();
 	}
 
 	static void Call(string path, string method, string arg = null)
 	{
 		Play.Do("call \"" + path + "\" " + method + (arg == null ? "" : " \"" + arg + "\""));
 		Play.Wait(0.5f);
-	}
-
-	static bool Shown(string text)
-	{
-		return Play.Find("UI Root").GetComponentsInChildren<UILabel>(true).Any(l => l.text == text);
 	}
 
 	/// <summary>Opens the map selector from the dashboard's map, past the first time's tip.</summary>
@@ -53,7 +40,7 @@ public class HubTests
 		Assert.Equal(me.Cash, Play.Text("UI Root/ui/DashBoard/frame/cash/Label"));
 		Swordman.Instance.Pets.petList[0] = 0;
 		foreach (int n in new[] { 4, 6, 7 }) Call("UI Root", "Navigator", "UI Root/Main/Left/Nav" + n);
-		Assert.True(Shown("10级以后开放") && Shown("5级以后开放") && Shown(TextResource.Instance.Text("pet.cannt.use")));
+		Assert.True(Play.Shown("10级以后开放") && Play.Shown("5级以后开放") && Play.Shown(TextResource.Instance.Text("pet.cannt.use")));
 
 		// After a network error the hub signs in again, silently.
 		string token = me.Token;
@@ -143,7 +130,7 @@ public class HubTests
 		me.Cash = Swordman.Instance.Cash = "29";
 		OpenMap();
 		Call("UI Root/MapSelector(Clone)", "TryBuyBossCoin");
-		Assert.True(Shown("购买5次挑战机会需要30元宝，您的元宝不足，是否前往充值？"));
+		Assert.True(Play.Shown("购买5次挑战机会需要30元宝，您的元宝不足，是否前往充值？"));
 		Assert.StartsWith("BuyBossCoin 1 0 {\"ret\":\"1\"", Play.Server.Handle("BuyBossCoin 1 {\"uid\":\"" + me.Uid + "\"}"));
 		Assert.Equal("29", me.Cash);
 	}
@@ -155,12 +142,12 @@ public class HubTests
 		me.Step = Swordman.Instance.Step = "2";
 		OpenMap();
 		Call(Map + "maplist/Grid/Stage_1", "TrySweep");
-		Assert.True(Shown("VIP2及以上才能扫荡。"));
+		Assert.True(Play.Shown("VIP2及以上才能扫荡。"));
 		Call("UI Root/SwordmanTips(Clone)", "Confrim");
 		me.Vip = Swordman.Instance.Vip = "100";
 		Swordman.Instance.BossCoin = "0";
 		Call(Map + "maplist/Grid/Stage_1", "TrySweep");
-		Assert.True(Shown("挑战令不足。"));
+		Assert.True(Play.Shown("挑战令不足。"));
 
 		int coins = me.Get("BossCoin");
 		Swordman.Instance.BossCoin = me.BossCoin;

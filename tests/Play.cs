@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -47,10 +49,12 @@ public static class Play
 		foreach (string c in commands) Host.Run(c);
 	}
 
-	/// <summary>Runs frames, ten times faster than real time, until the test holds or the game time is up.</summary>
+	/// <summary>Runs frames, ten times faster than real time, until the test holds or the game time
+	/// is up (and ten real seconds at least, for a slow machine).</summary>
 	public static bool Until(Func<bool> done, float seconds = 30f)
 	{
-		for (float t = 0; t < seconds; t += 0.1f)
+		var watch = System.Diagnostics.Stopwatch.StartNew();
+		for (float t = 0; t < seconds || watch.Elapsed.TotalSeconds < 10; t += 0.1f)
 		{
 			if (done()) return true;
 			Engine.Run(0.1f, 0.02f, 10f);
@@ -61,6 +65,39 @@ public static class Play
 	public static void Wait(float seconds) { Engine.Run(seconds, 0.02f, 10f); }
 
 	public static GameObject Find(string path) { return Host.Find(path); }
+
+	/// <summary>A new player, signed in with the dev button, made in Register, and in the hub.</summary>
+	public static void EnterHub()
+	{
+		Fresh();
+		Do("scene GameLanucher");
+		Assert.True(Until(() => Application.loadedLevelName == "Welcome"));
+		Do("wait 0.1", "call \"UI Root\" LoginDev");
+		Assert.True(Until(() => Find("UI Root/LoginServer/login_button").activeSelf));
+		Do("call \"UI Root\" tryLogin");
+		Assert.True(Until(() => Application.loadedLevelName == "Register"));
+		Do("wait 0.1", "call \"UI Root\" StartToGame");
+		Assert.True(Until(() => Application.loadedLevelName == "GameMaster"));
+	}
+
+	/// <summary>The signed-in player as the server keeps it.</summary>
+	public static Player Me()
+	{
+		return ((Dictionary<string, Player>)typeof(GameServer).GetField("byUid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server))[UserInfo.uid];
+	}
+
+	/// <summary>Sets a value on the phone and the server alike.</summary>
+	public static void Have(string field, string value)
+	{
+		typeof(Swordman).GetField(field).SetValue(Swordman.Instance, value);
+		typeof(Player).GetField(field).SetValue(Me(), value);
+	}
+
+	/// <summary>Whether a label on the screen (a toast, a tip) shows the text.</summary>
+	public static bool Shown(string text)
+	{
+		return Find("UI Root").GetComponentsInChildren<UILabel>(true).Any(l => l.text == text);
+	}
 
 	public static string Text(string path)
 	{

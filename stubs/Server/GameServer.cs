@@ -4,7 +4,7 @@
 // for success, the json holding "ret" (what the client's screen reads), "p" (the player's values
 // by Swordman field name) and "st" (the server's clock). Each command is a method of GameServer
 // of the same name, taking the player and the request's "d"; the areas sit in files of their own.
-// Start: mono stubs/Server/bin/Server.exe [--port N] [--data DIR] [--resource-version N] [--hotfix-port N]
+// Start: mono stubs/Server/bin/Server.exe [--port N] [--data DIR] [--resource-version N] [--game-version N] [--hotfix-port N]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,6 +47,7 @@ public partial class GameServer
 			case "port": Port = int.Parse(value); break;
 			case "data": DataDir = value; break;
 			case "resource-version": ResourceVersion = int.Parse(value); break;
+			case "game-version": GameVersion = int.Parse(value); break;
 			case "hotfix-port": HotfixPort = int.Parse(value); break;
 			default: throw new ArgumentException("unknown setting " + name);
 		}

@@ -8,6 +8,9 @@ public partial class GameServer
 	/// <summary>The resource version the update reply names (setting resource-version).</summary>
 	public int ResourceVersion;
 
+	/// <summary>The game version the update reply names (setting game-version); above 1 asks for an upgrade.</summary>
+	public int GameVersion = 1;
+
 	/// <summary>The server list: one row, this server on 127.0.0.1.</summary>
 	JsonData Servers()
 	{
@@ -20,7 +23,7 @@ public partial class GameServer
 	JsonData GetSystemUpdateMessage(Player player, JsonData d)
 	{
 		JsonData r = Reply("0");
-		r["gv"] = 1;
+		r["gv"] = GameVersion;
 		r["rv"] = ResourceVersion;
 		r["sql"] = "";
 		r["servers"] = Servers();
