@@ -36,8 +36,7 @@ public class DataTests
 	public void TheImportFillsAFreshDatabaseThatTheDaosReadAndASecondImportGivesTheSameRows()
 	{
 		Play.Fresh();
-		// The first load may find no server table for ApplicationInit; the second has a working log.
-		Play.Do("scene ZooKeeper", "scene ZooKeeper", "call \"UI Root\" ImportAll");
+		Play.Do("scene ZooKeeper", "call \"UI Root\" ImportAll");
 		Assert.True(Play.Until(() => LastLog().Contains("All Done")));
 		Dictionary<string, int> rows = Rows();
 		Assert.DoesNotContain(0, rows.Values);
