@@ -11,7 +11,8 @@
 //   quit
 // PATH is "/"-separated names from a root object, quoted when it holds a space.
 // Start: mono host/bin/Host.exe [SCENE] [--offline] [--server-id=N]   (--offline: the phone has no network;
-// --server-id: the server row the first connect uses, PlayerPrefs global.server.id)
+// --server-id: the server row the first connect uses, PlayerPrefs global.server.id; a new player
+// gets row 1, the local server)
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -32,6 +33,7 @@ public static class Host
 		if (args.Contains("--offline")) Application.internetReachability = NetworkReachability.NotReachable;
 		string server = args.FirstOrDefault(a => a.StartsWith("--server-id="));
 		if (server != null) PlayerPrefs.SetInt("global.server.id", int.Parse(server.Substring("--server-id=".Length)));
+		else if (!PlayerPrefs.HasKey("global.server.id")) PlayerPrefs.SetInt("global.server.id", 1);
 		new Thread(() =>
 		{
 			string line;
