@@ -148,7 +148,7 @@ public class GrowthTests
 		Assert.Equal("未完成", Play.Text(g + "3/Status"));
 		foreach (string row in new[] { "0", "1", "7" }) Tap(g + row, "onClick");
 		Assert.True(Play.Until(() => me.Roads.SequenceEqual(new[] { 1, 1, 0, 0, 0, 0, 0, 1 }) && Synced(me) && me.Cash == Swordman.Instance.Cash));
-		Assert.Equal("未完成", Play.Text(g + "0/Status"));
+		Assert.True(Play.Find(g + "0") == null || !Play.Find(g + "0").activeInHierarchy);
 		Assert.Equal("可领取", Play.Text(g + "3/Status"));
 		Assert.Equal("境界提升·二", Play.Text(g + "7/name"));
 	}

@@ -49,9 +49,10 @@ public partial class GameServer
 		Credit(player, rid, Int(goods, "number"));
 		if (rid == 999) player.Pets.petList[1] = 1;
 		if (rid == 998) player.Pets.petList[3] = 1;
-		// Skills 65 and 66 raise the alchemy exp to the start of levels 10 and 20.
+		// Skills 65 and 66 raise the alchemy exp to the start of levels 10 and 20, and the level with it.
 		if (rid == 65 || rid == 66) player.Set("AlchemyExp", System.Math.Max(player.Get("AlchemyExp"), rid == 65 ? 31150 : 442800));
-		return Reply("0", player, "Gears");
+		player.Set("AlchemyLv", AlchemyLvExp.Count(e => e <= player.Get("AlchemyExp")) - 1);
+		return Reply("0", player, "Gears", "AlchemyLv");
 	}
 
 	/// <summary>The player's mails: a welcome with resources, a gift of gear and gems, a mount, and a notice.</summary>
