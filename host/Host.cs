@@ -55,8 +55,8 @@ public static class Host
 		return 0;
 	}
 
-	/// <summary>Runs one command line; false for quit.</summary>
-	public static bool Run(string line)
+	/// <summary>Runs one command line; false for quit. A failing command is printed, or thrown when strict.</summary>
+	public static bool Run(string line, bool strict = false)
 	{
 		List<string> words = Split(line);
 		if (words.Count == 0 || words[0].StartsWith("#")) return true;
@@ -76,11 +76,12 @@ public static class Host
 					field.Submit();
 					break;
 				case "call": Call(Lookup(words[1]), words[2], words.Count > 3 ? words[3] : null); break;
-				default: Console.WriteLine("unknown command " + words[0]); break;
+				default: throw new ArgumentException("unknown command " + words[0]);
 			}
 		}
 		catch (Exception e)
 		{
+			if (strict) throw;
 			Console.WriteLine("error: " + (e is TargetInvocationException ? e.InnerException : e));
 		}
 		Engine.Frame(0.02f);
@@ -145,7 +146,7 @@ public static class Host
 				m.Invoke(mb, values);
 				break;
 			}
-		if (!found) Console.WriteLine("no public " + method + " on " + go.name);
+		if (!found) throw new MissingMethodException("no public " + method + " on " + go.name);
 	}
 
 	static void Show(Transform top)

@@ -2,13 +2,11 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the music and sound effects; it sits on Prefab/AudioCenter, which lives through every
-/// scene. There is no sound here: it keeps what would play and logs it.
+/// scene. There is no sound here: it logs what would play.
 /// </summary>
 public class AudioCentre : MonoBehaviour
 {
 	public static AudioCentre INSTANCE;
-
-	public string BackgroundMusic;
 
 	void Awake()
 	{
@@ -22,7 +20,6 @@ public class AudioCentre : MonoBehaviour
 
 	public void PlayBackgroundMusic(string name)
 	{
-		BackgroundMusic = name;
 		LoggerHelper.Log("Music " + name);
 	}
 }

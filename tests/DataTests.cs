@@ -41,11 +41,15 @@ public class DataTests
 		Dictionary<string, int> rows = Rows();
 		Assert.DoesNotContain(0, rows.Values);
 
-		DBHelper h = DBManager.getDBHelper();
-		var r = h.ExecuteQuery("select Content from Gears where GID = 30101");
-		r.Read();
-		string content = r.GetString(0);
-		h.Finish();
+		string content;
+		using (var db = new Mono.Data.Sqlite.SqliteConnection("Data Source=" + Path.Combine(Application.persistentDataPath, "Swordman.sqlite")))
+		{
+			db.Open();
+			var cmd = db.CreateCommand();
+			cmd.CommandText = "select Content from Gears where GID = @id";
+			cmd.Parameters.AddWithValue("@id", 30101);
+			content = (string)cmd.ExecuteScalar();
+		}
 		Assert.DoesNotContain("gear_id", content);
 		Assert.Contains("\"postion\":30102", RC4.decode(content, "RC4_KEY_PLACEHOLDER"));
 

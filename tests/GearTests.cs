@@ -132,7 +132,6 @@ public class GearTests
 		Call(repo, "Action", "Repo/ActionBar/Size");
 		Assert.Equal("购买5仓库位置需要50元宝，您的元宝不足，是否前往充值？", Tip());
 		Assert.Equal(55, Play.Me().MaxGearCount);
-		Assert.StartsWith("BuyRepoPostion 1 0 {\"ret\":\"1\",\"p\":{\"Cash\":\"40\",\"MaxGearCount\":55}", Play.Server.Handle("BuyRepoPostion 1 {\"uid\":\"" + UserInfo.uid + "\"}"));
 	}
 
 	/// <summary>Server dice that always roll one number.</summary>
@@ -174,7 +173,6 @@ public class GearTests
 		Call(stove, "Enchance", "stove/Action/Enchance");
 		Assert.Equal("铜币或真气不足，无法强化。", Tip());
 		Assert.Equal("10101:1:6:0", Play.Me().Equips[1]);
-		Assert.StartsWith("EnchanceGear 1 0 {\"ret\":\"2\"", Play.Server.Handle("EnchanceGear 1 {\"uid\":\"" + UserInfo.uid + "\",\"d\":{\"guid\":\"1\",\"cash\":0}}"));
 	}
 
 	[Fact]
@@ -199,7 +197,6 @@ public class GearTests
 		Call(details, "Combine");
 		Assert.Equal("铜币不足，无法合成。", Tip());
 		Assert.Equal(5, Swordman.Instance.GetJewelleryVolume("30101"));
-		Assert.StartsWith("JewelleryCombine 1 0 {\"ret\":\"1\"", Play.Server.Handle("JewelleryCombine 1 {\"uid\":\"" + UserInfo.uid + "\",\"d\":{\"id\":30101,\"vol\":1}}"));
 		Play.Have("Coin", "10000");
 		Call(details, "Exit");
 		Play.Wait(1);

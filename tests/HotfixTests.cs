@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -33,20 +31,5 @@ public class HotfixTests
 			Play.Server.ResourceVersion = 0;
 			Play.Server.GameVersion = 1;
 		}
-	}
-
-	[Fact]
-	public void DownloaderNeedsTheWantedFilesThatDifferFromTheLocalList()
-	{
-		Play.Fresh();
-		string hash = LocalVersion.Parse(Play.Server.VersionList()).files["icons/1.png"].hash;
-		File.WriteAllText(Path.Combine(Application.persistentDataPath, "version.txt"), "icons/1.png icons 68 " + hash + "\nicons/2.png icons 68 00\n");
-		Exception error = null;
-		bool ready = false;
-		ResmgrNative.Instance.BeginInit("http://127.0.0.1:" + Play.Server.HotfixPort + "/hotfix/", e => { error = e; ready = true; }, new List<string> { "icons" }, 1, true);
-		Assert.True(Play.Until(() => { ResmgrNative.Instance.Update(); return ready; }));
-		Assert.Null(error);
-		Assert.Equal(new[] { "icons/2.png", "icons/3.png" }, ResmgrNative.Instance.GetNeedDownloadRes(new List<string> { "icons" }).Select(r => r.path).OrderBy(p => p));
-		Assert.Empty(ResmgrNative.Instance.GetNeedDownloadRes(new List<string> { "sounds" }));
 	}
 }

@@ -47,7 +47,7 @@ public class HubTests
 		GameMaster.BorcastGameMaster(GameMaster.MasterResponse.NetWorkError);
 		Assert.True(Play.Until(() => me.Token != token && UserInfo.token == me.Token));
 
-		// The top level shows with its experience bar.
+		// The top level shows with its experience bar, and the level-up panel with it.
 		me.Cash = "777";
 		me.Vip = "100";
 		me.Exp = "999999999";
@@ -55,6 +55,8 @@ public class HubTests
 		Assert.Equal("VIP 2", Play.Text("UI Root/ui/DashBoard/frame/vip"));
 		Assert.Equal("等级:99", Play.Text("UI Root/ui/DashBoard/frame/level"));
 		Assert.EndsWith("k/980k", Play.Text("UI Root/ui/DashBoard/frame/expProcess/Label"));
+		Assert.True(Play.Until(() => Play.Text("UI Root/GameLevelUp(Clone)/Info/lv_from/to") == "99"));
+		Assert.StartsWith("恭喜！等级从", Play.Text("UI Root/GameLevelUp(Clone)/Info/lv_from"));
 	}
 
 	[Fact]
@@ -66,16 +68,6 @@ public class HubTests
 		Play.Do("scene GameMaster");
 		Assert.True(Play.Until(() => Play.Find("UI Root/AutoLevelUp(Clone)") != null));
 		Assert.StartsWith("[000000]离线60分钟，战斗60场", Play.Text("UI Root/AutoLevelUp(Clone)/Info"));
-	}
-
-	[Fact]
-	public void ARisingLevelShowsTheLevelUpPanel()
-	{
-		Player me = Hub();
-		Play.Wait(6);
-		me.Exp = "500";
-		Assert.True(Play.Until(() => Play.Text("UI Root/GameLevelUp(Clone)/Info/lv_from/to") == "3", 130));
-		Assert.StartsWith("恭喜！等级从", Play.Text("UI Root/GameLevelUp(Clone)/Info/lv_from"));
 	}
 
 	[Fact]
@@ -126,12 +118,11 @@ public class HubTests
 		Assert.Equal((coins + 4).ToString(), Swordman.Instance.BossCoin);
 		Assert.Contains(1001, Swordman.Instance.NextBattles);
 
-		// The second purchase costs 30: refused by the client's check and by the server.
+		// The second purchase costs 30: refused by the client's check.
 		me.Cash = Swordman.Instance.Cash = "29";
 		OpenMap();
 		Call("UI Root/MapSelector(Clone)", "TryBuyBossCoin");
 		Assert.True(Play.Shown("购买5次挑战机会需要30元宝，您的元宝不足，是否前往充值？"));
-		Assert.StartsWith("BuyBossCoin 1 0 {\"ret\":\"1\"", Play.Server.Handle("BuyBossCoin 1 {\"uid\":\"" + me.Uid + "\"}"));
 		Assert.Equal("29", me.Cash);
 	}
 

@@ -33,6 +33,7 @@ public static class Play
 		Application.persistentDataPath = dir;
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		PlayerPrefs.SetInt("global.server.id", 1);
+		typeof(AndroidPay).GetField("paidForTest", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		UserInfo.uid = null;
 		UserInfo.token = null;
 		Swordman.Reset();
@@ -43,10 +44,10 @@ public static class Play
 		}
 	}
 
-	/// <summary>Runs the host's commands, one a line, as a player types them.</summary>
+	/// <summary>Runs the host's commands, one a line, as a player types them; a failing one fails the test.</summary>
 	public static void Do(params string[] commands)
 	{
-		foreach (string c in commands) Host.Run(c);
+		foreach (string c in commands) Host.Run(c, true);
 	}
 
 	/// <summary>Runs frames, ten times faster than real time, until the test holds or the game time

@@ -59,7 +59,7 @@ public class SignInTests
 	{
 		SignIn();
 		Server local = ServerDao.getServer(1);
-		Assert.Equal("127.0.0.1:" + Play.Server.Port, local.ip + ":" + local.port);
+		Assert.Equal("127.0.0.1:" + GameServer.Port, local.ip + ":" + local.port);
 		string row = "UI Root/LoginServer/server_list/list_scroll/list_grid/ServerLabel(Clone)";
 		Play.Do("call \"UI Root\" showServerList");
 		Assert.Equal(local.name, Play.Text(row + "/name_label"));

@@ -4,7 +4,7 @@
 // for success, the json holding "ret" (what the client's screen reads), "p" (the player's values
 // by Swordman field name) and "st" (the server's clock). Each command is a method of GameServer
 // of the same name, taking the player and the request's "d"; the areas sit in files of their own.
-// Start: mono stubs/Server/bin/Server.exe [--port N] [--data DIR] [--resource-version N] [--game-version N] [--hotfix-port N]
+// Start: mono stubs/Server/bin/Server.exe [--resource-version N] [--game-version N] [--hotfix-port N]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,8 +18,8 @@ using LitJson;
 
 public partial class GameServer
 {
-	public int Port = 4103;
-	public string DataDir;
+	public const int Port = 4103;
+	static readonly string DataDir = FindData();
 	readonly object gate = new object();
 	readonly Dictionary<string, Player> accounts = new Dictionary<string, Player>();
 	readonly Dictionary<string, Player> byUid = new Dictionary<string, Player>();
@@ -34,7 +34,7 @@ public partial class GameServer
 		for (int i = 0; i + 1 < args.Length; i += 2)
 			server.Option(args[i].TrimStart('-'), args[i + 1]);
 		server.Start();
-		Console.WriteLine("Game server on 127.0.0.1:" + server.Port);
+		Console.WriteLine("Game server on 127.0.0.1:" + Port);
 		Thread.Sleep(Timeout.Infinite);
 		return 0;
 	}
@@ -44,8 +44,6 @@ public partial class GameServer
 	{
 		switch (name)
 		{
-			case "port": Port = int.Parse(value); break;
-			case "data": DataDir = value; break;
 			case "resource-version": ResourceVersion = int.Parse(value); break;
 			case "game-version": GameVersion = int.Parse(value); break;
 			case "hotfix-port": HotfixPort = int.Parse(value); break;
@@ -55,19 +53,13 @@ public partial class GameServer
 
 	public void Start()
 	{
-		if (DataDir == null) DataDir = FindData();
 		listener = new TcpListener(IPAddress.Loopback, Port);
 		listener.Start();
-		Port = ((IPEndPoint)listener.LocalEndpoint).Port;
 		new Thread(Accept) { IsBackground = true }.Start();
 		Started();
 	}
 
 	partial void Started();
-
-	public void Stop() { listener.Stop(); Stopped(); }
-
-	partial void Stopped();
 
 	static string FindData()
 	{

@@ -42,15 +42,6 @@ public partial class GameServer
 
 	static void ItemAdd(Player player, string id, int n) { player.Items[id] = ItemCount(player, id) + n; }
 
-	/// <summary>The player's level by experience, as GameUtils.exp counts it.</summary>
-	static int PlayerLevel(Player player)
-	{
-		long exp = long.Parse(player.Exp), need = 0;
-		int lv = 1;
-		while (lv < 100 && (need += 100L * lv * lv) <= exp) lv++;
-		return lv;
-	}
-
 	/// <summary>Stores the skill groups, "group#group#group#@selected".</summary>
 	JsonData SaveSkillConfig(Player player, JsonData d)
 	{
@@ -243,7 +234,7 @@ public partial class GameServer
 	{
 		if (type < 1 || type > 3) return false;
 		JsonData materials = AlchemyRecipes()[type.ToString()]["material"];
-		if (PlayerLevel(player) < AlchemyLvLimit[type] || player.Get("AlchemyLv") < AlchemyLvLimit[type]
+		if (player.Get("Lv") < AlchemyLvLimit[type] || player.Get("AlchemyLv") < AlchemyLvLimit[type]
 			|| player.Get("Coin") < AlchemyCoin[type] || player.Get("Power") < AlchemyPower[type] || cash && player.Get("Cash") < AlchemyCash[type]
 			|| materials.Cast<JsonData>().Any(m => ItemCount(player, m[0].ToString()) < (int)m[1]))
 			return false;

@@ -14,25 +14,18 @@ using System.Threading;
 public partial class GameServer
 {
 	public int HotfixPort = 4180;
-	public string HotfixDir;
+	static readonly string HotfixDir = FindHotfix();
 	HttpListener http;
 
 	partial void Started()
 	{
 		if (HotfixPort == 0) return;
-		if (HotfixDir == null) HotfixDir = FindHotfix();
 		http = new HttpListener();
 		http.Prefixes.Add("http://127.0.0.1:" + HotfixPort + "/hotfix/");
 		try { http.Start(); }
 		catch (Exception e) { Console.WriteLine("Hot-fix files not served: " + e.Message); http = null; return; }
 		new Thread(ServeHotfix) { IsBackground = true }.Start();
 		Console.WriteLine("Hot-fix files on http://127.0.0.1:" + HotfixPort + "/hotfix/ from " + HotfixDir);
-	}
-
-	partial void Stopped()
-	{
-		if (http != null) http.Close();
-		http = null;
 	}
 
 	static string FindHotfix()
