@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 public delegate void Callback();
 public delegate void Callback<T>(T arg1);
-public delegate void Callback<T, U>(T arg1, U arg2);
 public delegate void Callback<T, U, V>(T arg1, U arg2, V arg3);
 
 public static class Messenger
@@ -51,18 +50,11 @@ public static class Messenger
 	public static bool IsListenerExist(string eventType) { lock (eventTable) return eventTable.ContainsKey(eventType); }
 	public static void Cleanup() { lock (eventTable) eventTable.Clear(); }
 
-	public static void AddListener(string eventType, Callback handler) { Add(eventType, handler); }
 	public static void AddListener<T>(string eventType, Callback<T> handler) { Add(eventType, handler); }
-	public static void AddListener<T, U>(string eventType, Callback<T, U> handler) { Add(eventType, handler); }
 	public static void AddListener<T, U, V>(string eventType, Callback<T, U, V> handler) { Add(eventType, handler); }
 
-	public static void RemoveListener(string eventType, Callback handler) { Remove(eventType, handler); }
-	public static void RemoveListener<T>(string eventType, Callback<T> handler) { Remove(eventType, handler); }
-	public static void RemoveListener<T, U>(string eventType, Callback<T, U> handler) { Remove(eventType, handler); }
 	public static void RemoveListener<T, U, V>(string eventType, Callback<T, U, V> handler) { Remove(eventType, handler); }
 
-	public static void Broadcast(string eventType) { Get<Callback>(eventType)(); }
 	public static void Broadcast<T>(string eventType, T arg1) { Get<Callback<T>>(eventType)(arg1); }
-	public static void Broadcast<T, U>(string eventType, T arg1, U arg2) { Get<Callback<T, U>>(eventType)(arg1, arg2); }
 	public static void Broadcast<T, U, V>(string eventType, T arg1, U arg2, V arg3) { Get<Callback<T, U, V>>(eventType)(arg1, arg2, arg3); }
 }

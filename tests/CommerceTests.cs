@@ -79,7 +79,7 @@ public class CommerceTests
 		const string arena = "UI Root/Pvp(Clone)", rival = arena + "/arena/enemys/View/Grid/PvpItem(Clone)";
 		Play.Do("call \"UI Root\" Navigator \"UI Root/Main/Left/Nav4\"");
 		Assert.True(Play.Until(() => Play.Find(rival) != null));
-		Assert.Equal(3, Play.Find(arena + "/arena/enemys/View/Grid").transform.childCount);
+		Assert.Equal(3, Play.Find(arena + "/arena/enemys/View/Grid").transform.Cast<Transform>().Count());
 
 		Play.Have("PvpCoin", "0");
 		Play.Do("call \"" + rival + "\" Fight");
@@ -103,7 +103,7 @@ public class CommerceTests
 		Play.Do("call \"" + arena + "\" Action \"" + arena + "/arena/ActionBar/rank\"");
 		Assert.True(Play.Until(() => Play.Find(arena + "/PvpRank/Ranks/View/Grid/PvpRank(Clone)") != null));
 		Play.Do("call \"" + arena + "\" HidePvpRank", "call \"" + arena + "\" Action \"" + arena + "/arena/ActionBar/rank\"", "wait 1");
-		Assert.Equal(20, Play.Find(arena + "/PvpRank/Ranks/View/Grid").transform.childCount);
+		Assert.Equal(20, Play.Find(arena + "/PvpRank/Ranks/View/Grid").transform.Cast<Transform>().Count());
 
 		Play.Have("Godpoint", "1000");
 		Play.Do("call \"" + arena + "\" Action \"" + arena + "/arena/ActionBar/shop\"", "wait 0.5");
@@ -167,7 +167,7 @@ public class CommerceTests
 	{
 		EnterHub();
 		Play.Do("call \"UI Root\" Navigator \"UI Root/Main/Left/Nav9\"", "wait 0.5");
-		Assert.Equal(3, Play.Find("UI Root/Payment.Panel/pay/items/Grid").transform.childCount);
+		Assert.Equal(3, Play.Find("UI Root/Payment.Panel/pay/items/Grid").transform.Cast<Transform>().Count());
 		Assert.Equal("60宝玉", Play.Text("UI Root/Payment.Panel/pay/items/Grid/PaymentProduct(Clone)/Product_Title"));
 		string before = Swordman.Instance.Cash + Swordman.Instance.Coin + Swordman.Instance.Vip;
 		Play.Do("call \"UI Root/Payment.Panel/pay/items/Grid/PaymentProduct(Clone)\" Pay", "wait 0.5");
@@ -214,7 +214,7 @@ public class CommerceTests
 		EnterHub();
 		const string box = "UI Root/MailBox", grid = box + "/Mail/List/View/Grid";
 		Play.Do("call \"UI Root\" Navigator \"UI Root/Main/Left/Nav8\"");
-		Assert.True(Play.Until(() => Play.Find(grid) != null && Play.Find(grid).transform.childCount == 4));
+		Assert.True(Play.Until(() => Play.Find(grid) != null && Play.Find(grid).transform.Cast<Transform>().Count() == 4));
 		string gift = Play.Find(grid).GetComponentsInChildren<MailClick>().First(m => Play.Text(grid + "/" + m.name + "/title") == "师门赠礼").name;
 		Play.Do("call \"" + grid + "/" + gift + "\" onClick");
 		Assert.Equal("X1 X3 X60", string.Join(" ", Enumerable.Range(0, 3).Select(i => Play.Text(box + "/Mail/Info/AttachList/Item" + i + "/Label"))));

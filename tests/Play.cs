@@ -72,13 +72,13 @@ public static class Play
 	{
 		Fresh();
 		Do("scene GameLanucher");
-		Assert.True(Until(() => Application.loadedLevelName == "Welcome"));
+		Assert.True(Until(() => Engine.LoadedLevelName == "Welcome"));
 		Do("wait 0.1", "call \"UI Root\" LoginDev");
 		Assert.True(Until(() => Find("UI Root/LoginServer/login_button").activeSelf));
 		Do("call \"UI Root\" tryLogin");
-		Assert.True(Until(() => Application.loadedLevelName == "Register"));
+		Assert.True(Until(() => Engine.LoadedLevelName == "Register"));
 		Do("wait 0.1", "call \"UI Root\" StartToGame");
-		Assert.True(Until(() => Application.loadedLevelName == "GameMaster"));
+		Assert.True(Until(() => Engine.LoadedLevelName == "GameMaster"));
 	}
 
 	/// <summary>The signed-in player as the server keeps it.</summary>

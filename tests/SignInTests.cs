@@ -10,7 +10,7 @@ public class SignInTests
 	{
 		Play.Fresh();
 		Play.Do("scene GameLanucher");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Welcome"));
+		Assert.True(Play.Until(() => Engine.LoadedLevelName == "Welcome"));
 		Play.Wait(0.1f);
 	}
 
@@ -51,7 +51,7 @@ public class SignInTests
 		Play.Do("scene GameLanucher");
 		Assert.True(Play.Until(() => GameObject.Find("Anchor/Title") != null));
 		Assert.Equal("网络错误", GameObject.Find("Anchor/Title").GetComponent<UILabel>().text);
-		Assert.Equal("GameLanucher", Application.loadedLevelName);
+		Assert.Equal("GameLanucher", Engine.LoadedLevelName);
 	}
 
 	[Fact]
@@ -86,7 +86,7 @@ public class SignInTests
 		Assert.True(Play.Until(() => Swordman.Instance.Uid == UserInfo.uid && GameObject.Find("TelsavanSocketBox(Clone)") == null));
 		Play.Wait(0.5f);
 		Assert.Equal(5f / 6, bar.value, 3);
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Register"));
+		Assert.True(Play.Until(() => Engine.LoadedLevelName == "Register"));
 	}
 
 	[Fact]
@@ -108,17 +108,17 @@ public class SignInTests
 	{
 		SignIn();
 		Play.Do("call \"UI Root\" tryLogin");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "Register"));
+		Assert.True(Play.Until(() => Engine.LoadedLevelName == "Register"));
 		Play.Do("wait 0.1", "call \"UI Root\" ChangeChar \"UI Root/ChoosePlayer/Right\"");
 		string name = Play.Text("UI Root/Input_Name/NewName");
 		Assert.Equal("峨眉", Play.Text("UI Root/ChoosePlayer/School/Label"));
 		Assert.NotEqual("", Play.Text("UI Root/ChoosePlayer/Des/Label"));
 		Play.Do("call \"UI Root\" StartToGame");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "GameMaster"));
+		Assert.True(Play.Until(() => Engine.LoadedLevelName == "GameMaster"));
 
 		Swordman.Reset();
 		Play.Do("scene Welcome", "call \"UI Root\" tryLogin");
-		Assert.True(Play.Until(() => Application.loadedLevelName == "GameMaster"));
+		Assert.True(Play.Until(() => Engine.LoadedLevelName == "GameMaster"));
 		Assert.Equal(name, Swordman.Instance.ScreemName);
 		Assert.Equal("3", Swordman.Instance.School);
 	}

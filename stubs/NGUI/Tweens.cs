@@ -5,22 +5,16 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
-
-	public static UITweener current;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
-	public Style style = Style.Once;
 	public float delay;
 	public float duration = 1f;
-	public bool ignoreTimeScale = true;
 	public int tweenGroup;
 
 	float mFactor;
 	float mDirection = 1f;
 	float mDelayLeft = -1f;
 
-	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); Sample(mFactor, false); } }
-	public float amountPerDelta { get { return duration > 0f ? 1f / duration : 1000f; } }
+	float amountPerDelta { get { return duration > 0f ? 1f / duration : 1000f; } }
 
 	protected override void OnAddedByLookup() { enabled = false; }
 
@@ -31,19 +25,12 @@ public abstract class UITweener : MonoBehaviour
 		float dt = Time.deltaTime;
 		if (mDelayLeft > 0f) { mDelayLeft -= dt; return; }
 		mFactor += amountPerDelta * dt * mDirection;
-		if (style == Style.Loop && mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
-		else if (style == Style.PingPong && (mFactor > 1f || mFactor < 0f)) { mFactor = Mathf.Clamp01(mFactor); mDirection = -mDirection; }
-		if (style == Style.Once && (mFactor > 1f || mFactor < 0f))
+		if (mFactor > 1f || mFactor < 0f)
 		{
 			mFactor = Mathf.Clamp01(mFactor);
 			Sample(mFactor, true);
 			enabled = false;
-			if (current == null)
-			{
-				current = this;
-				try { EventDelegate.Execute(onFinished); }
-				finally { current = null; }
-			}
+			EventDelegate.Execute(onFinished);
 			return;
 		}
 		Sample(mFactor, false);
@@ -58,7 +45,6 @@ public abstract class UITweener : MonoBehaviour
 	}
 	public void PlayForward() { Play(true); }
 	public void PlayReverse() { Play(false); }
-	public void Toggle() { Play(mDirection < 0f); }
 	public void ResetToBeginning()
 	{
 		mFactor = mDirection < 0f ? 1f : 0f;
@@ -66,10 +52,6 @@ public abstract class UITweener : MonoBehaviour
 	}
 
 	public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
-	public void SetOnFinished(EventDelegate del) { EventDelegate.Set(onFinished, del); }
-	public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-	public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
-	public void RemoveOnFinished(EventDelegate del) { onFinished.Remove(del); }
 
 	public void Sample(float factor, bool isFinished) { OnUpdate(factor, isFinished); }
 	protected abstract void OnUpdate(float factor, bool isFinished);
@@ -79,39 +61,34 @@ public class TweenPosition : UITweener
 {
 	public Vector3 from;
 	public Vector3 to;
-	public bool worldSpace;
-	public Vector3 value { get { return transform.localPosition; } set { transform.localPosition = value; } }
-	protected override void OnUpdate(float f, bool finished) { value = from + (to - from) * f; }
+	protected override void OnUpdate(float f, bool finished) { transform.localPosition = from + (to - from) * f; }
 }
 
 public class TweenScale : UITweener
 {
 	public Vector3 from = Vector3.one;
 	public Vector3 to = Vector3.one;
-	public Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
-	protected override void OnUpdate(float f, bool finished) { value = from + (to - from) * f; }
+	protected override void OnUpdate(float f, bool finished) { transform.localScale = from + (to - from) * f; }
 }
 
 public class TweenAlpha : UITweener
 {
 	public float from = 1f;
 	public float to = 1f;
-	public float value
+	protected override void OnUpdate(float f, bool finished)
 	{
-		get { UIRect r = GetComponent<UIRect>(); return r != null ? r.alpha : 1f; }
-		set { UIRect r = GetComponent<UIRect>(); if (r != null) r.alpha = value; }
+		UIRect r = GetComponent<UIRect>();
+		if (r != null) r.alpha = Mathf.Lerp(from, to, f);
 	}
-	protected override void OnUpdate(float f, bool finished) { value = Mathf.Lerp(from, to, f); }
 }
 
 public class TweenHeight : UITweener
 {
 	public int from = 100;
 	public int to = 100;
-	public int value
+	protected override void OnUpdate(float f, bool finished)
 	{
-		get { UIWidget w = GetComponent<UIWidget>(); return w != null ? w.height : 0; }
-		set { UIWidget w = GetComponent<UIWidget>(); if (w != null) w.height = value; }
+		UIWidget w = GetComponent<UIWidget>();
+		if (w != null) w.height = Mathf.RoundToInt(from + (to - from) * f);
 	}
-	protected override void OnUpdate(float f, bool finished) { value = Mathf.RoundToInt(from + (to - from) * f); }
 }

@@ -41,12 +41,10 @@ namespace UnityEngine
 		public static string dataPath { get { return Engine.ResourcesPath; } }
 		/// <summary>StreamingAssets beside Resources, where the build puts Swordman.sqlite.</summary>
 		public static string streamingAssetsPath { get { return Path.GetFullPath(Path.Combine(Engine.ResourcesPath, "../StreamingAssets")); } }
-		public static string loadedLevelName { get { return Engine.LoadedLevelName; } }
 
 		public static void LoadLevel(string name) { Engine.LoadLevelLater(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { return new AsyncOperation(name); }
 		public static void Quit() { Debug.Log("Application.Quit"); isQuitting = true; }
-		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 	}
 
 	/// <summary>A scene load that waits for allowSceneActivation, then loads at the end of a frame.</summary>
@@ -57,7 +55,6 @@ namespace UnityEngine
 		internal AsyncOperation(string level) { this.level = level; Engine.LoadLevelLater(level); }
 		public bool allowSceneActivation
 		{
-			get { return allow; }
 			set { allow = value; if (value) Engine.LoadLevelLater(level); else Engine.LoadLevelLater(null); }
 		}
 		public float progress { get { return allow ? 1f : 0.9f; } }
@@ -85,7 +82,6 @@ namespace UnityEngine
 				if (sp < 0 || eq < sp) continue;
 				string type = line.Substring(0, sp), key = Unescape(line.Substring(sp + 1, eq - sp - 1)), value = Unescape(line.Substring(eq + 1));
 				if (type == "int") prefs[key] = int.Parse(value);
-				else if (type == "float") prefs[key] = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
 				else prefs[key] = value;
 			}
 			return prefs;
@@ -98,17 +94,11 @@ namespace UnityEngine
 		static T Get<T>(string key, T def) { lock (gate) { object v; return Prefs().TryGetValue(key, out v) && v is T ? (T)v : def; } }
 
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static int GetInt(string key) { return Get(key, 0); }
-		public static int GetInt(string key, int def) { return Get(key, def); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
-		public static float GetFloat(string key, float def) { return Get(key, def); }
 		public static string GetString(string key) { return Get(key, ""); }
-		public static string GetString(string key, string def) { return Get(key, def); }
 		public static bool HasKey(string key) { lock (gate) return Prefs().ContainsKey(key); }
 		public static void DeleteKey(string key) { lock (gate) { Prefs().Remove(key); Save(); } }
-		public static void DeleteAll() { lock (gate) { Prefs().Clear(); Save(); } }
 
 		public static void Save()
 		{
@@ -117,9 +107,7 @@ namespace UnityEngine
 				var sb = new StringBuilder();
 				foreach (KeyValuePair<string, object> p in Prefs())
 				{
-					string type = p.Value is int ? "int" : p.Value is float ? "float" : "string";
-					string v = p.Value is float ? ((float)p.Value).ToString(System.Globalization.CultureInfo.InvariantCulture) : p.Value.ToString();
-					sb.Append(type).Append(' ').Append(Escape(p.Key)).Append('=').Append(Escape(v)).Append('\n');
+					sb.Append(p.Value is int ? "int" : "string").Append(' ').Append(Escape(p.Key)).Append('=').Append(Escape(p.Value.ToString())).Append('\n');
 				}
 				File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));
 			}
@@ -146,7 +134,6 @@ namespace UnityEngine
 			if (type == typeof(TextAsset)) return null;
 			return new Texture2D(1, 1) { name = Path.GetFileName(path) };
 		}
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static void UnloadAsset(Object o) { }
 		public static AsyncOperation UnloadUnusedAssets() { return null; }
 	}
@@ -156,7 +143,6 @@ namespace UnityEngine
 		readonly byte[] data;
 		public TextAsset(byte[] data) { this.data = data; }
 		public string text { get { return new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF'); } }
-		public byte[] bytes { get { return data; } }
 	}
 
 	public class Texture : Object
@@ -186,7 +172,6 @@ namespace UnityEngine
 			for (int j = 0; j < h; j++) Array.Copy(pixels, (y + j) * width + x, c, j * w, w);
 			return c;
 		}
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
 		public void SetPixels(int x, int y, int w, int h, Color[] colors)
 		{
@@ -195,34 +180,29 @@ namespace UnityEngine
 		public void Apply() { }
 	}
 
-	public enum TextureFormat { Alpha8, RGB24, RGBA32, ARGB32 }
+	public enum TextureFormat { ARGB32 }
 
 	public class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
 			if (rect.x < 0 || rect.y < 0 || rect.x + rect.width > texture.width || rect.y + rect.height > texture.height)
 				throw new ArgumentException("Could not create sprite: the rect is outside the texture");
-			return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture.name };
+			return new Sprite { texture = texture, name = texture.name };
 		}
 	}
 
 	public class SpriteRenderer : Component
 	{
 		public Sprite sprite;
-		public Color color = Color.white;
 	}
 
 	public class Camera : Behaviour
 	{
-		public int cullingMask = -1;
 		public bool isOrthoGraphic = true;
 		public Vector3 WorldToViewportPoint(Vector3 p) { return p; }
 		public Vector3 ViewportToWorldPoint(Vector3 p) { return p; }
-		public static Camera main { get { return Object.FindObjectOfType<Camera>(); } }
 	}
 
 	public class AssetBundle : Object
@@ -258,9 +238,7 @@ namespace UnityEngine
 		}
 
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
 		public byte[] bytes { get { return data; } }
-		public string text { get { return data == null ? null : Encoding.UTF8.GetString(data); } }
 		public AssetBundle assetBundle { get { return new AssetBundle(); } }
 		public void Dispose() { }
 	}

@@ -17,7 +17,6 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
 		static string pendingLevel;
-		static Thread mainThread = Thread.CurrentThread;
 
 		internal class Invocation { public string method; public float time, rate; }
 
@@ -144,7 +143,6 @@ namespace UnityEngine
 		/// <summary>Runs one frame: Start, Update, timers, coroutines, then destroys and a scene load.</summary>
 		public static void Frame(float deltaTime)
 		{
-			mainThread = Thread.CurrentThread;
 			Time.Advance(deltaTime);
 			MonoBehaviour[] live;
 			lock (behaviours) { behaviours.RemoveAll(b => b.destroyed); live = behaviours.ToArray(); }
@@ -260,7 +258,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject o, Dictionary<object, object> map)
 		{
-			GameObject c = new GameObject(o.name, false) { activeSelf_ = o.activeSelf_, made = o.made, layer = o.layer, tag = o.tag };
+			GameObject c = new GameObject(o.name, false) { activeSelf_ = o.activeSelf_, made = o.made, layer = o.layer };
 			map[o] = c;
 			map[o.transform] = c.transform;
 			c.transform.localPosition = o.transform.localPosition;
@@ -297,7 +295,7 @@ namespace UnityEngine
 			bool script = IsScript(from.GetType());
 			foreach (FieldInfo f in Fields(from.GetType()))
 			{
-				if (script && !f.IsPublic && f.GetCustomAttributes(typeof(SerializeField), true).Length == 0) continue;
+				if (script && !f.IsPublic) continue;
 				if (f.IsStatic || f.IsInitOnly && script) continue;
 				object v = f.GetValue(from);
 				// Lists are copied, not shared, as a serialised copy would be.
@@ -357,8 +355,6 @@ namespace UnityEngine
 			}
 			return entries = map;
 		}
-
-		public static bool HasScene(string name) { return Entries().ContainsKey("scene " + name); }
 
 		internal static GameObject Prefab(string path)
 		{
@@ -461,8 +457,6 @@ namespace UnityEngine
 			prefabs.Clear();
 			entries = null;
 		}
-
-		public static bool OnMainThread { get { return Thread.CurrentThread == mainThread; } }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -482,6 +476,4 @@ namespace UnityEngine
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 }

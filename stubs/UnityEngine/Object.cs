@@ -22,7 +22,6 @@ namespace UnityEngine
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object o) { return this == o as Object; }
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
@@ -72,7 +71,6 @@ namespace UnityEngine
 		internal bool asset;
 		internal bool keep;
 		public int layer;
-		public string tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
@@ -81,10 +79,6 @@ namespace UnityEngine
 			this.name = name;
 			components.Add(new Transform { gameObject = this });
 			if (inScene) Engine.AddRoot(this);
-		}
-		public GameObject(string name, params Type[] types) : this(name)
-		{
-			foreach (Type t in types) AddComponent(t);
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
@@ -99,7 +93,6 @@ namespace UnityEngine
 				return !destroyed;
 			}
 		}
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
 		public void SetActive(bool value)
 		{
@@ -125,12 +118,6 @@ namespace UnityEngine
 			foreach (Component c in components)
 				if (t.IsInstanceOfType(c) && !c.destroyed) return c;
 			return Engine.AddsOnLookup(this, t) ? AddOnLookup(t) : null;
-		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components)
-				if (c.GetType().Name == type && !c.destroyed) return c;
-			return null;
 		}
 		public T GetComponentInChildren<T>() where T : class { return GetComponentInChildren(typeof(T)) as T; }
 		public Component GetComponentInChildren(Type t)
@@ -168,7 +155,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null, options); }
 		public void SendMessage(string method, object value, SendMessageOptions options)
@@ -176,8 +162,6 @@ namespace UnityEngine
 			if (!Engine.Send(this, method, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + method + " has no receiver on " + name);
 		}
-		public void SendMessageUpwards(string method) { SendMessageUpwards(method, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string method, object value) { SendMessageUpwards(method, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessageUpwards(string method, SendMessageOptions options) { SendMessageUpwards(method, null, options); }
 		public void SendMessageUpwards(string method, object value, SendMessageOptions options)
 		{
@@ -185,10 +169,6 @@ namespace UnityEngine
 			for (Transform t = transform; t != null; t = t.parent) any |= Engine.Send(t.gameObject, method, value);
 			if (!any && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessageUpwards " + method + " has no receiver on " + name);
-		}
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (Component c in GetComponentsInChildren(typeof(Transform), false)) Engine.Send(c.gameObject, method, value);
 		}
 
 		public static GameObject Find(string path)
@@ -220,8 +200,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
-		public bool CompareTag(string t) { return tag == t; }
 	}
 
 	public class Component : Object
@@ -230,26 +208,15 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } internal set { go = value; } }
 		public Transform transform { get { return go.transform; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
 
 		/// <summary>Called when a lookup adds the component, as if the prefab had held it all along.</summary>
 		protected internal virtual void OnAddedByLookup() { }
 
 		public T GetComponent<T>() where T : class { return go.GetComponent<T>(); }
-		public Component GetComponent(Type t) { return go.GetComponent(t); }
-		public Component GetComponent(string t) { return go.GetComponent(t); }
 		public T GetComponentInChildren<T>() where T : class { return go.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>() where T : class { return go.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class { return go.GetComponentsInChildren<T>(includeInactive); }
-		public T[] GetComponents<T>() where T : class { return go.GetComponents<T>(); }
-		public void SendMessage(string method) { go.SendMessage(method); }
-		public void SendMessage(string method, object value) { go.SendMessage(method, value); }
 		public void SendMessage(string method, object value, SendMessageOptions o) { go.SendMessage(method, value, o); }
-		public void SendMessageUpwards(string method) { go.SendMessageUpwards(method); }
-		public void SendMessageUpwards(string method, object value) { go.SendMessageUpwards(method, value); }
 		public void SendMessageUpwards(string method, object value, SendMessageOptions o) { go.SendMessageUpwards(method, value, o); }
 		public void SendMessageUpwards(string method, SendMessageOptions o) { go.SendMessageUpwards(method, o); }
-		public void BroadcastMessage(string method, object value = null) { go.BroadcastMessage(method, value); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -266,8 +233,7 @@ namespace UnityEngine
 			get { return _parent; }
 			set { SetParent(value); }
 		}
-		public void SetParent(Transform p) { SetParent(p, true); }
-		public void SetParent(Transform p, bool worldPositionStays)
+		public void SetParent(Transform p)
 		{
 			if (_parent == p && !ReferenceEquals(p, null)) return;
 			bool wasActive = gameObject.activeInHierarchy;
@@ -278,20 +244,14 @@ namespace UnityEngine
 		}
 		internal void SetParentQuiet(Transform p) { _parent = p; p.children.Add(this); }
 		public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int i) { return children[i]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.parent = null; }
-		public int GetSiblingIndex() { return _parent == null ? 0 : _parent.children.IndexOf(this); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 
 		public Vector3 position
 		{
 			get { return _parent == null ? localPosition : _parent.position + localPosition; }
 			set { localPosition = _parent == null ? value : value - _parent.position; }
 		}
-		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
-		public Vector3 lossyScale { get { return localScale; } }
+		public Quaternion rotation { get { return localRotation; } }
 
 		/// <summary>Finds a child by a "/"-separated path; a child that is not there yet is made.</summary>
 		public Transform Find(string path)
@@ -336,9 +296,7 @@ namespace UnityEngine
 		public void CancelInvoke() { lock (invokes) invokes.Clear(); }
 		public void CancelInvoke(string method) { lock (invokes) invokes.RemoveAll(i => i.method == method); }
 		public bool IsInvoking(string method) { lock (invokes) return invokes.Exists(i => i.method == method); }
-		public bool IsInvoking() { lock (invokes) return invokes.Count > 0; }
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
 		public Coroutine StartCoroutine(string method) { return StartCoroutine(method, null); }
 		public Coroutine StartCoroutine(string method, object value)
 		{
@@ -347,9 +305,6 @@ namespace UnityEngine
 			IEnumerator e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new object[] { value });
 			return Engine.StartCoroutine(this, e, method);
 		}
-		public void StopCoroutine(string method) { foreach (Coroutine c in coroutines.ToArray()) if (c.method == method) c.done = true; }
-		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in coroutines.ToArray()) if (c.routine == routine) c.done = true; }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 		public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToArray()) c.done = true; }
 
 		public static void print(object message) { Debug.Log(message); }
@@ -359,21 +314,5 @@ namespace UnityEngine
 	public sealed class AddComponentMenu : Attribute
 	{
 		public AddComponentMenu(string menuName) { }
-		public AddComponentMenu(string menuName, int order) { }
 	}
-
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		public RequireComponent(Type t) { }
-	}
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteInEditMode : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute { }
 }
