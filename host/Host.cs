@@ -52,6 +52,8 @@ public static class Host
 			}
 			else Engine.Frame(0.02f);
 		}
+		// As in Unity, quitting ends the process, whatever threads the game left (the socket's).
+		Environment.Exit(0);
 		return 0;
 	}
 
