@@ -54,18 +54,18 @@ public class CommerceTests
 		Play.Do("call \"" + info + "\" Action \"" + info + "/info/VIP/Right\"");
 		Assert.Equal(TextResource.Instance.Text("vip.detail.1"), Play.Text(info + "/info/VIP/Info"));
 
-		Play.Do("type \"" + info + "/info/BaseInfo/Name/ChangeName\" 新名" + UserInfo.uid, "call \"" + info + "\" OnChangeNameSubmit");
+		Play.Do("type \"" + info + "/info/BaseInfo/Name/ChangeName\" 新名" + UserInfo.uid);
 		Confirm();
 		Assert.True(Play.Until(() => Swordman.Instance.ScreemName == "新名" + UserInfo.uid));
 		Assert.Equal("50 50 新名" + UserInfo.uid, Swordman.Instance.Cash + " " + Play.Me().Cash + " " + Play.Me().ScreemName);
 
-		Play.Do("type \"" + info + "/info/BaseInfo/Name/ChangeName\" 占名" + UserInfo.uid, "call \"" + info + "\" OnChangeNameSubmit");
+		Play.Do("type \"" + info + "/info/BaseInfo/Name/ChangeName\" 占名" + UserInfo.uid);
 		Confirm();
 		Assert.True(Play.Until(() => Shown(TextResource.Instance.Text("name.unvailed"))));
 		Assert.Equal("50 50 新名" + UserInfo.uid, Swordman.Instance.Cash + " " + Play.Me().Cash + " " + Play.Me().ScreemName);
 
 		Play.Have("Cash", "40");
-		Play.Do("type \"" + info + "/info/BaseInfo/Name/ChangeName\" 穷名", "call \"" + info + "\" OnChangeNameSubmit");
+		Play.Do("type \"" + info + "/info/BaseInfo/Name/ChangeName\" 穷名");
 		Confirm();
 		Assert.True(Play.Until(() => Play.Find("UI Root/Payment.Panel") != null));
 		Assert.Equal("新名" + UserInfo.uid, Play.Me().ScreemName);

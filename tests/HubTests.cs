@@ -96,11 +96,12 @@ public class HubTests
 	}
 
 	[Fact]
-	public void TheNewsBarShowsTheServersNews()
+	public void TheNewsBarShowsTheServersNewsEachUntilItsTweenEnds()
 	{
 		Hub();
 		Assert.True(Play.Until(() => Play.Text("UI Root/ui/FlashNewsBar/sys") != null));
 		Assert.Matches("^本服已有\\d+位侠客。$", Play.Text("UI Root/ui/FlashNewsBar/sys"));
+		Assert.True(Play.Until(() => Play.Find("UI Root/ui/FlashNewsBar/sys") == null, 5));
 	}
 
 	[Fact]

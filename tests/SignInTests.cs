@@ -104,13 +104,13 @@ public class SignInTests
 	}
 
 	[Fact]
-	public void ANewCharacterIsKeptByTheServerAndTheNextEntryGoesToTheHub()
+	public void ANewCharacterTakesTheTypedNameIsKeptByTheServerAndTheNextEntryGoesToTheHub()
 	{
 		SignIn();
 		Play.Do("call \"UI Root\" tryLogin");
 		Assert.True(Play.Until(() => Application.loadedLevelName == "Register"));
-		Play.Do("wait 0.1", "call \"UI Root\" ChangeChar \"UI Root/ChoosePlayer/Right\"");
-		string name = Play.Text("UI Root/Input_Name/NewName");
+		const string name = "新侠客";
+		Play.Do("wait 0.1", "call \"UI Root\" ChangeChar \"UI Root/ChoosePlayer/Right\"", "type \"UI Root/Input_Name\" " + name);
 		Assert.Equal("峨眉", Play.Text("UI Root/ChoosePlayer/School/Label"));
 		Assert.NotEqual("", Play.Text("UI Root/ChoosePlayer/Des/Label"));
 		Play.Do("call \"UI Root\" StartToGame");

@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
@@ -10,18 +11,21 @@ public class EventDelegate
 	Callback callback;
 	MonoBehaviour target;
 	string methodName;
+	Object parameter;
 	public bool oneShot;
 
 	public EventDelegate() { }
 	public EventDelegate(Callback call) { callback = call; }
 	public EventDelegate(MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
+	/// <summary>A call set in the inspector, with an object reference for the method's argument.</summary>
+	public EventDelegate(MonoBehaviour target, string methodName, Object parameter) : this(target, methodName) { this.parameter = parameter; }
 
 	public bool isValid { get { return callback != null || target != null && !string.IsNullOrEmpty(methodName); } }
 
 	public bool Execute()
 	{
 		if (callback != null) { callback(); return true; }
-		if (target != null) { target.SendMessage(methodName, null, SendMessageOptions.DontRequireReceiver); return true; }
+		if (target != null) { target.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver); return true; }
 		return false;
 	}
 
@@ -54,7 +58,7 @@ public class EventDelegate
 	public static void Add(List<EventDelegate> list, EventDelegate ev, bool oneShot)
 	{
 		if (list == null || ev == null) return;
-		if (!list.Contains(ev)) list.Add(new EventDelegate { callback = ev.callback, target = ev.target, methodName = ev.methodName, oneShot = oneShot });
+		if (!list.Contains(ev)) list.Add(new EventDelegate { callback = ev.callback, target = ev.target, methodName = ev.methodName, parameter = ev.parameter, oneShot = oneShot });
 	}
 	public static EventDelegate Set(List<EventDelegate> list, Callback call)
 	{

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace UnityEngine
@@ -300,11 +301,12 @@ namespace UnityEngine
 				if (script && !f.IsPublic && f.GetCustomAttributes(typeof(SerializeField), true).Length == 0) continue;
 				if (f.IsStatic || f.IsInitOnly && script) continue;
 				object v = f.GetValue(from);
-				// Lists are copied, not shared, as a serialised copy would be.
+				// Lists are copied, not shared, as a serialised copy would be, and so are the
+				// [Serializable] objects in them (an event list's delegates).
 				if (v is IList && !(v is Array) && v.GetType().IsGenericType)
 				{
 					IList list = (IList)Activator.CreateInstance(v.GetType());
-					foreach (object e in (IList)v) list.Add(e);
+					foreach (object e in (IList)v) list.Add(ByValue(e) ? memberwiseClone.Invoke(e, null) : e);
 					v = list;
 				}
 				f.SetValue(to, v);
@@ -313,7 +315,11 @@ namespace UnityEngine
 			if (from is Behaviour && !((Behaviour)from).enabled) ((Behaviour)to).enabled = false;
 		}
 
-		static void Remap(Component c, Dictionary<object, object> map)
+		static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		static bool ByValue(object e) { return e != null && !(e is Object) && !(e is string) && e.GetType().IsSerializable; }
+
+		static void Remap(object c, Dictionary<object, object> map)
 		{
 			foreach (FieldInfo f in Fields(c.GetType()))
 			{
@@ -321,6 +327,7 @@ namespace UnityEngine
 				object v = f.GetValue(c);
 				object m;
 				if (v != null && (v is Object) && map.TryGetValue(v, out m)) f.SetValue(c, m);
+				else if (v is IList && !(v is Array) && v.GetType().IsGenericType) foreach (object e in (IList)v) if (ByValue(e)) Remap(e, map);
 			}
 		}
 
@@ -386,7 +393,7 @@ namespace UnityEngine
 			{
 				int colon = line.IndexOf(':');
 				string path = (colon < 0 ? line : line.Substring(0, colon)).Trim().Trim('"');
-				string[] words = colon < 0 ? new string[0] : line.Substring(colon + 1).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+				string[] words = colon < 0 ? new string[0] : Regex.Matches(line.Substring(colon + 1), "(\"[^\"]*\"|[^ ,\"])+").Cast<Match>().Select(m => m.Value.Replace("\"", "")).ToArray();
 				string[] parts = path.Split('/');
 				GameObject root = made.FirstOrDefault(g => g.name == parts[0]);
 				if (root == null)
@@ -404,12 +411,21 @@ namespace UnityEngine
 					if (word == "inactive") { pair.Key.activeSelf_ = false; continue; }
 					if (word.Contains("="))
 					{
-						// "field=path": the last script's field holds the object at path (from a root), as an inspector reference.
-						string[] kv = word.Split('='), at = kv[1].Split('/');
+						// "field=path": the last script's field holds the object at path (from a root), or its
+						// component of the field's type, as an inspector reference. "list=Script.Method": the
+						// last script's event list calls that method of the entry's script, given this object.
+						string[] kv = word.Split('='), at = kv[1].Split('/'), call = kv[1].Split('.');
 						Component last = pair.Key.components[pair.Key.components.Count - 1];
+						FieldInfo f = last.GetType().GetField(kv[0]);
+						if (typeof(IList).IsAssignableFrom(f.FieldType))
+						{
+							Component script = all.SelectMany(p => p.Key.components).First(c => c.GetType().Name == call[0]);
+							((IList)f.GetValue(last)).Add(Activator.CreateInstance(f.FieldType.GetGenericArguments()[0], script, call[1], pair.Key));
+							continue;
+						}
 						Transform target = made.First(g => g.name == at[0]).transform;
 						if (at.Length > 1) target = target.Find(string.Join("/", at, 1, at.Length - 1));
-						last.GetType().GetField(kv[0]).SetValue(last, target.gameObject);
+						f.SetValue(last, typeof(Component).IsAssignableFrom(f.FieldType) ? (object)target.GetComponent(f.FieldType) : target.gameObject);
 						continue;
 					}
 					Type t = FindType(word);
