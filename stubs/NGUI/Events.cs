@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
@@ -10,14 +11,16 @@ public class EventDelegate
 	Callback callback;
 	MonoBehaviour target;
 	string methodName;
+	Object parameter;
 
 	public EventDelegate(Callback call) { callback = call; }
-	public EventDelegate(MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
+	/// <summary>A call set in the inspector, with an object reference for the method's argument.</summary>
+	public EventDelegate(MonoBehaviour target, string methodName, Object parameter) { this.target = target; this.methodName = methodName; this.parameter = parameter; }
 
 	public bool Execute()
 	{
 		if (callback != null) { callback(); return true; }
-		if (target != null) { target.SendMessage(methodName, null, SendMessageOptions.DontRequireReceiver); return true; }
+		if (target != null) { target.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver); return true; }
 		return false;
 	}
 
