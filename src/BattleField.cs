@@ -115,6 +115,10 @@ public class BattleField : MonoBehaviour
 		_Log.Clear();
 		AddBattleLog("[FFCC00]" + (_Stage == null ? "竞技场切磋" : _Stage.name) + "[-] 战斗开始");
 		Setup(_Players[0], me.GetCharacter(), "[00CC00]");
+		// The passive skills learnt give their features for the whole battle.
+		foreach (Skill skill in me.GetVaildSkill().FindAll(s => s.classify != 1 && s.buff != null)) {
+			_Players[0].Features.Add(skill.buff.BuffFeature);
+		}
 		Setup(_Players[1], me.Pets.petList[me.Pets.p] > 0 ? me.GetPetCharacter() : null, "[00CC00]");
 		for (int i = 0; i < _Enemies.Length; i++) {
 			Setup(_Enemies[i], i < foes.Count ? foes[i] : null, "[CC6600]");

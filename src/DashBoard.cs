@@ -59,7 +59,7 @@ public class DashBoard : MonoBehaviour {
 	/// </summary>
 	public void RefreshDashBoard()
 	{
-		SetupLevel (StringUtils.GetIntValue(Swordman.Instance.Lv));
+		SetupLevel (Swordman.Instance.GetLevel ());
 		SetupRoot (StringUtils.GetIntValue (Swordman.Instance.Root));
 		SetupSoul (StringUtils.GetIntValue (Swordman.Instance.Soul));
 		SetupMapName (Swordman.Instance.MapID);

@@ -150,6 +150,8 @@ public class Swordman
 
 	public ExtPowerInfo ExtPower = new ExtPowerInfo();
 	public SkillInfo Skills = new SkillInfo();
+	/// <summary>The skills bought in the shop, learnt whatever the level.</summary>
+	public List<int> BoughtSkills = new List<int>();
 	public PetInfo Pets = new PetInfo();
 
 	/// <summary>Acupoint levels 0 to 7, and the circulation at 8.</summary>
@@ -285,12 +287,13 @@ public class Swordman
 		}
 	}
 
-	/// <summary>The skills the player has learnt: the school's skills up to the level, as list items.</summary>
+	/// <summary>The skills the player has learnt: the school's skills up to the level and the skills
+	/// bought, as list items.</summary>
 	public List<Skill> GetVaildSkill()
 	{
 		int school = GetSchool();
 		int lv = GetLevel();
-		List<Skill> skills = SkillDao.GetAllSkills().FindAll(s => s.school == school && s.lv <= lv);
+		List<Skill> skills = SkillDao.GetAllSkills().FindAll(s => s.school == school && s.lv <= lv || BoughtSkills.Contains(s.id));
 		foreach (Skill s in skills) {
 			s.st = Skill.Style.SkillList;
 		}

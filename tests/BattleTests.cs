@@ -82,6 +82,16 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void APassiveSkillLearntFightsWithItsFeature()
+	{
+		EnterHub();
+		Play.Have("Exp", "101500");
+		BattleUnit me = Play.Find("UI Root/BattlePanel/Player").GetComponent<BattleUnit>();
+		// 剑魔体, learnt at level 15, raises the defence with every hit taken.
+		Assert.True(Play.Until(() => me.Features.Contains(Skill.Feature.Jianmoti) && me.ExtDef > 0, 120));
+	}
+
+	[Fact]
 	public void AHitIsDodgedOrCutByDefenceAtMostToAFifthAndDoubledByACrit()
 	{
 		Fresh(1);

@@ -163,6 +163,26 @@ public class CommerceTests
 	}
 
 	[Fact]
+	public void ASkillBoughtInTheArenaShopIsLearntListedAndNotRolledAgain()
+	{
+		EnterHub();
+		Play.Have("Exp", "28500");
+		Play.Have("Godpoint", "1000");
+		ConfigDao.setIntValue("shopUpdate3", Global.getDateTime(Global.getServerTimestamp()).DayOfYear);
+		while (!GoodsDao.updateSellingGoods(1).Contains(110)) { }
+		const string arena = "UI Root/Pvp(Clone)", shop = arena + "/Shop";
+		Play.Do("call \"UI Root\" Navigator \"UI Root/Main/Left/Nav4\"", "wait 1", "call \"" + arena + "\" Action \"" + arena + "/arena/ActionBar/shop\"", "wait 0.5");
+		string bg = Enumerable.Range(1, 6).Select(i => shop + "/shop/goods/" + i + "/Container/bg").First(p => Play.Find(p).GetComponent<Id>().id == 110);
+		Play.Do("call \"" + shop + "\" showGoodsDetail \"" + bg + "\"", "call \"" + shop + "\" buyGoods");
+		Assert.True(Play.Until(() => Swordman.Instance.BoughtSkills.Contains(4), 2));
+		Assert.Equal(new List<int> { 4 }, Play.Me().BoughtSkills);
+		Play.Do("call \"UI Root\" Navigator \"UI Root/Main/Left/Nav5\"", "wait 1", "call \"UI Root/SkillList\" Action \"UI Root/SkillList/SkillList/SkillType/beidong\"", "wait 0.5");
+		Assert.Equal("剑魔体", Play.Text("UI Root/SkillList/SkillList/List/SkillsList/Grid/0_Skill/SkillName/Label"));
+		for (int roll = 0; roll < 10; roll++)
+			Assert.DoesNotContain(110, GoodsDao.updateSellingGoods(1));
+	}
+
+	[Fact]
 	public void TopUpListsTheProductsAndAnUnpaidAnswerShowsItsTipAndCreditsNothing()
 	{
 		EnterHub();

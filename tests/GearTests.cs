@@ -132,7 +132,7 @@ public class GearTests
 		Call(repo, "Action", "Repo/ActionBar/Size");
 		Assert.Equal("购买5仓库位置需要50元宝，您的元宝不足，是否前往充值？", Tip());
 		Assert.Equal(55, Play.Me().MaxGearCount);
-		Assert.StartsWith("BuyRepoPostion 1 0 {\"ret\":\"1\",\"p\":{\"Cash\":\"40\",\"MaxGearCount\":55}", Play.Server.Handle("BuyRepoPostion 1 {\"uid\":\"" + UserInfo.uid + "\"}"));
+		Assert.StartsWith("BuyRepoPostion 1 0 {\"ret\":\"1\",\"p\":{\"Cash\":\"40\",\"MaxGearCount\":55", Play.Server.Handle("BuyRepoPostion 1 {\"uid\":\"" + UserInfo.uid + "\"}"));
 	}
 
 	/// <summary>Server dice that always roll one number.</summary>

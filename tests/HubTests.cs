@@ -58,6 +58,36 @@ public class HubTests
 	}
 
 	[Fact]
+	public void AnExperiencePillShowsTheLevelItReachesBesideItsBar()
+	{
+		Hub();
+		Play.Find("UI Root/BattlePanel").GetComponent<BattleField>().CancelInvoke("Fight");
+		Call("UI Root", "Navigator", "UI Root/Main/Left/Nav3");
+		Call("UI Root/Equipment(Clone)", "Action", "UI Root/Equipment(Clone)/eq/PotionBox");
+		Call("UI Root/Jewellerybox(Clone)/Repo/Gears/View/Grid/31307_Jewellery", "ShowDetails");
+		Call("UI Root/JewelleryDetails(Clone)", "Drink");
+		Assert.Equal("500", Swordman.Instance.Exp);
+		Assert.True(Play.Until(() => Play.Text("UI Root/ui/DashBoard/frame/expProcess/Label") == "0/900"));
+		Assert.Equal("等级:3", Play.Text("UI Root/ui/DashBoard/frame/level"));
+	}
+
+	[Fact]
+	public void TheMailMarkShowsWhileMailsWaitAndGoesOnceTheyAreClaimed()
+	{
+		Hub();
+		const string mark = "UI Root/Main/Left/Nav8/Mark", box = "UI Root/MailBox", grid = box + "/Mail/List/View/Grid";
+		Assert.True(Play.Until(() => Play.Find(mark) != null && Play.Find(mark).activeSelf));
+		Call("UI Root", "Navigator", "UI Root/Main/Left/Nav8");
+		Assert.True(Play.Until(() => Play.Find(grid) != null && Play.Find(grid).transform.childCount == 4));
+		string mount = Play.Find(grid).GetComponentsInChildren<MailClick>().First(m => Play.Text(grid + "/" + m.name + "/title") == "坐骑").name;
+		Call(grid + "/" + mount, "onClick");
+		Call(box, "receive");
+		Assert.True(Play.Until(() => Swordman.Instance.MailCount == 2 && Play.Find(mark).activeSelf));
+		Call(box, "receiveAll");
+		Assert.True(Play.Until(() => Swordman.Instance.MailCount == 0 && !Play.Find(mark).activeSelf));
+	}
+
+	[Fact]
 	public void TheBattlesWonWhileAwayAreShownOnReturn()
 	{
 		Player me = Hub();

@@ -55,7 +55,8 @@ public partial class GameServer
 	}
 
 	/// <summary>The battles won since the player last fought, credited here: "reward" holds
-	/// {time, battle, exp, coin}, with none for less than a minute away or a first sign-in.</summary>
+	/// {time, battle, exp, coin}, with none for less than a minute away or a first sign-in. As the
+	/// hub's first reply, it always carries the player's values.</summary>
 	JsonData OfflineBattle(Player player, JsonData d)
 	{
 		DateTime last;
@@ -64,7 +65,7 @@ public partial class GameServer
 		int time = seen ? (int)(DateTime.UtcNow - last).TotalSeconds : 0;
 		int battles = Math.Min(time / 60, MaxOfflineBattles);
 		JsonData stage = StageRow(player.MapID);
-		if (battles < 1 || stage == null) return Reply("0");
+		if (battles < 1 || stage == null) return Reply("0", player);
 		JsonData reward = new JsonData();
 		reward["time"] = time;
 		reward["battle"] = battles;

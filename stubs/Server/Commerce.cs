@@ -1,6 +1,7 @@
 // Stand-in game server: the shop, the mail box, the rename and the store receipts. The shop and the
 // mail credit on the client first and tell the server, which replays the same change; a gear the
-// client cannot make (a bought or mailed one) is made here with a new guid and handed back in the bag.
+// client cannot make (a bought or mailed one) is made here with a new guid and handed back in the bag,
+// and a bought skill is learnt here and handed back with the skills bought.
 // No store receipt is verified here, so none credits anything.
 using System.Collections.Generic;
 using System.Linq;
@@ -49,10 +50,12 @@ public partial class GameServer
 		Credit(player, rid, Int(goods, "number"));
 		if (rid == 999) player.Pets.petList[1] = 1;
 		if (rid == 998) player.Pets.petList[3] = 1;
-		// Skills 65 and 66 raise the alchemy exp to the start of levels 10 and 20, and the level with it.
+		// Skills 65 and 66 raise the alchemy exp to the start of levels 10 and 20, and the level with it;
+		// any other skill is learnt.
+		if (rid < 200 && rid != 65 && rid != 66) player.BoughtSkills.Add(rid);
 		if (rid == 65 || rid == 66) player.Set("AlchemyExp", System.Math.Max(player.Get("AlchemyExp"), rid == 65 ? 31150 : 442800));
 		player.Set("AlchemyLv", AlchemyLvExp.Count(e => e <= player.Get("AlchemyExp")) - 1);
-		return Reply("0", player, "Gears", "AlchemyLv");
+		return Reply("0", player, "Gears", "AlchemyLv", "BoughtSkills");
 	}
 
 	/// <summary>The player's mails: a welcome with resources, a gift of gear and gems, a mount, and a notice.</summary>

@@ -2,8 +2,9 @@
 // account's state in memory and answers every command the client sends. A request line is
 // "command sn {json}" with the json {"uid","tk","d"}; the reply is "command sn code {json}", code 0
 // for success, the json holding "ret" (what the client's screen reads), "p" (the player's values
-// by Swordman field name) and "st" (the server's clock). Each command is a method of GameServer
-// of the same name, taking the player and the request's "d"; the areas sit in files of their own.
+// by Swordman field name, always with MailCount, the mails not yet claimed) and "st" (the server's
+// clock). Each command is a method of GameServer of the same name, taking the player and the
+// request's "d"; the areas sit in files of their own.
 // Start: mono stubs/Server/bin/Server.exe [--port N] [--data DIR] [--resource-version N] [--game-version N] [--hotfix-port N]
 using System;
 using System.Collections.Generic;
@@ -132,6 +133,7 @@ public partial class GameServer
 				try { reply = (JsonData)m.Invoke(this, new object[] { player, d }); }
 				catch (TargetInvocationException e) { code = 500; reply = Reply(e.InnerException.Message); Console.WriteLine(e.InnerException); }
 			}
+			if (player != null && Has(reply, "p")) reply["p"]["MailCount"] = Mailbox(player).Count;
 		}
 		reply["st"] = (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
 		Console.WriteLine("<< " + line + "\n>> " + command + " " + sn + " " + code + " " + reply.ToJson());

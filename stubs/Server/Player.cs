@@ -55,6 +55,8 @@ public class Player
 	public Dictionary<string, int> Items = new Dictionary<string, int> { { "31205", 20 }, { "31108", 20 }, { "30101", 5 }, { "30301", 1 }, { "31301", 3 }, { "31307", 2 }, { "31101", 6 }, { "31102", 6 }, { "31103", 6 } };
 	public ExtPowerInfo ExtPower = new ExtPowerInfo();
 	public SkillInfo Skills = new SkillInfo();
+	/// <summary>The skills bought in the shop, learnt whatever the level.</summary>
+	public List<int> BoughtSkills = new List<int>();
 	public PetInfo Pets = new PetInfo();
 	public int[] Jinmai = new int[9];
 	public int[] Roads = new int[8];

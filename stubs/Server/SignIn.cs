@@ -76,7 +76,7 @@ public partial class GameServer
 
 	JsonData GetEquipmentInfo(Player player, JsonData d)
 	{
-		return Reply("0", player, "Equips", "Pets", "Skills", "ExtPower", "Jinmai");
+		return Reply("0", player, "Equips", "Pets", "Skills", "BoughtSkills", "ExtPower", "Jinmai");
 	}
 
 	/// <summary>Creates the character: its name and school (1 to 3).</summary>
