@@ -62,29 +62,24 @@ public class Alchemy : MonoBehaviour {
 	// select material level
 	private void selectLv(string name) {
 		
-		// All buttons are whitened before the level check, so a rejected tier leaves none
-		// highlighted while _lastLv keeps its old value.
+		// A tier is checked against the alchemy level, as doAlchemy does, before any button is
+		// whitened, so a rejected tier leaves the last one highlighted with its materials.
+		int tier = name == "Lv3" ? 3 : name == "Lv2" ? 2 : 1;
+		if (StringUtils.IsLessThenIntValue (Swordman.Instance.AlchemyLv, _lvLimit [tier])) {
+			TelsavanToast.MakeToast("需要炼丹等级达到" + _lvLimit [tier] + "级", this.gameObject);
+			return;
+		}
 		_lvButton1.defaultColor = Color.white;
 		_lvButton2.defaultColor = Color.white;
 		_lvButton3.defaultColor = Color.white;
 
 		switch(name) {
 		case "Lv2":
-			// This gate uses Swordman.GetLevel, while doAlchemy checks AlchemyLv against _lvLimit,
-			// so both checks must pass to brew a higher tier.
-			if(Swordman.Instance.GetLevel() < 10) {
-				TelsavanToast.MakeToast("需要炼丹等级达到10级", this.gameObject);
-				return;
-			}
 			_lastLv = 2;
 			_lvButton2.defaultColor = _orange;
 			_icon.sprite2D = SpriteUtil.GetSprite("swordman/alchemy2");
 			break;
 		case "Lv3":
-			if(Swordman.Instance.GetLevel() < 20) {
-				TelsavanToast.MakeToast("需要炼丹等级达到20级", this.gameObject);
-				return;
-			}
 			_lastLv = 3;
 			_lvButton3.defaultColor = _orange;
 			_icon.sprite2D = SpriteUtil.GetSprite("swordman/alchemy3");

@@ -156,13 +156,12 @@ public class Equipment : MonoBehaviour
 
 				 
 
-				    // Each pass overwrites hasBetter, so only the last matching owned gear decides
-				    // the marker, not the best one. The test level > Limit is strict, so gear
-				    // whose limit equals the level does not count.
+				    // Any owned gear of the slot that the player may wear (a limit up to the level, as
+				    // the gear list allows) and that is stronger than the worn one marks the slot.
 				    for(int j=0;j<equiped.Count;j++){
 					    Gear gear =  equiped[j];
-					    if(gearObj.Postion == gear.Postion && level >gear.Limit){
-						    hasBetter = gearObj.GetGearPower() < gear.GetGearPower();
+					    if(gearObj.Postion == gear.Postion && level >=gear.Limit){
+						    hasBetter |= gearObj.GetGearPower() < gear.GetGearPower();
 
 					    }
 				    }
@@ -207,9 +206,7 @@ public class Equipment : MonoBehaviour
         switch (oName)
         {
             case "Warehouse":
-                // The warehouse gets no close callback, so the slots are not redrawn when it
-                // closes.
-                GearRepo.CallGearRepo(gameObject);
+                GearRepo.CallGearRepo(gameObject).SetOnClose(Load);
                 break;
             case "JewelleryBox":
                 JewelleryBox ab = JewelleryBox.CallJewelleryBox(gameObject);

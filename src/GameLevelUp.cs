@@ -93,14 +93,22 @@ public class GameLevelUp : MonoBehaviour {
 		transform.Find ("Info/def/from").GetComponent<UILabel> ().text = cfrom.Def;
 		transform.Find ("Info/def/to").GetComponent<UILabel> ().text = cto.Def;
 
-		// Only a skill learned exactly at level to is shown. When several levels are gained at
-		// once, skills from the levels in between are not listed.
-		Skill skill = SkillDao.GetSkillByLvAndSchool (to, school);
+		// Every skill learned at a level passed, from + 1 up to to, is named; the icon is the
+		// last one's.
+		Skill skill = null;
+		string names = "";
+		for (int lv = from + 1; lv <= to; lv++) {
+			Skill learned = SkillDao.GetSkillByLvAndSchool (lv, school);
+			if (learned != null) {
+				skill = learned;
+				names += (names.Length > 0 ? "、" : "") + learned.name;
+			}
+		}
 		if (skill == null) {
 			transform.Find ("Info/Skills").gameObject.SetActive(false);
 		} else {
 			transform.Find ("Info/Skills/Skill_Icon").GetComponent<UI2DSprite> ().nextSprite = SpriteUtil.GetSprite ("skill_icon/" + skill.icon);
-			transform.Find ("Info/Skills/Skill_Icon/Label").GetComponent<UILabel> ().text = "习得新技能"+skill.name;
+			transform.Find ("Info/Skills/Skill_Icon/Label").GetComponent<UILabel> ().text = "习得新技能"+names;
 		}
 	}
 

@@ -11,6 +11,11 @@ public class GearRepo : MonoBehaviour {
 		/// so a class value of 5 or more would overflow.
 		/// </summary>
 		private int[] shouldSell = new int[5];
+		private Callback _OnClose;
+
+		public void SetOnClose(Callback c){
+				this._OnClose = c;
+		}
 	
 		public static GearRepo CallGearRepo(GameObject parent){
 				GameObject itemObj = UILoader.load("Prefab/GearRepo",NGUITools.GetRoot(parent));
@@ -56,6 +61,9 @@ public class GearRepo : MonoBehaviour {
 		}
 	
 		public void Exit(){
+				if(null != _OnClose){
+						_OnClose.Invoke();
+				}
 				TweenScale tweenScale = gameObject.transform.Find("Repo").GetComponent<TweenScale>();
 				tweenScale.SetOnFinished(new EventDelegate.Callback(this.Close));
 				tweenScale.PlayReverse();

@@ -331,16 +331,16 @@ public class GoodsDao {
     }
 
     /// <summary>
-    /// Weighted pick over rates. The draw runs from 1 to sum(rates) + 1, and strict &lt; means
-    /// index i wins only on draws below rates[i]. For rates {10, 30}, the draw is 1 to 41 and index
-    /// 0 wins on 1 to 9. A draw that falls past every range returns 0.
+    /// Weighted pick over rates. The draw runs from 0 to sum(rates) - 1 and each index wins on as
+    /// many draws as its rate: for rates {10, 30}, index 0 wins on 0 to 9 and index 1 on 10 to 39.
+    /// Rates that are all 0 give 0.
     /// </summary>
     public static int getRandomId(int[] rates) {
-        int sum = 1;
+        int sum = 0;
         foreach (int rate in rates) {
             sum += rate;
         }
-        int rnd = new System.Random().Next(sum) + 1;
+        int rnd = new System.Random().Next(sum);
         for (int i = 0; i < rates.Length; i++) {
             if (rnd < rates[i]) {
                 return i;

@@ -75,11 +75,7 @@ public class JewelleryBox : MonoBehaviour {
 								}
 						}
 				}
-				// The empty label is only ever hidden, so a reload that finds nothing keeps
-				// whatever it showed before.
-				if(gears.Count >0) {
-					gameObject.transform.Find ("Empty").gameObject.SetActive (false);
-				}	
+				gameObject.transform.Find ("Empty").gameObject.SetActive (gears.Count == 0);
 				Transform view = gameObject.transform.Find ("Repo/Gears/View");
 				if (null != view) {
 						DestroyImmediate (view.gameObject);

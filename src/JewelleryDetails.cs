@@ -128,15 +128,14 @@ public class JewelleryDetails : MonoBehaviour{
 	
 	public void Combine(){
 		
-		// Make is disabled first and re-enabled by ProcessWaiting; on the early coin return below
-		// it stays disabled.
-		gameObject.transform.Find("Details/Action/Make").GetComponent<UIButton>().enabled = false;
 		// Cost is 1000 coins per gem level per merge, e.g. level 2 with combineVol 3 costs 6000.
 		int price = 1000 * _Gear.Gearlv * combineVol ;
 		if(price > Swordman.Instance.GetCoin()){
 			SwordmanTips.SimpleTip(gameObject,TextResource.Instance.Text("jewellery.combine.nocoin"));
 			return ;
 		}
+		// Make is disabled once the merge goes ahead and re-enabled by ProcessWaiting.
+		gameObject.transform.Find("Details/Action/Make").GetComponent<UIButton>().enabled = false;
 		
 		StartCoroutine("ProcessWaiting");
 		

@@ -128,22 +128,21 @@ public class TreasureSelect : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts down once a second and wraps to 59 minutes at the end of each hour instead of
-    /// stopping. The label is not zero-padded.
+    /// Counts down once a second as mm:ss, from 00:00 on to 59:59 for the next hour.
     /// </summary>
     private void updateTime()
     {
         if (second <= 0)
         {
-            second = 59;
+            second = 60;
             minute--;
         }
-        if (minute <= 0)
+        if (minute < 0)
         {
             minute = 59;
         }
         second--;
-        _treasure.Find("Time/TimeLeft").GetComponent<UILabel>().text = minute + ":" + second;
+        _treasure.Find("Time/TimeLeft").GetComponent<UILabel>().text = string.Format("{0:d2}:{1:d2}", minute, second);
     }
 
     /// <summary>

@@ -206,6 +206,9 @@ public class CommerceTests
 		lids = GoodsDao.updateSellingGoods(2);
 		Assert.Equal(new[] { 75, 75 }, lids.Take(2).Select(l => GoodsDao.getGoodsDiscount(l, 2)));
 		Assert.Contains(208, lids.Select(l => GoodsDao.getGoodsByLid(l).id));
+		// The weighted pick never falls past the rates nor to a goods of rate 0, and follows the rates.
+		Assert.Equal(1, GoodsDao.getRandomId(new[] { 0, 1 }));
+		Assert.InRange(Enumerable.Range(0, 4000).Count(n => GoodsDao.getRandomId(new[] { 1, 3 }) == 0), 800, 1200);
 	}
 
 	[Fact]

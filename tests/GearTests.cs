@@ -198,6 +198,7 @@ public class GearTests
 		Play.Have("Coin", "500");
 		Call(details, "Combine");
 		Assert.Equal("铜币不足，无法合成。", Tip());
+		Assert.True(Play.Find(details + "/Details/Action/Make").GetComponent<UIButton>().isEnabled);
 		Assert.Equal(5, Swordman.Instance.GetJewelleryVolume("30101"));
 		Assert.StartsWith("JewelleryCombine 1 0 {\"ret\":\"1\"", Play.Server.Handle("JewelleryCombine 1 {\"uid\":\"" + UserInfo.uid + "\",\"d\":{\"id\":30101,\"vol\":1}}"));
 		Play.Have("Coin", "10000");
@@ -207,6 +208,38 @@ public class GearTests
 		Call(details, "Combine");
 		Assert.Equal("9000 2 1", Swordman.Instance.Coin + " " + Swordman.Instance.GetJewelleryVolume("30101") + " " + Swordman.Instance.GetJewelleryVolume("30102"));
 		Assert.True(Play.Until(() => Play.Me().Coin == "9000" && Play.Me().Items["30101"] == 2 && Play.Me().Items["30102"] == 1));
+	}
+
+	[Fact]
+	public void TheMarkShowsForAnyBetterGearThePlayerMayWearIsRedrawnAfterTheWarehouseAndAnEmptiedBagSaysSo()
+	{
+		Equipment();
+		const string repo = "UI Root/GearRepo(Clone)", mark = Eq + "/flash/b1";
+		// The +1 sword of level 1 in the bag is better than the worn one.
+		Assert.True(Play.Find(mark).activeSelf);
+		Call(Eq, "Action", "eq/Warehouse");
+		Call(repo, "Action", "Repo/ActionBar/BatchSell");
+		Call(repo, "Action", "BatchSell/BattleConfig/Config/AutoSale_0");
+		Call(repo, "Action", "BatchSell/BattleConfig/Config/SellAll");
+		Assert.Equal("1/50", Play.Text(repo + "/Repo/ActionBar/Size/Cout"));
+		Call(repo, "Exit");
+		// Only the level-10 sword is left.
+		Assert.False(Play.Find(mark).activeSelf);
+
+		Play.Have("Exp", "28500");
+		Swordman.Instance.Gears.Add(Gear.RecoverFromCode("10101:9:0:0"));
+		foreach (string id in Swordman.Instance.Items.Keys.ToList()) Swordman.Instance.Items[id] = id == "31301" ? 1 : 0;
+		Call(Eq, "Action", "eq/PotionBox");
+		Assert.False(Play.Find("UI Root/Jewellerybox(Clone)/Empty").activeSelf);
+		Call(Box + "31301_Jewellery", "ShowDetails");
+		Call("UI Root/JewelleryDetails(Clone)", "Drink");
+		Assert.Equal(0, Swordman.Instance.GetJewelleryVolume("31301"));
+		Call("UI Root/JewelleryDetails(Clone)", "Exit");
+		Assert.True(Play.Find("UI Root/Jewellerybox(Clone)/Empty").activeSelf);
+		Assert.Equal("没有仙草", Play.Text("UI Root/Jewellerybox(Clone)/Empty"));
+		Call("UI Root/Jewellerybox(Clone)", "Exit");
+		// At level 10 the level-10 sword marks the slot, though a weaker sword follows it.
+		Assert.True(Play.Find(mark).activeSelf);
 	}
 
 	[Fact]

@@ -119,6 +119,10 @@ public class GrowthTests
 		Tap(t, "shangZhen");
 		Tap(t, "medicineUp");
 		Assert.True(Play.Until(() => (int)me.treasure["treasureId"] == 4 && (int)me.treasure["treasureExp"][3] == 200 && me.Items["31108"] == 15));
+		// One minute to the next hour's energy counts down as mm:ss to 00:00.
+		Swordman.Instance.treasure["useTime"] = Global.getServerTimestamp() - 3540;
+		Tap(t, "ChangeTreasure", "Treasure/TreasureSelector/TreasureList/Treasure4");
+		Assert.True(Play.Until(() => Play.Text(t + "/Treasure/Time/TimeLeft") == "00:55"));
 		me.Power = Swordman.Instance.Power = "100";
 		Play.Do("wait 2");
 		Tap(t, "powerUp");
@@ -179,7 +183,7 @@ public class GrowthTests
 	}
 
 	[Fact]
-	public void TheStoveShowsTheServersStateOnANewPhoneAndHigherTiersNeedTheLevels()
+	public void TheStoveShowsTheServersStateOnANewPhoneAndHigherTiersNeedTheAlchemyLevel()
 	{
 		Player me = Hub();
 		me.AlchemyEnd = Global.getServerTimestamp() + 600;
@@ -191,13 +195,17 @@ public class GrowthTests
 		me.AlchemyEnd = Global.getServerTimestamp() - 1;
 		Nav(11);
 		Assert.Equal("领取丹药", Play.Text(a + "/stove/Action/Enchance/Label"));
-		Tap(a, "setLv", "stove/Lv2");
-		Assert.True(Play.Shown("需要炼丹等级达到10级"));
+		// The tiers ask for the alchemy level, not the character's; a refused one keeps the last
+		// tier lit with its materials.
+		System.Func<string> chosen = () => string.Concat(Enumerable.Range(1, 3).Where(i => Play.Find(a + "/stove/Lv" + i).GetComponent<UIButton>().defaultColor != Color.white)) + " " + Play.Text(a + "/stove/Material/Item1/Name");
 		Swordman.Instance.Exp = "28500";
 		Tap(a, "setLv", "stove/Lv2");
-		me.AlchemyEnd = -1;
-		PlayerPrefs.SetInt("userinfo.alchemy.timestamp", -1);
-		Tap(a, "doAlchemy");
-		Assert.True(Play.Shown("您的炼丹等级不足！"));
+		Assert.True(Play.Shown("需要炼丹等级达到10级"));
+		Assert.Equal("1 紫苏", chosen());
+		Play.Have("AlchemyLv", "10");
+		Tap(a, "setLv", "stove/Lv2");
+		Tap(a, "setLv", "stove/Lv3");
+		Assert.True(Play.Shown("需要炼丹等级达到20级"));
+		Assert.Equal("2 当归", chosen());
 	}
 }

@@ -73,9 +73,11 @@ public class HubTests
 	{
 		Player me = Hub();
 		Play.Wait(6);
-		me.Exp = "500";
-		Assert.True(Play.Until(() => Play.Text("UI Root/GameLevelUp(Clone)/Info/lv_from/to") == "3", 130));
+		me.Exp = "40000";
+		Assert.True(Play.Until(() => Play.Text("UI Root/GameLevelUp(Clone)/Info/lv_from/to") == "11", 130));
 		Assert.StartsWith("恭喜！等级从", Play.Text("UI Root/GameLevelUp(Clone)/Info/lv_from"));
+		// The skills of levels 5 and 10, passed on the way, are named.
+		Assert.Equal("习得新技能护剑式、冥剑殇", Play.Text("UI Root/GameLevelUp(Clone)/Info/Skills/Skill_Icon/Label"));
 	}
 
 	[Fact]
