@@ -57,6 +57,8 @@ public class HubTests
 		Assert.EndsWith("k/980k", Play.Text("UI Root/ui/DashBoard/frame/expProcess/Label"));
 		Assert.True(Play.Until(() => Play.Text("UI Root/GameLevelUp(Clone)/Info/lv_from/to") == "99"));
 		Assert.StartsWith("恭喜！等级从", Play.Text("UI Root/GameLevelUp(Clone)/Info/lv_from"));
+		// The skills of the levels passed on the way, from level 5 and 10 on, are named.
+		Assert.StartsWith("习得新技能护剑式、冥剑殇", Play.Text("UI Root/GameLevelUp(Clone)/Info/Skills/Skill_Icon/Label"));
 	}
 
 	[Fact]
