@@ -207,5 +207,15 @@ public class GrowthTests
 		Tap(a, "setLv", "stove/Lv3");
 		Assert.True(Play.Shown("需要炼丹等级达到20级"));
 		Assert.Equal("2 当归", chosen());
+		// The server, too, lets a level-1 character brew tier 2 on the alchemy level alone.
+		Swordman.Instance.Items["31104"] = me.Items["31104"] = 3;
+		me.AlchemyEnd = -1;
+		PlayerPrefs.SetInt("userinfo.alchemy.timestamp", -1);
+		Tap(a, "close");
+		Nav(11);
+		Tap(a, "setLv", "stove/Lv2");
+		Tap(a, "doAlchemy");
+		Confirm(a);
+		Assert.True(Play.Until(() => me.AlchemyEnd > 0 && me.Items["31104"] == 0 && Synced(me)));
 	}
 }

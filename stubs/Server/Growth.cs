@@ -16,7 +16,7 @@ public partial class GameServer
 	/// <summary>VIP levels by the points topped up, as the client counts them.</summary>
 	static readonly int[] VipLevelPoints = { 0, 10, 100, 500, 1000, 2000, 5000, 10000, 20000, 50000, 100000 };
 
-	/// <summary>The stove's tiers 1 to 3: the level needed, the coins, cash, power, seconds and exp.</summary>
+	/// <summary>The stove's tiers 1 to 3: the alchemy level needed, the coins, cash, power, seconds and exp.</summary>
 	static readonly int[] AlchemyLvLimit = { 0, 0, 10, 20 };
 	static readonly int[] AlchemyCoin = { 0, 2000, 5000, 10000 };
 	static readonly int[] AlchemyCash = { 0, 100, 200, 400 };
@@ -229,12 +229,12 @@ public partial class GameServer
 		return JsonMapper.ToObject(row.Substring(row.IndexOf('{'), row.LastIndexOf('}') - row.IndexOf('{') + 1));
 	}
 
-	/// <summary>Takes what a brew of the tier costs (and its cash for a cash brew) and gives its exp; false when the player lacks any of it or the level.</summary>
+	/// <summary>Takes what a brew of the tier costs (and its cash for a cash brew) and gives its exp; false when the player lacks any of it or the alchemy level.</summary>
 	bool AlchemyPay(Player player, int type, bool cash)
 	{
 		if (type < 1 || type > 3) return false;
 		JsonData materials = AlchemyRecipes()[type.ToString()]["material"];
-		if (player.Get("Lv") < AlchemyLvLimit[type] || player.Get("AlchemyLv") < AlchemyLvLimit[type]
+		if (player.Get("AlchemyLv") < AlchemyLvLimit[type]
 			|| player.Get("Coin") < AlchemyCoin[type] || player.Get("Power") < AlchemyPower[type] || cash && player.Get("Cash") < AlchemyCash[type]
 			|| materials.Cast<JsonData>().Any(m => ItemCount(player, m[0].ToString()) < (int)m[1]))
 			return false;
