@@ -111,10 +111,12 @@ public class GearTests
 	}
 
 	[Fact]
-	public void TheWarehouseCountsSellsTheWhiteGearAndBuysFiveSlotsForFiftyCashOnly()
+	public void TheWarehouseCountsSellsTheWhiteGearBuysFiveSlotsForFiftyCashOnlyAndRedrawsTheMarksOnClose()
 	{
 		Equipment();
-		const string repo = "UI Root/GearRepo(Clone)";
+		const string repo = "UI Root/GearRepo(Clone)", mark = Eq + "/flash/b1";
+		// The +1 sword of level 1 in the bag is better than the worn one.
+		Assert.True(Play.Find(mark).activeSelf);
 		Call(Eq, "Action", "eq/Warehouse");
 		Assert.Equal(Swordman.Instance.Gears.Count + "/50", Play.Text(repo + "/Repo/ActionBar/Size/Cout"));
 		int value = Swordman.Instance.Gears.Where(g => g.GearClass == GameUtils.GearClass.Bai).Sum(g => g.Value());
@@ -132,6 +134,9 @@ public class GearTests
 		Call(repo, "Action", "Repo/ActionBar/Size");
 		Assert.Equal("购买5仓库位置需要50元宝，您的元宝不足，是否前往充值？", Tip());
 		Assert.Equal(55, Play.Me().MaxGearCount);
+		// Closing the warehouse redraws the marks: only the level-10 sword is left.
+		Call(repo, "Exit");
+		Assert.False(Play.Find(mark).activeSelf);
 	}
 
 	/// <summary>Server dice that always roll one number.</summary>
@@ -208,21 +213,12 @@ public class GearTests
 	}
 
 	[Fact]
-	public void TheMarkShowsForAnyBetterGearThePlayerMayWearIsRedrawnAfterTheWarehouseAndAnEmptiedBagSaysSo()
+	public void TheMarkShowsForAnyBetterGearThePlayerMayWearAndAnEmptiedBagSaysSo()
 	{
 		Equipment();
-		const string repo = "UI Root/GearRepo(Clone)", mark = Eq + "/flash/b1";
-		// The +1 sword of level 1 in the bag is better than the worn one.
-		Assert.True(Play.Find(mark).activeSelf);
-		Call(Eq, "Action", "eq/Warehouse");
-		Call(repo, "Action", "Repo/ActionBar/BatchSell");
-		Call(repo, "Action", "BatchSell/BattleConfig/Config/AutoSale_0");
-		Call(repo, "Action", "BatchSell/BattleConfig/Config/SellAll");
-		Assert.Equal("1/50", Play.Text(repo + "/Repo/ActionBar/Size/Cout"));
-		Call(repo, "Exit");
-		// Only the level-10 sword is left.
-		Assert.False(Play.Find(mark).activeSelf);
-
+		const string mark = Eq + "/flash/b1";
+		// Only the level-10 sword is left of the white gear, and a weaker sword follows it.
+		Swordman.Instance.Gears.RemoveAll(g => g.GearClass == GameUtils.GearClass.Bai);
 		Play.Have("Exp", "28500");
 		Swordman.Instance.Gears.Add(Gear.RecoverFromCode("10101:9:0:0"));
 		foreach (string id in Swordman.Instance.Items.Keys.ToList()) Swordman.Instance.Items[id] = id == "31301" ? 1 : 0;
