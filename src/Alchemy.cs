@@ -517,7 +517,8 @@ public class Alchemy : MonoBehaviour {
 		int lvExp = getLvExp (_lv);
 		// Fraction of the way through the current level: 450 exp at level 3 gives
 		// (450-630)/(1360-630). A negative value means the stored exp is below the level's start.
-		_expProgressBar.value = (int.Parse (Swordman.Instance.AlchemyExp) - lvExp) * 1f / 
+		// The last level has no next one, so its bar is full.
+		_expProgressBar.value = getNextLvExp (_lv) == lvExp ? 1f : (int.Parse (Swordman.Instance.AlchemyExp) - lvExp) * 1f / 
 			(getNextLvExp (_lv) - lvExp);
 	}
 	
@@ -582,8 +583,8 @@ public class Alchemy : MonoBehaviour {
 	 */
 	public static int getNextLvExp(int lv) {
 		lv++;
-		// At the top level the next threshold is the same as the current one, which makes the
-		// divisor in updateExp zero.
+		// At the top level the next threshold is the same as the current one, and updateExp shows
+		// the bar full.
 		if(lv >= _lvExp.Length) {
 			lv = _lvExp.Length - 1;
 		}

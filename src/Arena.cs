@@ -69,10 +69,12 @@ public class Arena : MonoBehaviour {
 		// Refresh ignores its arguments and reads the opponent list cached on Swordman.
 		System.Collections.Generic.List<PvpState> pts = Swordman.Instance.PvpEnemys;
 		System.Collections.Generic.HashSet<int> intset = new System.Collections.Generic.HashSet<int> ();
-		// Fewer than three cached opponents cannot fill three distinct slots, so the state is
-		// requested again. This repeats through callbacks until the list has three.
+		// Fewer than three cached opponents cannot fill three distinct slots, so a tap (info null)
+		// asks for the state again; a reply that leaves fewer than three, or fails, ends here.
 		if (pts.Count < 3) {
-			GetPvpInfo ();
+			if (null == info && null == err) {
+				GetPvpInfo ();
+			}
 			return;
 		} else {
 			// refresh sever stored enemys
@@ -133,7 +135,7 @@ public class Arena : MonoBehaviour {
 			TryBuyPvpCoin ();
 				break;
 			case "refresh":
-			Refresh (string.Empty, null);
+			Refresh (null, null);
 				break;
 			case "rank":
 			ShowPvpRank ();

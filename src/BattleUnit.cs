@@ -24,6 +24,7 @@ public class BattleUnit : MonoBehaviour
     private string hit;
     private string pvp;
     private Vector3 orgPostion;
+    private bool buzzing = false;
     private string hp;
     private string maxHp;
     private string atk;
@@ -108,7 +109,8 @@ public class BattleUnit : MonoBehaviour
         attTurn++;
         CheckBuffer();
 
-        if (CheckDot())
+        // A stunned unit, or one that its bleed has just killed, makes no attack.
+        if (CheckDot() || state == UnitState.Dead)
         {
             return null;
         }
@@ -274,6 +276,7 @@ public class BattleUnit : MonoBehaviour
             if (type == Dot.DotType.Normal)
             {
                 ShowDamage(d.Damage);
+                Refresh();
                 this.SendMessageUpwards("AddBattleLog", BattleLogUtils.MakeDotDamageBattleLog(LogName, d.SkillName, d.Damage.ToString()), SendMessageOptions.DontRequireReceiver);
             }
 
@@ -316,6 +319,8 @@ public class BattleUnit : MonoBehaviour
         buf.BuffFeature = buffer.BuffFeature;
         buf.Round = buffer.Round;
 
+        // A buff cast again while it lasts replaces the old one, whose stats go first.
+        UnImplicitBuffer(skillID);
         ImplicitBuffer(buf);
 
         this.Buffers[skillID] = buf;
@@ -601,6 +606,13 @@ public class BattleUnit : MonoBehaviour
     /// </summary>
     private IEnumerator Buzz()
     {
+        // One shake at a time: the hits of one attack start several in the same frame, and a
+        // later one would take the shaken position for the unit's own.
+        if (buzzing)
+        {
+            yield break;
+        }
+        buzzing = true;
         orgPostion = this.gameObject.transform.localPosition;
         for (int i = 0; i < 4; ++i)
         {
@@ -615,6 +627,7 @@ public class BattleUnit : MonoBehaviour
             yield return new WaitForSeconds(0.06f);
         }
         this.gameObject.transform.localPosition = orgPostion;
+        buzzing = false;
     }
 
     /// <summary>
@@ -756,12 +769,13 @@ public class BattleUnit : MonoBehaviour
 
         int h = StringUtils.GetIntValue(Hp);
         int m = StringUtils.GetIntValue(MaxHp);
-        float val = 1f * h / m - hpProcess.value;
-        val /= 20f;
+        float val = 1f * h / m;
 
+        // Each step moves the bar a share of what is left to the value, so two runs at once (a
+        // heal's Refresh and the hit's) end on it instead of adding the change twice.
         for (int i = 0; i < 20; ++i)
         {
-            hpProcess.value += val;
+            hpProcess.value += (val - hpProcess.value) / (20 - i);
             yield return new WaitForSeconds(0.02f);
         }
     }

@@ -70,8 +70,8 @@ public class JewelleryDetails : MonoBehaviour{
 		
 		int count = Swordman.Instance.GetJewelleryVolume(_Gear.GearID.ToString());
 		
-		// Only a negative volume is refused; a count of zero still goes on to drink.
-		if(count < 0) {
+		// A potion is drunk only while at least one is owned.
+		if(count < 1) {
 			SwordmanTips.SimpleTip(gameObject,TextResource.Instance.Text("Common.NoEnoughResource"));
 			return ;
 		} 
@@ -152,12 +152,12 @@ public class JewelleryDetails : MonoBehaviour{
 		Gear resultGear = GearDao.GetGearTemplateByID(postion).ToGear();
 		
 		Setup();
-		CombineCheck();
 		
 		TelsavanToast.MakeToast(TextResource.Instance.FormatedText("jewellery.combine.compelted",combineVol.ToString(),resultGear.GearName),gameObject);
-		// Reset after the toast so the finished count is shown before the next merge starts again
-		// at 1.
+		// Reset after the toast so the finished count is shown, and before CombineCheck so the
+		// count and price drawn are those of the next merge, which starts again at 1.
 		combineVol = 1 ;
+		CombineCheck();
 	} 
 	
 	/// <summary>

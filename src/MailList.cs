@@ -330,6 +330,15 @@ public class MailList : MonoBehaviour
                 TelsavanSocket.SendMessageSilently(UserCommand.ReciveMail(attachmentId, reward));
             }
         }
+        // Unclaimed mail without a gift id is claimed as receive claims it, before
+        // receiveAllFinish marks every mail claimed.
+        foreach (Mail mail in MailDao.getList().Values)
+        {
+            if (mail.status != 2 && mail.gift == string.Empty && !mail.attachment.Equals(string.Empty))
+            {
+                TelsavanSocket.SendMessageSilently(UserCommand.ReciveMail(mail.gift, cashInGift(JsonMapper.ToObject(mail.attachment)["co"]["item"])));
+            }
+        }
         receiveAllFinish();
     }
 

@@ -308,7 +308,7 @@ public class MeridiansUpgrade : MonoBehaviour
 		
 		zhou.transform.Find("name").GetComponent<UILabel>().text = preCirculation.name;
 		zhou.transform.Find("lv").GetComponent<UILabel>().text = "lv" + circulation;
-		zhou.transform.Find("preLi").GetComponent<UILabel>().text = "气血:+" + preCirculation.strength;
+		zhou.transform.Find("preLi").GetComponent<UILabel>().text = "力道:+" + preCirculation.strength;
 		zhou.transform.Find("preShen").GetComponent<UILabel>().text = "身法:+" + preCirculation.speed;
 		zhou.transform.Find("preFang").GetComponent<UILabel>().text = "防御:+" + preCirculation.def;
 		zhou.transform.Find("preWu").GetComponent<UILabel>().text = "武学:+" + preCirculation.skill;
@@ -323,7 +323,7 @@ public class MeridiansUpgrade : MonoBehaviour
 		UILabel condition = zhou.transform.Find("condition").GetComponent<UILabel>();
 		//高级的周天是否存在
 		if (nextCirculation != null) {		
-			zhou.transform.Find("nextLi").GetComponent<UILabel>().text = "气血:+" + nextCirculation.strength;
+			zhou.transform.Find("nextLi").GetComponent<UILabel>().text = "力道:+" + nextCirculation.strength;
 			zhou.transform.Find("nextShen").GetComponent<UILabel>().text = "身法:+" + nextCirculation.speed;
 			zhou.transform.Find("nextFang").GetComponent<UILabel>().text = "防御:+" + nextCirculation.def;
 			zhou.transform.Find("nextWu").GetComponent<UILabel>().text = "武学:+" + nextCirculation.skill;
@@ -377,6 +377,8 @@ public class MeridiansUpgrade : MonoBehaviour
 			zhou.transform.Find("nextJin").GetComponent<UILabel>().text = string.Empty;
 
 			upgradeButton.spriteName = "button_red";
+			upgrade.normalSprite = "button_red";
+			upgrade.hoverSprite = "button_red";
 			power.text = string.Empty;
 			coin.text = string.Empty;
 			box.text = string.Empty;

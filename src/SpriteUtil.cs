@@ -153,6 +153,10 @@ public class SpriteUtil
 	 public static Texture getPartTexture(string uri, int width, int height, int spriteWidth, int spriteHeight, int x, int y) 
    { 
 	   Texture2D img = getTexture (uri, width, height);
+	   // As in getPartSprite, a uri that finds no texture gives null.
+	   if(img == null) {
+		   return null;
+	   }
 	   Texture2D tex = new Texture2D(spriteWidth, spriteHeight); 
 		Color[] colors = img.GetPixels (x-spriteWidth/2, y-spriteHeight/2,spriteWidth, spriteHeight); 
 		tex.SetPixels (0, 0, spriteWidth, spriteHeight, colors); 

@@ -313,7 +313,7 @@ public class Swordman
 			AddGear(c, Equips[pos]);
 		}
 		// An acupoint at level n gives row id*100+n-1: 督脉 atk, 任脉 skill, 冲脉 def, 带脉 stamina,
-		// 阴维 hp, 阳维 speed, 阴跷 min and 阳跷 max damage; a circulation's strength is hp.
+		// 阴维 hp, 阳维 speed, 阴跷 min and 阳跷 max damage; strength is atk.
 		for (int i = 0; i < 8; i++) {
 			Meridians m = Jinmai[i] > 0 ? MeridiansDao.getMeridians((i + 1) * 100 + Jinmai[i] - 1) : null;
 			if (m != null) {
@@ -322,7 +322,7 @@ public class Swordman
 		}
 		Meridians circle = Jinmai[8] > 0 ? MeridiansDao.getCirculation(Jinmai[8]) : null;
 		if (circle != null) {
-			c.Add(circle.strength, 0, circle.def, circle.speed, circle.skill, circle.stamina, 0, 0);
+			c.Add(0, circle.strength, circle.def, circle.speed, circle.skill, circle.stamina, 0, 0);
 		}
 		c.Add(StringUtils.GetIntValue(ExtPower.ExtHp), StringUtils.GetIntValue(ExtPower.ExtAtk), StringUtils.GetIntValue(ExtPower.ExtDef),
 			StringUtils.GetIntValue(ExtPower.ExtSpeed), StringUtils.GetIntValue(ExtPower.ExtSkill), StringUtils.GetIntValue(ExtPower.ExtStamina),

@@ -9,9 +9,11 @@ public class TelsavanToast : MonoBehaviour {
     }
 
     private void Start() {
-        // The toast starts fading one second after it appears unless ChangeFadeOff replaces the
-        // timer.
-        Invoke("FadeOff", 1f);
+        // The toast starts fading one second after it appears, unless ChangeFadeOff has already
+        // set its own timer.
+        if (!IsInvoking("FadeOff")) {
+            Invoke("FadeOff", 1f);
+        }
     }
 
     // Update is called once per frame

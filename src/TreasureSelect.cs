@@ -122,6 +122,7 @@ public class TreasureSelect : MonoBehaviour
             InvokeRepeating("updateTime", 0.1f, 1f);
         }else
         {  
+            CancelInvoke("updateTime");
             _treasure.Find("Time/TimeLeft").GetComponent<UILabel>().text = "已达上限";
         }
         _treasure.Find("Time").gameObject.SetActive(true);

@@ -129,8 +129,8 @@ public class TweenUtil : MonoBehaviour
             tp1.from = Vector3.zero;
             tp1.to = new Vector3(-screenWidth, 0, 0);
             tp1.duration = duration;
-            // The new slide-out also waits one duration before moving.
-            tp1.delay = duration;
+            // The new slide-out moves at once, as in TweenRightInAndOut.
+            tp1.delay = 0f;
             tp1.tweenGroup = 12;
             tp1.PlayForward();
         }

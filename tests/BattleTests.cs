@@ -115,6 +115,15 @@ public class BattleTests
 		u.TakeAttack(crit);
 		Assert.InRange(hp - Hp(u), 80, 120);
 		Assert.Contains("暴击", panel.Log[panel.Log.Count - 1]);
+
+		// The three hits of one attack shake the unit, which then stands where it stood.
+		u = Unit("Shaken", 10);
+		Vector3 at = u.transform.localPosition;
+		Attack three = Hit(1000, 1);
+		three.Count = 3;
+		u.TakeAttack(three);
+		Play.Wait(1);
+		Assert.Equal(at, u.transform.localPosition);
 	}
 
 	[Fact]
@@ -145,6 +154,20 @@ public class BattleTests
 		u.TakeAttack(stun);
 		Assert.Null(u.MakeAttack());
 		Assert.NotNull(u.MakeAttack());
+
+		// A bleed that kills at the start of the turn leaves no attack.
+		u.Hp = "10";
+		bleed.Dot = Dot.MakeDot(Dot.DotType.Normal, 30, 2, "毒");
+		u.TakeAttack(bleed);
+		Assert.Null(u.MakeAttack());
+
+		// A buff cast again while it lasts replaces itself, and goes with its last round.
+		SkillDao.CacheUp(new Skill { id = 903, name = "再怒", type = Attack.AttackType.SelfMagic, buff = new Buffer { ExtAtk = 100, Round = 3 } });
+		u = Unit("Again", 10, 903, 903);
+		for (int turn = 0; turn < 4; turn++) u.MakeAttack();
+		Assert.Equal(atk, u.ExtAtk);
+		for (int turn = 0; turn < 3; turn++) u.MakeAttack();
+		Assert.Equal(0, u.ExtAtk);
 	}
 
 	[Fact]

@@ -113,6 +113,13 @@ public class CommerceTests
 		Play.Do("call \"" + arena + "/Shop\" showGoodsDetail \"" + bg + "\"", "call \"" + arena + "/Shop\" buyGoods");
 		Assert.True(Play.Until(() => Play.Me().Get("Godpoint") == 1000 - price, 2));
 		Assert.Equal("仙缘点:" + (1000 - price), Play.Text(arena + "/Shop/shop/money"));
+
+		// A reply with fewer than three rivals draws none and is not asked for again and again.
+		object state = ((System.Collections.IDictionary)typeof(GameServer).GetField("arenas", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Play.Server))[Play.Me()];
+		((List<LitJson.JsonData>)state.GetType().GetField("Rivals").GetValue(state)).RemoveRange(2, 3);
+		Play.Do("call \"" + arena + "\" Exit", "wait 1", "call \"UI Root\" Navigator \"UI Root/Main/Left/Nav4\"", "wait 2");
+		Assert.Empty(Play.Find(arena).GetComponentsInChildren<TelsavanSocket>(true));
+		Assert.Equal(2, Swordman.Instance.PvpEnemys.Count);
 	}
 
 	/// <summary>The first shown goods paid with the token (1 coin, 2 cash, 3 godpoint).</summary>
@@ -249,14 +256,18 @@ public class CommerceTests
 		Assert.Equal(potions + 60, Swordman.Instance.GetJewelleryVolume("31307"));
 		Assert.Equal(potions + 60, Play.Me().Items["31307"]);
 
+		// A mail that came without a gift id is claimed too.
+		MailDao.add(LitJson.JsonMapper.ToObject("{\"f\":\"系统\",\"t\":\"补偿\",\"a\":\"206\",\"c\":\"\",\"i\":" + Global.getTimestamp() + ",\"g\":{\"co\":{\"item\":[[206,7]]}}}"));
+		int bossCoin = StringUtils.GetIntValue(Swordman.Instance.BossCoin);
 		Play.Do("call \"" + box + "\" close", "call \"" + box + "\" receiveAll", "wait 0.5");
+		Assert.Equal((bossCoin + 7).ToString(), Swordman.Instance.BossCoin);
 		Assert.Equal(gears + 1, Play.Me().Gears.Count);
 		string credited = (int.Parse(cash) + 50) + " " + (int.Parse(godpoint) + 300) + " 1";
 		Assert.Equal(credited, Swordman.Instance.Cash + " " + Swordman.Instance.Godpoint + " " + Swordman.Instance.Pets.petList[2]);
 		Assert.Equal(credited, Play.Me().Cash + " " + Play.Me().Godpoint + " " + Play.Me().Pets.petList[2]);
 
 		Play.Do("call \"" + grid + "/" + gift + "\" onClick", "call \"" + box + "\" deleteMail", "wait 0.1");
-		Assert.Equal(3, MailDao.getMailCount());
+		Assert.Equal(4, MailDao.getMailCount());
 		Assert.Null(Play.Find(grid + "/" + gift));
 	}
 }

@@ -191,6 +191,11 @@ public class GearTests
 		Call(details, "Drink");
 		Confirm("服用了力道丹。");
 		Assert.True(Play.Until(() => Play.Me().ExtPower.ExtAtk == "5" && Play.Me().Items["31301"] == 2 && Swordman.Instance.ExtPower.ExtAtk == "5"));
+		// A potion the bag no longer holds is refused.
+		Swordman.Instance.Items["31301"] = 0;
+		Call(details, "Drink");
+		Confirm("资源不足。");
+		Assert.Equal("5 0", Swordman.Instance.ExtPower.ExtAtk + " " + Swordman.Instance.GetJewelleryVolume("31301"));
 		Call(details, "Exit");
 		Call("UI Root/Jewellerybox(Clone)", "Exit");
 		Play.Wait(1);

@@ -41,6 +41,9 @@ public class HubTests
 		Swordman.Instance.Pets.petList[0] = 0;
 		foreach (int n in new[] { 4, 6, 7 }) Call("UI Root", "Navigator", "UI Root/Main/Left/Nav" + n);
 		Assert.True(Play.Shown("10级以后开放") && Play.Shown("5级以后开放") && Play.Shown(TextResource.Instance.Text("pet.cannt.use")));
+		// The pet's toast stays its two seconds before it fades, where the others fade after one.
+		Play.Wait(1.5f);
+		Assert.True(Play.Shown(TextResource.Instance.Text("pet.cannt.use")));
 
 		// After a network error the hub signs in again, silently.
 		string token = me.Token;
