@@ -10,6 +10,8 @@ using LitJson;
 /// </summary>
 public class GoodsDao {
     private static Dictionary<int, Goods> cache = new Dictionary<int, Goods>();
+    // One generator for every roll: a new time-seeded one each draw repeats its draws within a tick.
+    private static System.Random random = new System.Random();
     public static void AddEncodedRecord(Goods g) {
 
         DBHelper dbHelper = DBManager.getDBHelper();
@@ -107,15 +109,16 @@ public class GoodsDao {
 		if (store == 1) {
 			dbHelper.Excute(sql);
 			//选择6件商品(经济商店)
-			for (int i = 0; i < 6; i++) {
-				// Picks uniformly and retries on a repeat, an already valid skill or the mount
-				// buff, so the loop only ends once six distinct acceptable goods exist; with fewer
-				// than six, it never ends.
-				int index = new System.Random().Next(gs.Count);
+			for (int i = 0; i < 6 && gs.Count > 0; i++) {
+				// Picks uniformly; a repeat, an already valid skill or the mount buff leaves the
+				// pool and the slot is drawn again, so with fewer than six acceptable goods the
+				// roll ends with those.
+				int index = random.Next(gs.Count);
 				Goods goods = gs[index];
 				int rid = goods.id;
 				if (rlids.Contains(rid) || vaildSkillIds.Contains(rid) || (rid == 999 && containsMountBuff))
 				{//已经卖过，重选
+					gs.RemoveAt(index);
 					i--;
 					continue;
 				}
@@ -137,7 +140,7 @@ public class GoodsDao {
 			// 15 = 75.
 			int fantacyShopBoughtCount = getBuyedCount(store);
 			int discount = 90 - fantacyShopBoughtCount * 5;
-			int monsterForGPIndex = new System.Random().Next(6);
+			int monsterForGPIndex = random.Next(6);
 			Goods guildPointGoods = null;
 			// Six purchases bring in goods 209, three to five bring in 208; it replaces the pick
 			// at one random slot from 0 to 5.
@@ -155,7 +158,7 @@ public class GoodsDao {
 			for (int i = 0; i < gs.Count; i++) {
 				rates[i] = gs[i].proportion;
 			}
-			for (int i = 0; i < 6; i++) {
+			for (int i = 0; i < 6 && Array.Exists(rates, r => r > 0); i++) {
 				int discountToSet = 100;
 				int index = getRandomId(rates);
 				Goods goods = gs[index];
@@ -166,6 +169,13 @@ public class GoodsDao {
 				}
 				if (rlids.Contains(rid) || vaildSkillIds.Contains(rid) || (rid == 998 && containsPetBuff))
 				{//已经卖过，重选
+					// A rejected pick is not drawn again, and a rejected forced goods gives its slot
+					// back to the draw, so the roll ends with fewer than six acceptable goods.
+					if (goods == guildPointGoods) {
+						guildPointGoods = null;
+					} else {
+						rates[index] = 0;
+					}
 					i--;
 					continue;
 				}
@@ -186,9 +196,8 @@ public class GoodsDao {
 			}
 		}
         dbHelper.Finish();
-        // Calls back into getSellingGoods; if no insert lands, the two methods keep calling each
-        // other.
-        return getSellingGoods(store);//重新拉取一遍，保证一致
+        // Calls back into getSellingGoods, unless no insert landed, for which it would roll again.
+        return lids.Count == 0 ? lids : getSellingGoods(store);//重新拉取一遍，保证一致
     }
 
 
@@ -340,7 +349,7 @@ public class GoodsDao {
         foreach (int rate in rates) {
             sum += rate;
         }
-        int rnd = new System.Random().Next(sum);
+        int rnd = random.Next(sum);
         for (int i = 0; i < rates.Length; i++) {
             if (rnd < rates[i]) {
                 return i;

@@ -30,11 +30,14 @@ public class MailDao
     {
         DBHelper dbHelper = DBManager.getDBHelper();
         var reader = dbHelper.ExecuteQuery("select count(*) from mail");
+        int count = 0;
         if (reader.Read())
         {
-            return reader.GetInt32(0);
+            count = reader.GetInt32(0);
         }
-        return 0;
+        reader.Dispose();
+        dbHelper.Finish();
+        return count;
     }
 
     public static Dictionary<string, Mail> getList()

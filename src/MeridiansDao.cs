@@ -8,7 +8,7 @@ using LitJson;
 public class MeridiansDao
 {
     /// <summary>
-    /// Decoded meridians are cached by their own id for the life of the process.
+    /// Decoded meridians are cached by their own id until CleanTable empties the table.
     /// </summary>
     private static Dictionary<int, Meridians> cache = new Dictionary<int, Meridians>();
 
@@ -31,6 +31,8 @@ public class MeridiansDao
         dbHelper.Excute(sql);
 
         dbHelper.Finish();
+        // The rows read before are gone with the table.
+        cache.Clear();
     }
 
     public static void AddEncodedRecord(int id, String content)

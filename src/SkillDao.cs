@@ -44,9 +44,9 @@ public class SkillDao
 			}
 			else
 			{
-				// LoadSkill always hits the database and returns null when no row matches, so a
-				// missing id throws on the next line.
-				skill = LoadSkill (skillIDs[i]);
+				// LoadSkill always hits the database and returns null when no row matches; such an id
+				// keeps its slot as an empty skill.
+				skill = LoadSkill (skillIDs[i]) ?? new Skill();
 				skill.DisplayOrder = i;
 			}
 				

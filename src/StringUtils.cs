@@ -45,8 +45,9 @@ public class StringUtils
         {
             return 0;
         }
-        // Every "f" is removed, so "1.5f" parses as 1.5.
-        return float.Parse(s.Replace("f", string.Empty));
+        // Every "f" is removed, so "1.5f" parses as 1.5. Data writes a dot for the decimals on
+        // every device, whatever its culture.
+        return float.Parse(s.Replace("f", string.Empty), System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public static string IncreaseIntValue(string s, int i) {
@@ -70,12 +71,12 @@ public class StringUtils
 
     public static string IncreaseFloatValue(string s, float i) {
         float v = GetFloatValue(s) + i;
-        return v.ToString();
+        return v.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public static string DecreaseFloatValue(string s, float i) {
         float v = GetFloatValue(s) - i;
-        return v.ToString();
+        return v.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public static int[] StringToIntArray(string source)

@@ -9,15 +9,13 @@ public class TextResource
     {
         string language = string.Empty;
 
-        if (Application.systemLanguage == SystemLanguage.Chinese)
-        {
-            TextAsset textasset = Resources.Load("chinese", typeof(TextAsset)) as TextAsset;
-            language = textasset.text;
-            // Every line break is stripped, so no text value can contain a line break taken from
-            // the file.
-            language = language.Replace("\n", string.Empty);
-            Resources.UnloadAsset(textasset);
-        }
+        // Chinese is the only text table, so it is read whatever the system language.
+        TextAsset textasset = Resources.Load("chinese", typeof(TextAsset)) as TextAsset;
+        language = textasset.text;
+        // Every line break is stripped, so no text value can contain a line break taken from
+        // the file.
+        language = language.Replace("\n", string.Empty);
+        Resources.UnloadAsset(textasset);
         this.language = new TelsavanJson(LitJson.JsonMapper.ToObject(language));
     }
 

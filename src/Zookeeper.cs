@@ -67,7 +67,6 @@ public class ZooKeeper : MonoBehaviour {
             return;
         }
         string oo = o;
-        isWorking = true;
         String Actionname = String.Empty;
         string[] lines = null;
         // Each case empties its table before reimport; Treasure also creates its table first, in
@@ -123,9 +122,10 @@ public class ZooKeeper : MonoBehaviour {
                 break;
 
         }
-        // An unknown name leaves lines null and throws here with isWorking still true, blocking
-        // all later imports.
+        // An unknown name leaves lines null and throws here. A file or table that fails above
+        // throws too; isWorking is set only after, so later imports still run.
         log("start to import " + oo + " datas. @" + lines.Length);
+        isWorking = true;
         if (lines.Length > 0) {
             foreach (string s in lines) {
                 // Blank lines are dropped before queuing.

@@ -236,6 +236,29 @@ public class CommerceTests
 		// The weighted pick never falls past the rates nor to a goods of rate 0, and follows the rates.
 		Assert.Equal(1, GoodsDao.getRandomId(new[] { 0, 1 }));
 		Assert.InRange(Enumerable.Range(0, 4000).Count(n => GoodsDao.getRandomId(new[] { 1, 3 }) == 0), 800, 1200);
+
+		// Goods 208, drawn already before its forced slot, leaves that slot to the draw.
+		Stock(g => { if (g.lid == 212) g.proportion = 1000; return g.lid <= 104 || g.store == 2; });
+		for (int roll = 0; roll < 10; roll++)
+		{
+			foreach (int lid in GoodsDao.getSellingGoods(2).Take(3)) GoodsDao.setGoodsBought(lid, 2);
+			Assert.Equal(6, GoodsDao.updateSellingGoods(2).Select(l => GoodsDao.getGoodsByLid(l).id).Distinct().Count());
+		}
+		// A store with fewer than six goods for the player offers those, and one with none, none.
+		Assert.Equal(4, GoodsDao.updateSellingGoods(1).Count);
+		Stock(g => g.store == 2);
+		Assert.Empty(GoodsDao.updateSellingGoods(1));
+	}
+
+	/// <summary>Imports the goods of the data that keep lets through, as keep changes them.</summary>
+	static void Stock(System.Predicate<Goods> keep)
+	{
+		GoodsDao.CleanTable();
+		foreach (string line in File.ReadAllLines(Application.dataPath + "/../data/goods.txt"))
+		{
+			Goods g = LitJson.JsonMapper.ToObject<Goods>(line);
+			if (keep(g)) GoodsDao.AddEncodedRecord(g);
+		}
 	}
 
 	[Fact]

@@ -54,6 +54,11 @@ public class GrowthTests
 		Play.Do("wait 3");
 		Nav(5);
 		Assert.Equal("技能尚未配置。", Play.Text(list + "1_Skill/NoSkill"));
+		// A skill id that the skills table does not hold leaves its slot empty.
+		Tap("UI Root/SkillList", "Exit");
+		Swordman.Instance.Skills.SkillConfig[Swordman.Instance.Skills.Selected] = "99999,-1,-1,-1";
+		Nav(5);
+		Assert.Equal("技能尚未配置。", Play.Text(list + "0_Skill/NoSkill"));
 	}
 
 	[Fact]

@@ -106,6 +106,9 @@ public class SignInTests
 	[Fact]
 	public void ANewCharacterTakesTheTypedNameIsKeptByTheServerAndTheNextEntryGoesToTheHub()
 	{
+		// On a phone set to another language the texts are the Chinese ones, the only table.
+		Application.systemLanguage = SystemLanguage.English;
+		typeof(TextResource).GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 		SignIn();
 		Play.Do("call \"UI Root\" tryLogin");
 		Assert.True(Play.Until(() => Engine.LoadedLevelName == "Register"));
@@ -113,6 +116,7 @@ public class SignInTests
 		Play.Do("wait 0.1", "call \"UI Root\" ChangeChar \"UI Root/ChoosePlayer/Right\"", "type \"UI Root/Input_Name\" " + name);
 		Assert.Equal("峨眉", Play.Text("UI Root/ChoosePlayer/School/Label"));
 		Assert.NotEqual("", Play.Text("UI Root/ChoosePlayer/Des/Label"));
+		Application.systemLanguage = SystemLanguage.Chinese;
 		Play.Do("call \"UI Root\" StartToGame");
 		Assert.True(Play.Until(() => Engine.LoadedLevelName == "GameMaster"));
 
