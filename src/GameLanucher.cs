@@ -165,6 +165,11 @@ public class GameLanucher : MonoBehaviour
 
 						Debug.LogError (file.error);
 
+						file.Dispose ();
+
+						// Without the database the start goes no further than this tip.
+						yield break;
+
 					} else if (file != null && file.isDone) {
 
 						// Paths with a scheme, such as jar: on Android, cannot be read with File

@@ -174,6 +174,7 @@ public class ScenceLoading : MonoBehaviour
         {
             new UITips(gameObject).show("Error", w.error.Normalize());
             Debug.LogError(w.error);            
+            w.Dispose();
         }
         else if (w != null && w.isDone)
         {

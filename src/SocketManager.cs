@@ -67,19 +67,21 @@ public class SocketManager
 				thread.Start();
 			}
 			// Messages queued while offline go out in their original order once the receive thread
-			// has started.
-			while (_msgList.Count > 0) {
-				send(_msgList.Dequeue());
+			// has started. The queue is locked, as send fills it from the main thread.
+			lock (_msgList) {
+				while (_msgList.Count > 0) {
+					send(_msgList.Dequeue());
+				}
 			}
 			break;
 		case SocketError.TimedOut:
 			// A failed connect drops the queued messages instead of keeping them for a retry.
-			_msgList.Clear();
+			lock (_msgList) _msgList.Clear();
 			_status = SocketManager.SocketStatus.Disconnect;
 			LoggerHelper.Log("服务器连接超时");
 			break;
 		default:
-			_msgList.Clear();
+			lock (_msgList) _msgList.Clear();
 			_status = SocketManager.SocketStatus.Disconnect;
 			LoggerHelper.Log("服务器连接失败");
 			break;
@@ -121,6 +123,10 @@ public class SocketManager
 
 		LoggerHelper.Log("连接服务器 " + ip+":"+port);
 		_status = SocketStatus.Connecting;
+		// A socket of an earlier connect that failed is let go before the new one.
+		if (_socket != null) {
+			_socket.Close();
+		}
 		_socket = new Socket(AddressFamily.InterNetwork,SocketType.Stream,ProtocolType.Tcp);
 		SocketAsyncEventArgs socketArgs = new SocketAsyncEventArgs();
 		// The address must be a literal IPv4 address, since it is parsed and the socket is
@@ -158,7 +164,7 @@ public class SocketManager
 			send(string.Empty, "i999");
 		}
 		_socket.Close();
-		_msgList.Clear();
+		lock (_msgList) _msgList.Clear();
 		_status = SocketStatus.Disconnect;
 	}
 
@@ -182,14 +188,17 @@ public class SocketManager
 		}
 
 		// While offline the message waits in the queue, and a connect starts only if none is
-		// already under way.
-		if (!_socket.Connected) {
-			_msgList.Enqueue(msg);
-			
-			if (!isConnecting()) {	//未连接上，则进行连接
-				GetInstance().connect();
+		// already under way. A socket the receive thread has just closed can still read as
+		// Connected, so the status counts too.
+		lock (_msgList) {
+			if (!_socket.Connected || _status == SocketStatus.Disconnect) {
+				_msgList.Enqueue(msg);
+				
+				if (!isConnecting()) {	//未连接上，则进行连接
+					GetInstance().connect();
+				}
+				return;
 			}
-			return;
 		}
 
 		try {
@@ -239,6 +248,11 @@ public class SocketManager
 								insertRecv(_buff[i]);
 							}
 						}
+					} else {
+						// A read of no bytes is the server closing the connection.
+						_socket.Close();
+						_status = SocketStatus.Disconnect;
+						LoggerHelper.Log("服务器断开连接");
 					}
 				} catch (ObjectDisposedException e) {
 					_socket.Close();
@@ -257,8 +271,9 @@ public class SocketManager
 				}
 			}
 
-            // Each catch above closes the socket, which ends this loop and the thread.
-            if(!_socket.Connected)
+            // Each catch above, and a read of no bytes, closes the socket and marks it disconnected,
+            // which ends this loop and the thread; Connected alone can still read true just after.
+            if(!_socket.Connected || _status == SocketStatus.Disconnect)
                 flag = false;
 		}
 	}

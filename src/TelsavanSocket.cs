@@ -61,6 +61,12 @@ public class TelsavanSocket : MonoBehaviour
         EventDelegate.Set(onFinished, del);
     }
 
+    // A box destroyed before its replies came, with its screen or scene, stops listening.
+    void OnDestroy()
+    {
+        Messenger.RemoveListener<string, string, string>("comm.process.bar", MessengeReciver);
+    }
+
     void Awake()
     {
         _prefabName = gameObject.name;
@@ -88,11 +94,13 @@ public class TelsavanSocket : MonoBehaviour
             case "COMM.ERROR":
                 HappendError = true;
 
-                // The error is passed to the response callback only after more than 3 resends.
-                // Earlier errors only raise the resend prompt.
+                // The error is passed to the response callback only after more than 3 resends, and
+                // only once: no later error or reply calls it again. Earlier errors only raise the
+                // resend prompt.
                 if (_RespAction != null && _ErrorTime > 3)
                 {
                     _RespAction(null, new System.Exception("通讯异常。"));
+                    _RespAction = null;
                 }
                 GameMaster.BorcastGameMaster(GameMaster.MasterResponse.NetWorkError);
 			break;

@@ -77,7 +77,7 @@ public class Welcome : MonoBehaviour {
     {
         UserInfo.setSSOChannel(2);
         // Random test account id for the dev sign-in path.
-        UserInfo.setSSOID(Random.Range(10000000, 999999).ToString());
+        UserInfo.setSSOID(Random.Range(10000000, 99999999).ToString());
 
         UserInfo.setName("测试用户");
 

@@ -41,6 +41,20 @@ public class SignInTests
 		Launch();
 		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Swordman.sqlite")));
 		Assert.True(Play.Find("UI Root/LoginServer/dev_button").activeSelf);
+
+		// Without the bundled database the start stops at the error tip and opens no database.
+		string bundled = Path.Combine(Application.streamingAssetsPath, "Swordman.sqlite");
+		Play.Fresh();
+		File.Move(bundled, bundled + ".away");
+		try
+		{
+			Play.Do("scene GameLanucher");
+			Assert.True(Play.Until(() => GameObject.Find("Anchor/Title") != null));
+			Play.Wait(2);
+		}
+		finally { File.Move(bundled + ".away", bundled); }
+		Assert.Equal("Error", GameObject.Find("Anchor/Title").GetComponent<UILabel>().text);
+		Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "Swordman.sqlite")));
 	}
 
 	[Fact]
@@ -75,6 +89,13 @@ public class SignInTests
 		Assert.False(UserInfo.isUidNull());
 		Assert.Equal(2, UserInfo.getSSOChannel());
 		Assert.Equal("测试用户", Play.Text("UI Root/Acc/Anchor/Label"));
+
+		// The server closing the connection ends the receive thread; the next request connects again.
+		SocketManager.GetInstance().send(string.Empty, "i999");
+		Assert.True(Play.Until(() => !SocketManager.GetInstance().isConnect() && !SocketManager.thread.IsAlive, 2));
+		UserInfo.uid = null;
+		Play.Do("call \"UI Root\" LoginDev");
+		Assert.True(Play.Until(() => !UserInfo.isUidNull()));
 	}
 
 	[Fact]
