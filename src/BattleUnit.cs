@@ -109,8 +109,9 @@ public class BattleUnit : MonoBehaviour
         attTurn++;
         CheckBuffer();
 
-        // A stunned unit, or one that its bleed has just killed, makes no attack.
-        if (CheckDot() || state == UnitState.Dead)
+        // A stunned unit, or one that its bleed has just killed, makes no attack; the caller's
+        // Refresh then marks it dead.
+        if (CheckDot() || StringUtils.GetIntValue(this.Hp) < 1)
         {
             return null;
         }
@@ -276,7 +277,6 @@ public class BattleUnit : MonoBehaviour
             if (type == Dot.DotType.Normal)
             {
                 ShowDamage(d.Damage);
-                Refresh();
                 this.SendMessageUpwards("AddBattleLog", BattleLogUtils.MakeDotDamageBattleLog(LogName, d.SkillName, d.Damage.ToString()), SendMessageOptions.DontRequireReceiver);
             }
 
