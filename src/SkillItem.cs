@@ -4,8 +4,6 @@ using Mono.Data;
 using System.Net.Sockets;
 using LitJson;
 
-using UnityEngine;
-
 public class SkillItem : MonoBehaviour {
 	
 	enum ItemStyle

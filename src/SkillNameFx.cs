@@ -3,8 +3,6 @@ using Mono.Data;
 using System.Net.Sockets;
 using LitJson;
 
-using UnityEngine;
-
 public class SkillNameFx : MonoBehaviour {
 		
 	//构造一个skillItem
