@@ -290,8 +290,8 @@ public class Skills : MonoBehaviour
 
     void Start()
     {
-        TweenAlpha ta = (TweenAlpha)this.gameObject.transform.Find("SkillList").GetComponent<TweenAlpha>();
-        TweenScale ts = (TweenScale)this.gameObject.transform.Find("SkillList").GetComponent<TweenScale>();
+        TweenAlpha ta = this.gameObject.transform.Find("SkillList").GetComponent<TweenAlpha>();
+        TweenScale ts = this.gameObject.transform.Find("SkillList").GetComponent<TweenScale>();
 
         ta.PlayForward();
         ts.PlayForward();
@@ -329,8 +329,8 @@ public class Skills : MonoBehaviour
     public void Exit()
     {
 
-        TweenScale scale = (TweenScale)this.gameObject.transform.Find("SkillList").GetComponent<TweenScale>();
-        TweenAlpha ta = (TweenAlpha)this.gameObject.transform.Find("SkillList").GetComponent<TweenAlpha>();
+        TweenScale scale = this.gameObject.transform.Find("SkillList").GetComponent<TweenScale>();
+        TweenAlpha ta = this.gameObject.transform.Find("SkillList").GetComponent<TweenAlpha>();
         ta.SetOnFinished(this.Close);
 
         scale.PlayReverse();
