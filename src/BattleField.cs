@@ -202,7 +202,7 @@ public class BattleField : MonoBehaviour
 		Gear g = _Stage.LootGear();
 		if (g != null) {
 			string loot = "[000000]掉落物品 [-]" + GameUtils.GetColoredName(g.GearName, g.GearClass);
-			if ((int)g.Material < 5 && (GameUtils.IsSellAble(g) || me.IsGearRepoFull())) {
+			if (g.Material < GameUtils.Material.Baoshi && (GameUtils.IsSellAble(g) || me.IsGearRepoFull())) {
 				coinv += g.Value();
 				loot += "[000000]，自动卖出，获得" + g.Value() + "铜币。[-]";
 				g = null;
