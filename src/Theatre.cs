@@ -274,12 +274,12 @@ using UnityEngine;
         {
             // Only the left side has a name frame, so removing the left character also hides the
             // name.
-            if (postion == 0)
+            if (postion == LEFT_SIDE)
             {
                 _LeftCharacter.SetActive(false);    
                 _LeftNameFrame.SetActive(false);
             }
-            else if (postion == 1)
+            else if (postion == RIGHT_SIDE)
             {
                 _RightCharacter.SetActive(false);
             }
@@ -294,12 +294,12 @@ using UnityEngine;
         {
             UI2DSprite character;
             TweenScale tweens;
-            if (postion == 0)
+            if (postion == LEFT_SIDE)
             {
                 character = _LeftCharacter.GetComponent<UI2DSprite>();
                 tweens = _LeftCharacter.GetComponent<TweenScale>();
             }
-            else if (postion == 1)
+            else if (postion == RIGHT_SIDE)
             {
                 character = _RightCharacter.GetComponent<UI2DSprite>();
                 tweens = _RightCharacter.GetComponent<TweenScale>();
@@ -329,12 +329,12 @@ using UnityEngine;
         {
             UI2DSprite character;
             TweenScale tweens;
-            if (postion == 0)
+            if (postion == LEFT_SIDE)
             {
                 character = _LeftCharacter.GetComponent<UI2DSprite>();
                 tweens = _LeftCharacter.GetComponent<TweenScale>();
             }
-            else if (postion == 1)
+            else if (postion == RIGHT_SIDE)
             {
                 character = _RightCharacter.GetComponent<UI2DSprite>();
                 tweens = _RightCharacter.GetComponent<TweenScale>();
@@ -361,7 +361,7 @@ using UnityEngine;
         void CharacterBlink(int postion)
         {
             UI2DSprite s;
-            if (postion == 0)
+            if (postion == LEFT_SIDE)
             {
                 s=_LeftCharacter.GetComponent<UI2DSprite>();
             }
