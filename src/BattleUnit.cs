@@ -297,8 +297,7 @@ public class BattleUnit : MonoBehaviour
 
     private int GetMaxHP()
     {
-        int hp = StringUtils.GetIntValue(this.MaxHp) + this.ExtMaxHp;
-        return hp;
+        return StringUtils.GetIntValue(this.MaxHp) + this.ExtMaxHp;
     }
 
     private void AddBuff(Buffer buffer, int skillID)
@@ -449,8 +448,7 @@ public class BattleUnit : MonoBehaviour
     /// <param name="lv">Lv.</param>
     public static float GetDodgeRate(int skill, int lv)
     {
-        float rate = 1f * skill / (skill + GameUtils.getInstance().DodgeRate * lv);
-        return rate;
+        return 1f * skill / (skill + GameUtils.getInstance().DodgeRate * lv);
     }
 
     /// <summary>
@@ -461,8 +459,7 @@ public class BattleUnit : MonoBehaviour
     /// <param name="lv">Lv.</param>
     public static float GetCritRate(int skill, int lv)
     {
-        float rate = 1f * skill / (skill + GameUtils.getInstance().CritRate * lv);
-        return rate;
+        return 1f * skill / (skill + GameUtils.getInstance().CritRate * lv);
     }
 
     /// <summary>
@@ -474,8 +471,7 @@ public class BattleUnit : MonoBehaviour
     public static float GetPvpRate(int stamina, int lv)
     {
         int PvpRate = 300;
-        float rate = 1f * stamina / (stamina + PvpRate * lv);
-        return rate;
+        return 1f * stamina / (stamina + PvpRate * lv);
     }
 
     public void TakeAttack(Attack att)

@@ -49,8 +49,7 @@ public class Skills : MonoBehaviour
     public List<Skill> MockSkills()
     {
         ApplicationInit.Init();
-        List<Skill> lists = SkillDao.GetAllSkills();
-        return lists;
+        return SkillDao.GetAllSkills();
     }
 
 
