@@ -19,8 +19,7 @@ public class SwordmanStory : MonoBehaviour
     {
         this.gameObject.transform.Find("Title").GetComponent<UILabel>().text = TextResource.Instance.Text("story.title." + Swordman.Instance.Step);
         this.gameObject.transform.Find("poem").GetComponent<UILabel>().text = TextResource.Instance.Text("story." + Swordman.Instance.Step);
-        TweenPosition scale = this.gameObject.transform.Find("Mask").GetComponent<TweenPosition>();
-        scale.PlayForward();
+        this.gameObject.transform.Find("Mask").GetComponent<TweenPosition>().PlayForward();
     }
 
     public void ShowConfrim()

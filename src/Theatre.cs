@@ -249,8 +249,7 @@ using UnityEngine;
         
         public void RunCommand(string rundown)
         {
-            Rundown r= JsonMapper.ToObject<Rundown>(rundown);
-            RunCommand(r);
+            RunCommand(JsonMapper.ToObject<Rundown>(rundown));
         }
 
         public void JumpOver()
@@ -466,8 +465,7 @@ using UnityEngine;
             c.SetActive(true);
             UI2DSprite s = c.GetComponent<UI2DSprite>();
             s.color = Color.white;
-            Sprite sp = SpriteUtil.GetSprite("Character/" + character);
-            s.nextSprite = sp;
+            s.nextSprite = SpriteUtil.GetSprite("Character/" + character);
         }
 
         void SpeakLine(int postion, String lines)
