@@ -174,7 +174,7 @@ public class BattleUnit : MonoBehaviour
             //加Buff
             AddBuff(attack.Buffer, attack.SkillID);
             this.SendMessageUpwards("AddBattleLog", BattleLogUtils.MakeSelfMagic(attTurn.ToString(), attack.From, attack.SkillName), SendMessageOptions.DontRequireReceiver);
-            PlayerFx(attack.FxID);
+            PlayFx(attack.FxID);
             attack = null;
         }
         else if (attack.Type == Attack.AttackType.Juming)
@@ -504,7 +504,7 @@ public class BattleUnit : MonoBehaviour
         int damage = Mathf.RoundToInt(att.Damage * (1 - defRate));
 
         //出现伤害，触发特效
-        PlayerFx(att.FxID);
+        PlayFx(att.FxID);
 
         //考虑暴击
         float critRate = 1f * att.Skill / (att.Skill + GameUtils.getInstance().CritRate * StringUtils.GetIntValue(Lv)) + att.GetCrit();
@@ -581,7 +581,7 @@ public class BattleUnit : MonoBehaviour
     /// Show特效fx
     /// </summary>
     /// <param name="fxid">特效id</param>
-    private void PlayerFx(int fxid)
+    private void PlayFx(int fxid)
     {
         if (fxid < 1)
         {
