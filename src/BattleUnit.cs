@@ -174,7 +174,7 @@ public class BattleUnit : MonoBehaviour
             //加Buff
             AddBuff(attack.Buffer, attack.SkillID);
             this.SendMessageUpwards("AddBattleLog", BattleLogUtils.MakeSelfMagic(attTurn.ToString(), attack.From, attack.SkillName), SendMessageOptions.DontRequireReceiver);
-            PlayerFx(attack.FxID);
+            PlayFx(attack.FxID);
             attack = null;
         }
         else if (attack.Type == Attack.AttackType.Juming)
@@ -297,8 +297,7 @@ public class BattleUnit : MonoBehaviour
 
     private int GetMaxHP()
     {
-        int hp = StringUtils.GetIntValue(this.MaxHp) + this.ExtMaxHp;
-        return hp;
+        return StringUtils.GetIntValue(this.MaxHp) + this.ExtMaxHp;
     }
 
     private void AddBuff(Buffer buffer, int skillID)
@@ -449,8 +448,7 @@ public class BattleUnit : MonoBehaviour
     /// <param name="lv">Lv.</param>
     public static float GetDodgeRate(int skill, int lv)
     {
-        float rate = 1f * skill / (skill + GameUtils.getInstance().DodgeRate * lv);
-        return rate;
+        return 1f * skill / (skill + GameUtils.getInstance().DodgeRate * lv);
     }
 
     /// <summary>
@@ -461,8 +459,7 @@ public class BattleUnit : MonoBehaviour
     /// <param name="lv">Lv.</param>
     public static float GetCritRate(int skill, int lv)
     {
-        float rate = 1f * skill / (skill + GameUtils.getInstance().CritRate * lv);
-        return rate;
+        return 1f * skill / (skill + GameUtils.getInstance().CritRate * lv);
     }
 
     /// <summary>
@@ -474,8 +471,7 @@ public class BattleUnit : MonoBehaviour
     public static float GetPvpRate(int stamina, int lv)
     {
         int PvpRate = 300;
-        float rate = 1f * stamina / (stamina + PvpRate * lv);
-        return rate;
+        return 1f * stamina / (stamina + PvpRate * lv);
     }
 
     public void TakeAttack(Attack att)
@@ -508,7 +504,7 @@ public class BattleUnit : MonoBehaviour
         int damage = Mathf.RoundToInt(att.Damage * (1 - defRate));
 
         //出现伤害，触发特效
-        PlayerFx(att.FxID);
+        PlayFx(att.FxID);
 
         //考虑暴击
         float critRate = 1f * att.Skill / (att.Skill + GameUtils.getInstance().CritRate * StringUtils.GetIntValue(Lv)) + att.GetCrit();
@@ -585,7 +581,7 @@ public class BattleUnit : MonoBehaviour
     /// Show特效fx
     /// </summary>
     /// <param name="fxid">特效id</param>
-    private void PlayerFx(int fxid)
+    private void PlayFx(int fxid)
     {
         if (fxid < 1)
         {

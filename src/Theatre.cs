@@ -249,8 +249,7 @@ using UnityEngine;
         
         public void RunCommand(string rundown)
         {
-            Rundown r= JsonMapper.ToObject<Rundown>(rundown);
-            RunCommand(r);
+            RunCommand(JsonMapper.ToObject<Rundown>(rundown));
         }
 
         public void JumpOver()
@@ -274,12 +273,12 @@ using UnityEngine;
         {
             // Only the left side has a name frame, so removing the left character also hides the
             // name.
-            if (postion == 0)
+            if (postion == LEFT_SIDE)
             {
                 _LeftCharacter.SetActive(false);    
                 _LeftNameFrame.SetActive(false);
             }
-            else if (postion == 1)
+            else if (postion == RIGHT_SIDE)
             {
                 _RightCharacter.SetActive(false);
             }
@@ -294,12 +293,12 @@ using UnityEngine;
         {
             UI2DSprite character;
             TweenScale tweens;
-            if (postion == 0)
+            if (postion == LEFT_SIDE)
             {
                 character = _LeftCharacter.GetComponent<UI2DSprite>();
                 tweens = _LeftCharacter.GetComponent<TweenScale>();
             }
-            else if (postion == 1)
+            else if (postion == RIGHT_SIDE)
             {
                 character = _RightCharacter.GetComponent<UI2DSprite>();
                 tweens = _RightCharacter.GetComponent<TweenScale>();
@@ -329,12 +328,12 @@ using UnityEngine;
         {
             UI2DSprite character;
             TweenScale tweens;
-            if (postion == 0)
+            if (postion == LEFT_SIDE)
             {
                 character = _LeftCharacter.GetComponent<UI2DSprite>();
                 tweens = _LeftCharacter.GetComponent<TweenScale>();
             }
-            else if (postion == 1)
+            else if (postion == RIGHT_SIDE)
             {
                 character = _RightCharacter.GetComponent<UI2DSprite>();
                 tweens = _RightCharacter.GetComponent<TweenScale>();
@@ -361,7 +360,7 @@ using UnityEngine;
         void CharacterBlink(int postion)
         {
             UI2DSprite s;
-            if (postion == 0)
+            if (postion == LEFT_SIDE)
             {
                 s=_LeftCharacter.GetComponent<UI2DSprite>();
             }
@@ -466,8 +465,7 @@ using UnityEngine;
             c.SetActive(true);
             UI2DSprite s = c.GetComponent<UI2DSprite>();
             s.color = Color.white;
-            Sprite sp = SpriteUtil.GetSprite("Character/" + character);
-            s.nextSprite = sp;
+            s.nextSprite = SpriteUtil.GetSprite("Character/" + character);
         }
 
         void SpeakLine(int postion, String lines)
