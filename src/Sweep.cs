@@ -63,13 +63,13 @@ public class Sweep : MonoBehaviour
         else
         {
 
-            if ((int)g.Material < 5 && GameUtils.IsSellAble(g))
+            if (g.Material < GameUtils.Material.Baoshi && GameUtils.IsSellAble(g))
             {
                 coinv += g.Value();
                 info += "[000000]掉落物品 [-][" + GameUtils.getInstance().gearColor[(int)g.GearClass] + "]" + g.GearName + "[-][000000],装备被自动卖出，获得" + g.Value() + " 铜币。[-]";
                 g = null;
             }
-            else if ((int)g.Material < 5 && Swordman.Instance.IsGearRepoFull())
+            else if (g.Material < GameUtils.Material.Baoshi && Swordman.Instance.IsGearRepoFull())
             {
                 coinv += g.Value();
                 info += "[000000]掉落物品 [-][" + GameUtils.getInstance().gearColor[(int)g.GearClass] + "]" + g.GearName + "[-][000000]由于超过装备库上限装备被自动卖出，获得" + g.Value() + " 铜币。[-]";
