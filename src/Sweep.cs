@@ -97,7 +97,7 @@ public class Sweep : MonoBehaviour
 
     public void Exit()
     {
-        TweenScale scale = (TweenScale)this.gameObject.transform.Find("Sweep").GetComponent<TweenScale>();
+        TweenScale scale = this.gameObject.transform.Find("Sweep").GetComponent<TweenScale>();
         scale.SetOnFinished(this.Closer);
         scale.PlayReverse();
     }
