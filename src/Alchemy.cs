@@ -106,7 +106,7 @@ public class Alchemy : MonoBehaviour {
 			_material[i].Find("Name").GetComponent<UILabel>().text = viewtemp.GearName;
 			_material[i].Find("Border").GetComponent<UISprite>().spriteName = viewtemp.GearClass.ToString().ToLower();
 			_material[i].Find ("Count").gameObject.SetActive(true);
-			int itemCount = (int)Swordman.Instance.GetJewelleryVolume(itemId.ToString());
+			int itemCount = Swordman.Instance.GetJewelleryVolume(itemId.ToString());
 			_material[i].Find ("Count").GetComponent<UILabel>().text = itemCount + "/" + data["material"][i][1];
 			if(itemCount < (int)data["material"][i][1]) {
 				_hasmaterial = false;
