@@ -572,10 +572,8 @@ public class Alchemy : MonoBehaviour {
 	 * get lv by exp using binarySearch
 	 */
 	public static int getLv(string exp) {
-		int lv = 0;
 		// Maps cumulative exp to a level through the _lvExp thresholds.
-		lv = GameUtils.binarySearch (_lvExp, StringUtils.GetIntValue (exp));
-		return lv;
+		return GameUtils.binarySearch (_lvExp, StringUtils.GetIntValue (exp));
 	}
 	
 	/**
