@@ -453,8 +453,8 @@ public class Alchemy : MonoBehaviour {
 
 		GameObject root = NGUITools.GetRoot(parent);
 		GameObject pop = UILoader.load ("Prefab/Alchemy", root);
-		Alchemy pet = pop.GetComponent<Alchemy> ();
-		pet.load();
+		Alchemy alchemy = pop.GetComponent<Alchemy> ();
+		alchemy.load();
 	}
 	
 	void load() {
