@@ -660,8 +660,8 @@ public class MeridiansUpgrade : MonoBehaviour
 				process = 0;
 				InvokeRepeating("updatePro", 0.5f, 0.05f);
 				GameObject fx = UILoader.load("Fx/PetFx", tuLi);
-				Destroy narution = fx.GetComponent<Destroy>();
-				narution.delay = 2f;
+				Destroy destroy = fx.GetComponent<Destroy>();
+				destroy.delay = 2f;
 
 				Swordman.Instance.Coin = StringUtils.IncreaseIntValue(Swordman.Instance.Coin, -consCoinNum);
 				Swordman.Instance.Power = StringUtils.IncreaseIntValue(Swordman.Instance.Power, -consPowerNum);
@@ -700,8 +700,8 @@ public class MeridiansUpgrade : MonoBehaviour
 				initTu();
 				TelsavanToast.MakeToast("升级成功", gameObject);
 				GameObject fx = UILoader.load("Fx/PetFx", tuLi);
-				Destroy narution = fx.GetComponent<Destroy>();
-				narution.delay = 2f;
+				Destroy destroy = fx.GetComponent<Destroy>();
+				destroy.delay = 2f;
 
 				Swordman.Instance.Coin = StringUtils.IncreaseIntValue(Swordman.Instance.Coin, -consCoinNum);
 				Swordman.Instance.Power = StringUtils.IncreaseIntValue(Swordman.Instance.Power, -consPowerNum);
