@@ -638,7 +638,7 @@ public class MeridiansUpgrade : MonoBehaviour
 	//经脉升级请求
 	public void meridiansUpgrade ()
 	{
-		int currentlv = StringUtils.GetIntValue(meridiansArray [acupointId - 1].ToString());
+		int currentlv = meridiansArray [acupointId - 1];
 		int consPowerNum = (currentlv + 1) * 10; 
 		int consCoinNum = (currentlv + 1) * 1000;
 		
