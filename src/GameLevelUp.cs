@@ -45,10 +45,10 @@ public class GameLevelUp : MonoBehaviour {
 	/// </summary>
 	public void Close()
 	{
-		TweenAlpha scaler = transform.Find ("Info").GetComponent<TweenAlpha> ();
-		scaler.ResetToBeginning ();
-		scaler.SetOnFinished (Exit);
-		scaler.PlayForward ();
+		TweenAlpha fader = transform.Find ("Info").GetComponent<TweenAlpha> ();
+		fader.ResetToBeginning ();
+		fader.SetOnFinished (Exit);
+		fader.PlayForward ();
 	}
 
 	void Exit()
