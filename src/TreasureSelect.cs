@@ -471,10 +471,10 @@ public class TreasureSelect : MonoBehaviour
         int useTime = StringUtils.GetIntValue(Swordman.Instance.treasure["useTime"].ToString());
         count = (Global.getServerTimestamp() - useTime) / 3600;
         Treasure treasure = TreasureDao.getTreasure(4, Global.BinarySearch(expArray, StringUtils.GetIntValue(Swordman.Instance.treasure["treasureExp"][3].ToString())) + 1);
-        count = count * getTreasureById(treasure.getAbility(Swordman.Instance.GetSchool()), 307);
+        count = count * getAbilityValue(treasure.getAbility(Swordman.Instance.GetSchool()), 307);
         count = count + StringUtils.GetIntValue(Swordman.Instance.treasure["powerHave"].ToString());
 
-        int max = getTreasureById(treasure.getAbility(Swordman.Instance.GetSchool()), 308);
+        int max = getAbilityValue(treasure.getAbility(Swordman.Instance.GetSchool()), 308);
         if (count >= max)
         {
             count = max;
@@ -495,7 +495,7 @@ public class TreasureSelect : MonoBehaviour
     /// <summary>
     /// Returns the value of the first ability whose id matches, or 0 when no ability has that id.
     /// </summary>
-    private int getTreasureById(JsonData ability, int id)
+    private int getAbilityValue(JsonData ability, int id)
     {
         int parm = 0;
         for (int i = 0; i < ability.Count; i++)
