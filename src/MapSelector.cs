@@ -265,7 +265,7 @@ public class MapSelector : MonoBehaviour
 		
 		// Clones the hidden template t and renames it maplist, so the Finds below resolve to the
 		// new copy.
-		GameObject go = GameObject.Instantiate (go0) as GameObject;
+		GameObject go = GameObject.Instantiate (go0);
 		
 		go.SetActive (true);
 		
