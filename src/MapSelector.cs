@@ -120,9 +120,7 @@ public class MapSelector : MonoBehaviour
 		string k = go.name;
 		
 		// Button names pve1 to pve4 map to group numbers 1 to 4.
-		int s = StringUtils.GetIntValue (k.Replace ("pve", string.Empty));
-		
-		_StageGroup = s;
+		_StageGroup = StringUtils.GetIntValue (k.Replace ("pve", string.Empty));
 		
 		TweenHeight tween = this.gameObject.transform.Find ("ChangeMap/mapSelector/background")
 			.GetComponent<TweenHeight> ();
