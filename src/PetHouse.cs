@@ -147,17 +147,17 @@ public class PetHouse : MonoBehaviour
         {
             t.gameObject.SetActive(false);
         }
-        string guid = o.name;
+        string slotName = o.name;
         int petPos = Swordman.Instance.Pets.p;
 
-        if (guid.Equals("pos1"))
+        if (slotName.Equals("pos1"))
         {
             GameObject petGear = UILoader.load("Prefab/PetGearSelector", this.gameObject);
             PetGearSelector ps = petGear.GetComponent<PetGearSelector>();
             ps.Load(GameUtils.GearPostion.Jiezhi);
             ps.SetOnClose(Load);
         }
-        else if (guid.Equals("pos2"))
+        else if (slotName.Equals("pos2"))
         {
             GameObject petGear = UILoader.load("Prefab/PetGearSelector", this.gameObject);
             PetGearSelector ps = petGear.GetComponent<PetGearSelector>();
