@@ -5,7 +5,7 @@ using System.Text;
 public class PetHouse : MonoBehaviour
 {
 
-    private bool org;
+    private bool petChanged;
     public PetHouse()
     {
 
@@ -42,7 +42,7 @@ public class PetHouse : MonoBehaviour
         {
             Swordman.Instance.Pets.p = index;
             TelsavanSocket.SendMessageSilently(SwordmanCommand.ChangePet(index));
-            org = true;
+            petChanged = true;
             Load();
             return;
         }
@@ -287,7 +287,7 @@ public class PetHouse : MonoBehaviour
         TweenScale se = this.gameObject.transform.Find("Pet").GetComponent<TweenScale>();
         se.SetOnFinished(Exit);
         se.PlayReverse();
-        if (org)
+        if (petChanged)
         {
         }
     }
