@@ -106,7 +106,7 @@ public class Alchemy : MonoBehaviour {
 			_material[i].Find("Name").GetComponent<UILabel>().text = viewtemp.GearName;
 			_material[i].Find("Border").GetComponent<UISprite>().spriteName = viewtemp.GearClass.ToString().ToLower();
 			_material[i].Find ("Count").gameObject.SetActive(true);
-			int itemCount = (int)Swordman.Instance.GetJewelleryVolume(itemId.ToString());
+			int itemCount = Swordman.Instance.GetJewelleryVolume(itemId.ToString());
 			_material[i].Find ("Count").GetComponent<UILabel>().text = itemCount + "/" + data["material"][i][1];
 			if(itemCount < (int)data["material"][i][1]) {
 				_hasmaterial = false;
@@ -453,8 +453,8 @@ public class Alchemy : MonoBehaviour {
 
 		GameObject root = NGUITools.GetRoot(parent);
 		GameObject pop = UILoader.load ("Prefab/Alchemy", root);
-		Alchemy pet = pop.GetComponent<Alchemy> ();
-		pet.load();
+		Alchemy alchemy = pop.GetComponent<Alchemy> ();
+		alchemy.load();
 	}
 	
 	void load() {
@@ -572,10 +572,8 @@ public class Alchemy : MonoBehaviour {
 	 * get lv by exp using binarySearch
 	 */
 	public static int getLv(string exp) {
-		int lv = 0;
 		// Maps cumulative exp to a level through the _lvExp thresholds.
-		lv = GameUtils.binarySearch (_lvExp, StringUtils.GetIntValue (exp));
-		return lv;
+		return GameUtils.binarySearch (_lvExp, StringUtils.GetIntValue (exp));
 	}
 	
 	/**

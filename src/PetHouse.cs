@@ -5,7 +5,7 @@ using System.Text;
 public class PetHouse : MonoBehaviour
 {
 
-    private bool org;
+    private bool petChanged;
     public PetHouse()
     {
 
@@ -42,7 +42,7 @@ public class PetHouse : MonoBehaviour
         {
             Swordman.Instance.Pets.p = index;
             TelsavanSocket.SendMessageSilently(SwordmanCommand.ChangePet(index));
-            org = true;
+            petChanged = true;
             Load();
             return;
         }
@@ -147,17 +147,17 @@ public class PetHouse : MonoBehaviour
         {
             t.gameObject.SetActive(false);
         }
-        string guid = o.name;
+        string slotName = o.name;
         int petPos = Swordman.Instance.Pets.p;
 
-        if (guid.Equals("pos1"))
+        if (slotName.Equals("pos1"))
         {
             GameObject petGear = UILoader.load("Prefab/PetGearSelector", this.gameObject);
             PetGearSelector ps = petGear.GetComponent<PetGearSelector>();
             ps.Load(GameUtils.GearPostion.Jiezhi);
             ps.SetOnClose(Load);
         }
-        else if (guid.Equals("pos2"))
+        else if (slotName.Equals("pos2"))
         {
             GameObject petGear = UILoader.load("Prefab/PetGearSelector", this.gameObject);
             PetGearSelector ps = petGear.GetComponent<PetGearSelector>();
@@ -287,7 +287,7 @@ public class PetHouse : MonoBehaviour
         TweenScale se = this.gameObject.transform.Find("Pet").GetComponent<TweenScale>();
         se.SetOnFinished(Exit);
         se.PlayReverse();
-        if (org)
+        if (petChanged)
         {
         }
     }
