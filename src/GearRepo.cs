@@ -47,7 +47,7 @@ public class GearRepo : MonoBehaviour {
 				for(int i = 0; i< gears_count; i++){
 						Gear g = gears[i];
 				 		GearIcon icon = GearIcon.MakeFullGearIcon(gearG.gameObject,g,10);
-						UIDragScrollView drsv = icon.transform.Find("bg").gameObject.AddComponent<UIDragScrollView>() as UIDragScrollView;
+						UIDragScrollView drsv = icon.transform.Find("bg").gameObject.AddComponent<UIDragScrollView>();
 						drsv.scrollView = sView;
 
 						gearG.AddChild(icon.transform);

@@ -97,7 +97,7 @@ public class JewelleryBox : MonoBehaviour {
 								icon.SetOnClick (_callback);
 						}
 						icon.gameObject.name = g.GearID + "_Jewellery";
-						UIDragScrollView drsv = icon.transform.Find ("Bg").gameObject.AddComponent<UIDragScrollView> () as UIDragScrollView;
+						UIDragScrollView drsv = icon.transform.Find ("Bg").gameObject.AddComponent<UIDragScrollView> ();
 						drsv.scrollView = sView;
 						gearG.AddChild (icon.transform);
 				}

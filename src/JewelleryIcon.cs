@@ -47,7 +47,7 @@ public class JewelleryIcon : MonoBehaviour {
 		
 		_Gear = g ;
 		_Count = count;
-		UI2DSprite sprite = (UI2DSprite)gameObject.transform.Find("icon").GetComponent<UI2DSprite>();
+		UI2DSprite sprite = gameObject.transform.Find("icon").GetComponent<UI2DSprite>();
 		// Draw depths are offset from the given base so icon, border, glow, count and name stack
 		// in order above Bg.
 		sprite.depth = depth+ sprite.depth ;
