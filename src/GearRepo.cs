@@ -107,7 +107,7 @@ public class GearRepo : MonoBehaviour {
 				}
 				// The index comes from the button name, e.g. "AutoSale_2" toggles quality 2.
 				if(action.StartsWith("AutoSale_")){
-						int index = StringUtils.GetIntValue(action.Replace("AutoSale_","").ToString());
+						int index = StringUtils.GetIntValue(action.Replace("AutoSale_",""));
 						UISprite ss = gameObject.transform.Find("BatchSell/BattleConfig/Config/AutoSale_"+index+"/Sprite").GetComponent<UISprite>();
 						if(ss.spriteName.Equals("unchecked")){
 								ss.spriteName = "checked";
