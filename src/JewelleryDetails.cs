@@ -224,7 +224,7 @@ public class JewelleryDetails : MonoBehaviour{
 	private void CombineCheck(){
 		
 		// A Postion of 0 means no merge target, so the merge panel is hidden.
-		if((int)_Gear.Postion == 0) {
+		if(_Gear.Postion == GameUtils.GearPostion.None) {
 			gameObject.transform.Find("Details/cond").gameObject.SetActive(false);
 			gameObject.transform.Find("Details/Action").gameObject.SetActive(false);
 			return ;
