@@ -16,9 +16,9 @@ public class Arena : MonoBehaviour {
 
 		GameObject root = NGUITools.GetRoot (parent);
 		GameObject pop = UILoader.load ("Prefab/Pvp", root);
-		Arena pet = pop.GetComponent<Arena>();
-		pet.Load();
-		return pet;
+		Arena arena = pop.GetComponent<Arena>();
+		arena.Load();
+		return arena;
 	}
 
 	// load gui
