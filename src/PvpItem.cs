@@ -5,7 +5,7 @@ public class PvpItem : MonoBehaviour
 
     private PvpState state;
     private const string Name = "[000000]{0}[-]";
-    private const string PvpState = "[6666ff]排名:[-][00ff00] {0}[-] [6633ff]战斗力:[-] [33ff33]{1}[-]";
+    private const string PvpStateString = "[6666ff]排名:[-][00ff00] {0}[-] [6633ff]战斗力:[-] [33ff33]{1}[-]";
     private const string PvpBonusString = "[ff3366]排名奖励:[-] [0000ff]铜币[-][00ff00]×{0}[-] [0000ff]宝玉[-][00ff00]×{1}[-] [0000ff]仙缘点[-][00ff00]×{2}[-]";
     /// <summary>
     /// Upper rank limits for each reward tier, in ascending order for the binary search; the last
@@ -72,7 +72,7 @@ public class PvpItem : MonoBehaviour
     private void Load(PvpState p)
     {
         this.state = p;
-        int rank = GetPvpRanke(p.rank);
+        int tier = GetPvpRanke(p.rank);
         this.gameObject.transform.Find("Head").GetComponent<UI2DSprite>().nextSprite
             = SpriteUtil.GetSprite("character/head_" + p.avator);
         this.gameObject.transform.Find("Head/border/Lv").GetComponent<UILabel>().text = "Lv." + p.lv;
@@ -80,14 +80,14 @@ public class PvpItem : MonoBehaviour
             = string.Format(PvpItem.Name, p.battleUnitName);
 
         this.gameObject.transform.Find("Head/pvpState").GetComponent<UILabel>().text
-            = string.Format(PvpItem.PvpState, p.rank.ToString(), p.power);
+            = string.Format(PvpItem.PvpStateString, p.rank.ToString(), p.power);
 
         // The tier index from the search must fall within the rows of pvpBonus.
         this.gameObject.transform.Find("Head/Bonus").GetComponent<UILabel>().text
             = string.Format(PvpItem.PvpBonusString,
-              pvpBonus[rank, 1].ToString(),
-              pvpBonus[rank, 0].ToString(),
-              pvpBonus[rank, 2].ToString());
+              pvpBonus[tier, 1].ToString(),
+              pvpBonus[tier, 0].ToString(),
+              pvpBonus[tier, 2].ToString());
 
     }
 
