@@ -138,28 +138,28 @@ public class MailList : MonoBehaviour
                         if (i < length)
                         {
                             //item or gear
-                            int level = int.Parse(items[i][0].ToString());
+                            int itemId = int.Parse(items[i][0].ToString());
                             //num
                             int nuber = int.Parse(items[i][1].ToString());
                             itemObj.SetActive(true);
-                            if (level > 9999 && level < 23000)
+                            if (itemId > 9999 && itemId < 23000)
                             {
-                                Gear gear = GearDao.GetGearTemplateByID(level).ToGear();
+                                Gear gear = GearDao.GetGearTemplateByID(itemId).ToGear();
                                 itemObj.GetComponent<UI2DSprite>().sprite2D = SpriteUtil.GetSprite("Item/" + gear.Icon);
                                 _boxPanel.Find("Mail/Info/AttachList/Item" + i + "/Label").gameObject.GetComponent<UILabel>().text = "X1";
                             }
-                            else if (level > 29999 && level < 32000)
+                            else if (itemId > 29999 && itemId < 32000)
                             {
-                                Gear gear = GearDao.GetGearTemplateByID(level).ToGear();
+                                Gear gear = GearDao.GetGearTemplateByID(itemId).ToGear();
                                 itemObj.GetComponent<UI2DSprite>().sprite2D = SpriteUtil.GetSprite("Item/" + gear.Icon);
                                 _boxPanel.Find("Mail/Info/AttachList/Item" + i + "/Label").gameObject.GetComponent<UILabel>().text = "X" + nuber;
                             }
-                            else if (level > 199 && level < 300)
+                            else if (itemId > 199 && itemId < 300)
                             {
-                                itemObj.GetComponent<UI2DSprite>().sprite2D = SpriteUtil.GetSprite("Item/" + level);
+                                itemObj.GetComponent<UI2DSprite>().sprite2D = SpriteUtil.GetSprite("Item/" + itemId);
                                 _boxPanel.Find("Mail/Info/AttachList/Item" + i + "/Label").gameObject.GetComponent<UILabel>().text = "X" + nuber;
                             }
-                            else if (level == 999)
+                            else if (itemId == 999)
                             {
                                 itemObj.GetComponent<UI2DSprite>().sprite2D = SpriteUtil.GetSprite("Item/" + 999);
                                 _boxPanel.Find("Mail/Info/AttachList/Item" + i + "/Label").gameObject.GetComponent<UILabel>().text = "X1";
@@ -262,20 +262,20 @@ public class MailList : MonoBehaviour
         for (int j = 0; j < items.Count; j++)
         {
             //item or gear
-            int level = int.Parse(items[j][0].ToString());
+            int itemId = int.Parse(items[j][0].ToString());
             //num
             int nuber = int.Parse(items[j][1].ToString());
-            if (level > 9999 && level < 23000)
+            if (itemId > 9999 && itemId < 23000)
             {
-                reward.Add(GearDao.GetGearTemplateByID(level).ToGear().ToCode());
+                reward.Add(GearDao.GetGearTemplateByID(itemId).ToGear().ToCode());
             }
-            else if (level > 29999 && level < 32000)
+            else if (itemId > 29999 && itemId < 32000)
             {
-                Swordman.Instance.AddJewellery("" + level, nuber);
+                Swordman.Instance.AddJewellery("" + itemId, nuber);
             }
-            else if (level > 199 && level < 300)
+            else if (itemId > 199 && itemId < 300)
             {
-                switch (level)
+                switch (itemId)
                 {
                     case 200:
                         Swordman.Instance.Meridians = StringUtils.IncreaseIntValue(Swordman.Instance.Meridians, nuber);
@@ -302,7 +302,7 @@ public class MailList : MonoBehaviour
                         break;
                 }
             }
-            else if (level == 999)
+            else if (itemId == 999)
             {
                 Swordman.Instance.Pets.petList[2] = 1;
             }
