@@ -95,9 +95,9 @@ public class Equipment : MonoBehaviour
         UIEventListener.Get(transform.Find("eq/PlayerInfo").gameObject).onPress = ShowTips;
     }
 
-    private void ShowTips(GameObject ap,bool w)
+    private void ShowTips(GameObject go,bool pressed)
     {
-        transform.Find("flash/des").gameObject.SetActive(w);
+        transform.Find("flash/des").gameObject.SetActive(pressed);
     }
 
     private void Update()
