@@ -27,8 +27,7 @@ public class JewelleryBox : MonoBehaviour {
 
 		public static JewelleryBox CallEmptyJewelleryBox(GameObject parent){
 				GameObject itemObj = UILoader.load ("Prefab/Jewellerybox", NGUITools.GetRoot (parent));
-				JewelleryBox itemScript = itemObj.GetComponent<JewelleryBox> ();
-				return itemScript;
+				return itemObj.GetComponent<JewelleryBox> ();
 		}
 	
 		public static JewelleryBox CallPotionBox(GameObject parent){
