@@ -237,7 +237,7 @@ public class Equipment : MonoBehaviour
         // culture's spacing.
         _Crit.text = string.Format("{0:p0}", ch.GetCritRate());
         _Hit.text = string.Format("{0:p0}", ch.GetHitRate());
-        _Dodge.text = string.Format("{0:p0}", ch.GetDodgeRate()); ;
+        _Dodge.text = string.Format("{0:p0}", ch.GetDodgeRate());
         _Pvp.text = string.Format("{0:p0}", ch.GetPvpRate());
         _Name.text = string.Format("Lv. {0} {1}",ch.Lv, Swordman.Instance.ScreemName);
         _BattlePower.text = ch.GetBattlePower().ToString();
