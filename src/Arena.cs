@@ -66,7 +66,7 @@ public class Arena : MonoBehaviour {
 
 	// refresh pvp info
 	public void Refresh(string info, System.Exception err){
-		// Refresh ignores its arguments and reads the opponent list cached on Swordman.
+		// Refresh reads the opponent list cached on Swordman, not the reply it is handed.
 		System.Collections.Generic.List<PvpState> pts = Swordman.Instance.PvpEnemys;
 		System.Collections.Generic.HashSet<int> intset = new System.Collections.Generic.HashSet<int> ();
 		// Fewer than three cached opponents cannot fill three distinct slots, so a tap (info null)
