@@ -47,7 +47,7 @@ public class GearRepo : MonoBehaviour {
 				for(int i = 0; i< gears_count; i++){
 						Gear g = gears[i];
 				 		GearIcon icon = GearIcon.MakeFullGearIcon(gearG.gameObject,g,10);
-						UIDragScrollView drsv = icon.transform.Find("bg").gameObject.AddComponent<UIDragScrollView>() as UIDragScrollView;
+						UIDragScrollView drsv = icon.transform.Find("bg").gameObject.AddComponent<UIDragScrollView>();
 						drsv.scrollView = sView;
 
 						gearG.AddChild(icon.transform);
@@ -107,7 +107,7 @@ public class GearRepo : MonoBehaviour {
 				}
 				// The index comes from the button name, e.g. "AutoSale_2" toggles quality 2.
 				if(action.StartsWith("AutoSale_")){
-						int index = StringUtils.GetIntValue(action.Replace("AutoSale_","").ToString());
+						int index = StringUtils.GetIntValue(action.Replace("AutoSale_",""));
 						UISprite ss = gameObject.transform.Find("BatchSell/BattleConfig/Config/AutoSale_"+index+"/Sprite").GetComponent<UISprite>();
 						if(ss.spriteName.Equals("unchecked")){
 								ss.spriteName = "checked";

@@ -27,8 +27,7 @@ public class JewelleryBox : MonoBehaviour {
 
 		public static JewelleryBox CallEmptyJewelleryBox(GameObject parent){
 				GameObject itemObj = UILoader.load ("Prefab/Jewellerybox", NGUITools.GetRoot (parent));
-				JewelleryBox itemScript = itemObj.GetComponent<JewelleryBox> ();
-				return itemScript;
+				return itemObj.GetComponent<JewelleryBox> ();
 		}
 	
 		public static JewelleryBox CallPotionBox(GameObject parent){
@@ -97,7 +96,7 @@ public class JewelleryBox : MonoBehaviour {
 								icon.SetOnClick (_callback);
 						}
 						icon.gameObject.name = g.GearID + "_Jewellery";
-						UIDragScrollView drsv = icon.transform.Find ("Bg").gameObject.AddComponent<UIDragScrollView> () as UIDragScrollView;
+						UIDragScrollView drsv = icon.transform.Find ("Bg").gameObject.AddComponent<UIDragScrollView> ();
 						drsv.scrollView = sView;
 						gearG.AddChild (icon.transform);
 				}
