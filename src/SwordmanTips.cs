@@ -112,7 +112,7 @@ public class SwordmanTips : MonoBehaviour
 
         int sw = NGUITools.GetRoot(this.gameObject).GetComponent<UIRoot>().manualWidth;
 
-        TweenPosition pos = (TweenPosition)this.gameObject.transform.Find("char").GetComponent<TweenPosition>();
+        TweenPosition pos = this.gameObject.transform.Find("char").GetComponent<TweenPosition>();
         Vector3 pvc = pos.gameObject.transform.localPosition;
         pos.to = pvc;
         pos.from = new Vector3(pvc.x + sw, pvc.y, pvc.z);
@@ -123,7 +123,7 @@ public class SwordmanTips : MonoBehaviour
         pos.ResetToBeginning();
         pos.PlayForward();
 
-        TweenScale scale = (TweenScale)this.gameObject.transform.Find("char").GetComponent<TweenScale>();
+        TweenScale scale = this.gameObject.transform.Find("char").GetComponent<TweenScale>();
         scale.ResetToBeginning();
         scale.PlayForward();
 

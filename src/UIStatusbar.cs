@@ -68,7 +68,7 @@ public class UIStatusbar : MonoBehaviour {
 
 			int barLength;
 			if (target.gameObject.GetComponent<SpriteRenderer>() != null) {
-				Texture2D tex = target.gameObject.GetComponent<SpriteRenderer>().sprite.texture as Texture2D;
+				Texture2D tex = target.gameObject.GetComponent<SpriteRenderer>().sprite.texture;
 				// Offset is half the sprite's scaled width plus 10 pixels, e.g. width 64 at scale
 				// 1.5 gives 48 + 10 = 58.
 				barDistance = (int)(tex.width * target.localScale.x / 2) + 10;
