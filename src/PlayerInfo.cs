@@ -16,9 +16,8 @@ public class PlayerInfo : MonoBehaviour
     {
         GameObject ui_root = NGUITools.GetRoot(parent);
         GameObject playerInfo = UILoader.load("Prefab/PlayerInfo", ui_root);
-        PlayerInfo cs = playerInfo.GetComponent<PlayerInfo>();
 
-        return cs;
+        return playerInfo.GetComponent<PlayerInfo>();
     }
 
     private void LoadVipDetails()
@@ -130,8 +129,7 @@ public class PlayerInfo : MonoBehaviour
 
         this.gameObject.transform.Find("info/VIP/Current/Label").GetComponent<UILabel>().text = Swordman.Instance.GetVIP().ToString();
         this.gameObject.transform.Find("info/Character").GetComponent<UI2DSprite>().nextSprite = SpriteUtil.GetSprite("character/char" + Swordman.Instance.School);
-        TweenScale ts = gameObject.transform.Find("info/Character").GetComponent<TweenScale>();
-        ts.PlayForward();
+        gameObject.transform.Find("info/Character").GetComponent<TweenScale>().PlayForward();
         vip = Swordman.Instance.GetVIP();
         LoadVipDetails();
     }
@@ -150,12 +148,12 @@ public class PlayerInfo : MonoBehaviour
         }
         if (Swordman.Instance.GetCash() < 50)
         {
-            var tips = SwordmanTips.ShowTips(gameObject, TextResource.Instance.FormatedText("generic.not.have.enough.cash", "改名", "50"),
+            SwordmanTips.ShowTips(gameObject, TextResource.Instance.FormatedText("generic.not.have.enough.cash", "改名", "50"),
                  SwordmanTips.Style.TwoButton, ChangeNameCancelled, CallPayment);
         }
         else
         {
-            var tips = SwordmanTips.ShowTips(gameObject, "改名需要花费50宝玉，确定修改？",
+            SwordmanTips.ShowTips(gameObject, "改名需要花费50宝玉，确定修改？",
                  SwordmanTips.Style.TwoButton, ChangeNameCancelled, ChangeNameComfirmed);
         }
     }
@@ -193,8 +191,7 @@ public class PlayerInfo : MonoBehaviour
         }
         else
         {
-            int ll = StringUtils.GetIntValue(feeback);
-            switch (ll)
+            switch (StringUtils.GetIntValue(feeback))
             {
                 case 1:
                     TelsavanToast.MakeToast(TextResource.Instance.Text("name.changed"), gameObject);
