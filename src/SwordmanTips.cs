@@ -46,8 +46,7 @@ public class SwordmanTips : MonoBehaviour
     {
 
         GameObject go = UILoader.load("Prefab/SwordmanTips", NGUITools.GetRoot(parent));
-        SwordmanTips script = go.GetComponent<SwordmanTips>();
-        return script;
+        return go.GetComponent<SwordmanTips>();
     }
 
 
@@ -76,9 +75,7 @@ public class SwordmanTips : MonoBehaviour
 
     private void ShowInfo()
     {
-        GameObject obj = this.gameObject.transform.Find("Action").gameObject;
-
-        obj.SetActive(true);
+        this.gameObject.transform.Find("Action").gameObject.SetActive(true);
 
     }
 
@@ -162,8 +159,7 @@ public class SwordmanTips : MonoBehaviour
 
     public void SetupMessage(String msg)
     {
-        UILabel r = this.gameObject.transform.Find("Action/info/Label").GetComponent<UILabel>();
-        r.text = msg;
+        this.gameObject.transform.Find("Action/info/Label").GetComponent<UILabel>().text = msg;
     }
 
 }
