@@ -64,8 +64,7 @@ public class UILoading
         {
             obj.name = name;
         }
-        UIWidget uiwhatever = obj.GetComponent<UIWidget>();
-        uiwhatever.alpha = bgAlpha;
+        obj.GetComponent<UIWidget>().alpha = bgAlpha;
         return obj;
     }
 
