@@ -39,7 +39,6 @@ public class FlashNewsBar : MonoBehaviour {
 	void Start()
 	{
 		_Sample = transform.Find("Sample").gameObject;
-		FlashNews News = new FlashNews ();
 		// The first item appears 10 s in and then one every 20 s. Fetching starts at 1 s and
 		// repeats every 120 s, so the queue is filled before the first show.
 		InvokeRepeating ("ShowNews", 10.0f, 20.0f);
