@@ -162,18 +162,18 @@ public class UIStatusbar : MonoBehaviour {
 	/// <summary>
 	/// 设置状态条 不带动画-直接设置
 	/// </summary>
-	/// <param name="min">当前数值</param>
+	/// <param name="value">当前数值</param>
 	/// <param name="max">最大数值</param>
-	public void setValue(int min, int max) {
+	public void setValue(int value, int max) {
 		if (!mIsShow)
 			init();
 		Show();
 		maxValue = max;
-		lastValue = min;
+		lastValue = value;
 		// Integer math multiplies before dividing so the ratio is not truncated to 0, e.g. 150 *
 		// 30 / 100 = 45; max of 0 throws.
-		mSpriteMid.height = barHeight * min / max;
-		mSpriteFront.height = barHeight * min / max;
+		mSpriteMid.height = barHeight * value / max;
+		mSpriteFront.height = barHeight * value / max;
 
 		Hide();
 	}
