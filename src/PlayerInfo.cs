@@ -60,7 +60,7 @@ public class PlayerInfo : MonoBehaviour
     IEnumerator ButtonFx(GameObject o)
     {
         Transform f = o.transform;
-        Vector3 root = f.localScale;
+        Vector3 originalScale = f.localScale;
         for (int i = 1; i < 9; i++)
         {
             float scale = 1 + 0.02F * i;
@@ -75,7 +75,7 @@ public class PlayerInfo : MonoBehaviour
             yield return new WaitForSeconds(0.005f);
         }
 
-        f.localScale = root;
+        f.localScale = originalScale;
     }
 
     // Use this for initialization
