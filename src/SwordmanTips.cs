@@ -46,8 +46,7 @@ public class SwordmanTips : MonoBehaviour
     {
 
         GameObject go = UILoader.load("Prefab/SwordmanTips", NGUITools.GetRoot(parent));
-        SwordmanTips script = go.GetComponent<SwordmanTips>();
-        return script;
+        return go.GetComponent<SwordmanTips>();
     }
 
 
@@ -76,9 +75,7 @@ public class SwordmanTips : MonoBehaviour
 
     private void ShowInfo()
     {
-        GameObject obj = this.gameObject.transform.Find("Action").gameObject;
-
-        obj.SetActive(true);
+        this.gameObject.transform.Find("Action").gameObject.SetActive(true);
 
     }
 
@@ -112,7 +109,7 @@ public class SwordmanTips : MonoBehaviour
 
         int sw = NGUITools.GetRoot(this.gameObject).GetComponent<UIRoot>().manualWidth;
 
-        TweenPosition pos = (TweenPosition)this.gameObject.transform.Find("char").GetComponent<TweenPosition>();
+        TweenPosition pos = this.gameObject.transform.Find("char").GetComponent<TweenPosition>();
         Vector3 pvc = pos.gameObject.transform.localPosition;
         pos.to = pvc;
         pos.from = new Vector3(pvc.x + sw, pvc.y, pvc.z);
@@ -123,7 +120,7 @@ public class SwordmanTips : MonoBehaviour
         pos.ResetToBeginning();
         pos.PlayForward();
 
-        TweenScale scale = (TweenScale)this.gameObject.transform.Find("char").GetComponent<TweenScale>();
+        TweenScale scale = this.gameObject.transform.Find("char").GetComponent<TweenScale>();
         scale.ResetToBeginning();
         scale.PlayForward();
 
@@ -162,8 +159,7 @@ public class SwordmanTips : MonoBehaviour
 
     public void SetupMessage(String msg)
     {
-        UILabel r = this.gameObject.transform.Find("Action/info/Label").GetComponent<UILabel>();
-        r.text = msg;
+        this.gameObject.transform.Find("Action/info/Label").GetComponent<UILabel>().text = msg;
     }
 
 }
