@@ -187,9 +187,9 @@ public class ZooKeeper : MonoBehaviour {
             if (string.IsNullOrEmpty(row)) {
                 return;
             }
-            Goods skill = JsonMapper.ToObject<Goods>(row);
-            GoodsDao.AddEncodedRecord(skill);
-            log("added Goods : " + skill.lid + " | " + skill.id);
+            Goods goods = JsonMapper.ToObject<Goods>(row);
+            GoodsDao.AddEncodedRecord(goods);
+            log("added Goods : " + goods.lid + " | " + goods.id);
         } else {
             isWorking = false;
             CancelInvoke("ImportGoods");
@@ -205,9 +205,9 @@ public class ZooKeeper : MonoBehaviour {
             if (string.IsNullOrEmpty(row)) {
                 return;
             }
-            JsonData skill = JsonMapper.ToObject(row);
-            RoadsDao.AddEncodedRecord(skill);
-            log("added Roads : " + skill["main"].ToString() + " | " + skill["sub"].ToString() + " | " + skill["name"].ToString());
+            JsonData road = JsonMapper.ToObject(row);
+            RoadsDao.AddEncodedRecord(road);
+            log("added Roads : " + road["main"].ToString() + " | " + road["sub"].ToString() + " | " + road["name"].ToString());
         } else {
             isWorking = false;
             CancelInvoke("ImportRoads");
@@ -222,9 +222,9 @@ public class ZooKeeper : MonoBehaviour {
             if (string.IsNullOrEmpty(row)) {
                 return;
             }
-            JsonData skill = JsonMapper.ToObject(row);
-            TreasureDao.AddEncodedRecord(skill);
-            log("added Treasure : " + skill["name"].ToString() + " | " + skill["lvName"].ToString());
+            JsonData treasure = JsonMapper.ToObject(row);
+            TreasureDao.AddEncodedRecord(treasure);
+            log("added Treasure : " + treasure["name"].ToString() + " | " + treasure["lvName"].ToString());
         } else {
             isWorking = false;
             CancelInvoke("ImportTreasure");
@@ -325,9 +325,9 @@ public class ZooKeeper : MonoBehaviour {
             if (string.IsNullOrEmpty(row)) {
                 return;
             }
-            Meridians skill = JsonMapper.ToObject<Meridians>(row);
-            MeridiansDao.AddEncodedRecord(skill.id, JsonMapper.ToJson(skill));
-            log("added gear : " + skill.id + " | " + skill.name);
+            Meridians meridian = JsonMapper.ToObject<Meridians>(row);
+            MeridiansDao.AddEncodedRecord(meridian.id, JsonMapper.ToJson(meridian));
+            log("added gear : " + meridian.id + " | " + meridian.name);
         } else {
             isWorking = false;
             CancelInvoke("ImportMerdian");
