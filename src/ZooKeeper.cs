@@ -66,12 +66,11 @@ public class ZooKeeper : MonoBehaviour {
         if (isWorking) {
             return;
         }
-        string oo = o;
         String Actionname = String.Empty;
         string[] lines = null;
         // Each case empties its table before reimport; Treasure also creates its table first, in
         // case it is missing.
-        switch (oo) {
+        switch (o) {
             case "Config":
                 lines = getFile("config.txt");
                 Actionname = "ImportConfig";
@@ -124,7 +123,7 @@ public class ZooKeeper : MonoBehaviour {
         }
         // An unknown name leaves lines null and throws here. A file or table that fails above
         // throws too; isWorking is set only after, so later imports still run.
-        log("start to import " + oo + " datas. @" + lines.Length);
+        log("start to import " + o + " datas. @" + lines.Length);
         isWorking = true;
         if (lines.Length > 0) {
             foreach (string s in lines) {
