@@ -304,8 +304,7 @@ public class GoodsDao {
 
         try {
             while (reader != null && reader.Read()) {
-                Goods goods = null;
-                goods = JsonMapper.ToObject<Goods>(RC4.decode(reader.GetString(0), "RC4_KEY_PLACEHOLDER"));
+                Goods goods = JsonMapper.ToObject<Goods>(RC4.decode(reader.GetString(0), "RC4_KEY_PLACEHOLDER"));
                 gs.Add(goods);
             }
             reader.Close();
