@@ -61,8 +61,7 @@ public class NameUtils {
     /// </summary>
     public static string GetName()
     {
-        string name =  ChineseLastName[Random.Range(0, ChineseLastName.Length)] + "的" + ChineseFristName[Random.Range(0, ChineseFristName.Length)];
-        return name;
+        return ChineseLastName[Random.Range(0, ChineseLastName.Length)] + "的" + ChineseFristName[Random.Range(0, ChineseFristName.Length)];
 
     }
 	
