@@ -66,12 +66,11 @@ public class ZooKeeper : MonoBehaviour {
         if (isWorking) {
             return;
         }
-        string oo = o;
         String Actionname = String.Empty;
         string[] lines = null;
         // Each case empties its table before reimport; Treasure also creates its table first, in
         // case it is missing.
-        switch (oo) {
+        switch (o) {
             case "Config":
                 lines = getFile("config.txt");
                 Actionname = "ImportConfig";
@@ -124,7 +123,7 @@ public class ZooKeeper : MonoBehaviour {
         }
         // An unknown name leaves lines null and throws here. A file or table that fails above
         // throws too; isWorking is set only after, so later imports still run.
-        log("start to import " + oo + " datas. @" + lines.Length);
+        log("start to import " + o + " datas. @" + lines.Length);
         isWorking = true;
         if (lines.Length > 0) {
             foreach (string s in lines) {
@@ -187,9 +186,9 @@ public class ZooKeeper : MonoBehaviour {
             if (string.IsNullOrEmpty(row)) {
                 return;
             }
-            Goods skill = JsonMapper.ToObject<Goods>(row);
-            GoodsDao.AddEncodedRecord(skill);
-            log("added Goods : " + skill.lid + " | " + skill.id);
+            Goods goods = JsonMapper.ToObject<Goods>(row);
+            GoodsDao.AddEncodedRecord(goods);
+            log("added Goods : " + goods.lid + " | " + goods.id);
         } else {
             isWorking = false;
             CancelInvoke("ImportGoods");
@@ -205,9 +204,9 @@ public class ZooKeeper : MonoBehaviour {
             if (string.IsNullOrEmpty(row)) {
                 return;
             }
-            JsonData skill = JsonMapper.ToObject(row);
-            RoadsDao.AddEncodedRecord(skill);
-            log("added Roads : " + skill["main"].ToString() + " | " + skill["sub"].ToString() + " | " + skill["name"].ToString());
+            JsonData road = JsonMapper.ToObject(row);
+            RoadsDao.AddEncodedRecord(road);
+            log("added Roads : " + road["main"].ToString() + " | " + road["sub"].ToString() + " | " + road["name"].ToString());
         } else {
             isWorking = false;
             CancelInvoke("ImportRoads");
@@ -222,9 +221,9 @@ public class ZooKeeper : MonoBehaviour {
             if (string.IsNullOrEmpty(row)) {
                 return;
             }
-            JsonData skill = JsonMapper.ToObject(row);
-            TreasureDao.AddEncodedRecord(skill);
-            log("added Treasure : " + skill["name"].ToString() + " | " + skill["lvName"].ToString());
+            JsonData treasure = JsonMapper.ToObject(row);
+            TreasureDao.AddEncodedRecord(treasure);
+            log("added Treasure : " + treasure["name"].ToString() + " | " + treasure["lvName"].ToString());
         } else {
             isWorking = false;
             CancelInvoke("ImportTreasure");
@@ -325,9 +324,9 @@ public class ZooKeeper : MonoBehaviour {
             if (string.IsNullOrEmpty(row)) {
                 return;
             }
-            Meridians skill = JsonMapper.ToObject<Meridians>(row);
-            MeridiansDao.AddEncodedRecord(skill.id, JsonMapper.ToJson(skill));
-            log("added gear : " + skill.id + " | " + skill.name);
+            Meridians meridian = JsonMapper.ToObject<Meridians>(row);
+            MeridiansDao.AddEncodedRecord(meridian.id, JsonMapper.ToJson(meridian));
+            log("added gear : " + meridian.id + " | " + meridian.name);
         } else {
             isWorking = false;
             CancelInvoke("ImportMerdian");
