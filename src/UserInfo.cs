@@ -19,9 +19,7 @@ public class UserInfo {
 
 	public static int GetStoryStep() {
 		// Returns 0 when no step has been stored.
-		int step = PlayerPrefs.GetInt("Story.Mode");
-
-		return step;
+		return PlayerPrefs.GetInt("Story.Mode");
 	}
 
     public enum PlayerState {
@@ -40,8 +38,7 @@ public class UserInfo {
 
     public static bool CheckPlayerLocalState(PlayerState state) {
         // A key never set reads as 0, so unset states count as false.
-        int state1 = PlayerPrefs.GetInt("PlayerState." + (int)state);
-        return state1 == 1;
+        return PlayerPrefs.GetInt("PlayerState." + (int)state) == 1;
     }
 
     public static string getToken() {
@@ -115,8 +112,7 @@ public class UserInfo {
 
 
     public static string getPushToken() {
-        string push = string.Empty;
-        return push;
+        return string.Empty;
     }
 
     public static void setUid(string uid) {
