@@ -13,8 +13,8 @@ public class UserInfo {
 	//玩家玩家TOKEN过期时间-实际是时间点
 	public volatile static float tokenVaild;
 
-	public static void SetStoryStep(int x) {
-		PlayerPrefs.SetInt("Story.Mode", x);
+	public static void SetStoryStep(int step) {
+		PlayerPrefs.SetInt("Story.Mode", step);
 	}
 
 	public static int GetStoryStep() {
