@@ -14,9 +14,9 @@ public class ScenceLoading : MonoBehaviour
     private UI2DSprite _bg;
 
     /// <summary>
-    /// Tick counter for the dot animation; it only grows, and the label uses x % 4.
+    /// Tick counter for the dot animation; it only grows, and the label uses ticks % 4.
     /// </summary>
-    private int x = 0;
+    private int ticks = 0;
     private UISlider _processBar;
 
     private string jumpTarget;
@@ -83,10 +83,10 @@ public class ScenceLoading : MonoBehaviour
 
     void Loading()
     {
-        x++;
+        ticks++;
         string str = "Loading";
-        // Adds 0 to 3 dots, cycling each tick: with x = 5, 5 % 4 = 1 gives "Loading.".
-        for (int i = 0; i < x % 4; i++)
+        // Adds 0 to 3 dots, cycling each tick: with ticks = 5, 5 % 4 = 1 gives "Loading.".
+        for (int i = 0; i < ticks % 4; i++)
         {
             str = str + ".";
         }
