@@ -44,8 +44,7 @@ public class GameMaster : MonoBehaviour
 
         AudioCentre.INSTANCE.PlayFX("fx_11");
 
-        string name = bt.name;
-        switch (name)
+        switch (bt.name)
         {
             case "Nav1":
                 _BattlePanel.GetComponent<BattleField>().RunInBackground();

@@ -85,8 +85,7 @@ public class RegisterNewPlayer : MonoBehaviour {
     }
 
     public void ChangeChar(GameObject go) {
-        string v = go.name;
-        if (v == "Right") {
+        if (go.name == "Right") {
             step++;
         } else {
             step--;
