@@ -298,8 +298,7 @@ public class GameLanucher : MonoBehaviour
 			new UITips ().hiddenButton(true).show("版本升级", "游戏版本已经升级，请更新。", GotoUpdatePage );
 		} else if (ResourceVersion > LocalResource_version) {
 			Debug.Log("Start to check hotfix resource list");
-			GameObject go = ScenceLoading.CreateLoadingMask(0.75f);
-			_MaskName = go.name;
+			_MaskName = ScenceLoading.CreateLoadingMask(0.75f).name;
 			ResmgrNative.Instance.BeginInit(ConfigDao.getStringValue("update_server_address"), OnUpdateStart, GetWantList (), 1, true);
 			// Polls every 0.3 s to refresh progress and track stalls.
 			InvokeRepeating ("CheckUpdateState", .1f, .3f);
@@ -325,8 +324,7 @@ public class GameLanucher : MonoBehaviour
 	void OnUpdateStart(Exception err)
 	{
 		Debug.Log("Start to Update");
-		var obj = GameObject.Find(_MaskName);
-		Destroy (obj);
+		Destroy (GameObject.Find(_MaskName));
 		if (err == null) {
 			ResmgrNative.Instance.taskState.Clear();
 			_ProcessPanel.SetActive(true);
