@@ -75,7 +75,7 @@ public class User {
     //竞技场
     public static volatile string pvpRank = "0";
     public static volatile string pvpTime = "0";
-    public static volatile string pvpElo = "0"; //elo рейтинг
+    public static volatile string pvpElo = "0"; //elo rating
 
     public static volatile string Bun = "0";
 
