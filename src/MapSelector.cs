@@ -263,7 +263,7 @@ public class MapSelector : MonoBehaviour
 		
 		// Clones the hidden template t and renames it maplist, so the Finds below resolve to the
 		// new copy.
-		GameObject go = GameObject.Instantiate (go0);
+		GameObject go = GameObject.Instantiate (go0) as GameObject;
 		
 		go.SetActive (true);
 		
