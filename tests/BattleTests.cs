@@ -63,7 +63,7 @@ public class BattleTests
 		Assert.True(Play.Until(() => Play.Text("UI Root/ui/DashBoard/frame/coin/Label") == coin, 2.9f));
 		Swordman.Instance.Coin = Swordman.Instance.Exp = "0";
 		TelsavanSocket.SendMessageSilently(SwordmanCommand.GetResouceInfo());
-		Assert.True(Play.Until(() => Swordman.Instance.Coin != "0", 1));
+		Assert.True(Play.Until(() => Swordman.Instance.Coin != "0" && Swordman.Instance.Exp != "0", 1));
 		Assert.Equal(coin + " " + exp, Swordman.Instance.Coin + " " + Swordman.Instance.Exp);
 	}
 
